@@ -1,0 +1,10 @@
+using System.ComponentModel;
+
+namespace EvteRio.HelpViewer
+{
+	/// <summary>
+	/// Prevents MonoDevelop crash at opening MainForm designer
+	/// </summary>
+	[DesignerCategory("")]
+	class NoOpenInDesignerByDefault_HVMainFormToolbars { }
+}
