@@ -23,7 +23,7 @@ using mshtml;
 using EvteRio.Windows.iGridLib;
 
 namespace EvteRio.HelpViewer {
-    public class HVMainForm: Form, IMessageFilter {
+    public partial class HVMainForm: Form, IMessageFilter {
         // Config settings
         public static bool CfgContentsHideSingleRoot = true;
         public static HVIndexViewSettings CfgIndexViewSettings = new HVIndexViewSettings();

@@ -20,6 +20,10 @@ namespace EvteRio.HelpViewer
                 // A bare -WatchFolder watches this instance's own temp folder.
                 CommonUtils.CmdLineWatchFolder = CommonUtils.MyTempFolder;
             }
+            if (CommonUtils.CmdLineLocalizationSample)
+            {
+                HVUIStrings.WriteLocalizationSample();
+            }
             if (CommonUtils.CmdLineLog)
             {
                 CommonUtils.DeleteLog();
