@@ -322,7 +322,7 @@ namespace EvteRio.Windows.iGridLib
 			}
 			// The image attributes are built once from the opacity and reused on later paints.
 			if (fScrollBarOpacityImageAttributes == null)
-				fScrollBarOpacityImageAttributes = this.GetImageAttributes((float)fScrollBarOpacity);
+				fScrollBarOpacityImageAttributes = GetImageAttributes((float)fScrollBarOpacity);
 			if (fHScrollBar.Visible)
 				this.DrawTransparent(g, fHScrollBar.Bounds, fScrollBarOpacityImageAttributes, new iGDrawTransparentDelegate(fHScrollBar.PaintTo));
 			if (fVScrollBar.Visible)

@@ -170,7 +170,7 @@ namespace EvteRio.Windows.iGridLib
             {
                 // Outside the cells area the pointer sets the autoscroll step. The timer is
                 // started only once and keeps running until the selection stops.
-                if (GetAutoScrollMoveDirection(x, y, tag.CellsAreaBounds, GetAutoScrollDirections(), out tag.AutoScrollDX, out tag.AutoScrollDY) != iGAutoScrollDirection.None)
+                if (GetAutoScrollMoveDirection(x, y, tag.CellsAreaBounds, GetAutoScrollDirections(), out tag.AutoScrollDX, out tag.AutoScrollDY) != iGAutoScrollMoveDirection.None)
                 {
                     if (fAutoScrollTimer == null)
                     {

@@ -189,7 +189,7 @@ namespace EvteRio.Windows.iGridLib
                 {
                     iGColDisposition disposition = GetColDisposition(colOrder);
                     if (disposition == iGColDisposition.Auxiliary) return false;
-                    else if (disposition == iGColDisposition.InRowText ||
+                    else if (disposition == iGColDisposition.RowText ||
                         disposition == iGColDisposition.AboveRowText)
                     {
                         if (!IsColVisible(colData.Visible, colData.ShowWhenGrouped, colIndex)) return false;

@@ -687,7 +687,7 @@ namespace EvteRio.Windows.iGridLib
 			return true;
 		}
 
-		private int GetCellHGridLineWidth(int rowIndex, bool isGroupRow, bool aboveRowText, int? lastVisibleFrozenRowIndex, bool? isNextVisibleRowGroup)
+		private int GetCellHGridLineWidth(int rowIndex, bool isGroupRow, bool aboveRowText, int? lastVisibleFrozenRowIndex = null, bool? isNextVisibleRowGroup = null)
 		{
 			if (!lastVisibleFrozenRowIndex.HasValue)
 			{

@@ -112,7 +112,7 @@ namespace EvteRio.Windows.iGridLib
 		{
 			this.CheckCellIndices(rowIndex, colIndex);
 
-			this.CheckSpanRowsValue(value);
+			CheckSpanRowsValue(value);
 			// This early return is required: with an equal value SetCellSpanRowsCore would count
 			// the cell as newly merged.
 			if(this.GetCellDataInternal(rowIndex, colIndex).SpanRows == value) return;
@@ -224,7 +224,7 @@ namespace EvteRio.Windows.iGridLib
 
 		void CheckColData(iGColData value)
 		{
-			this.CheckColWidth(value.Width, value.MinWidth, value.MaxWidth);
+			CheckColWidth(value.Width, value.MinWidth, value.MaxWidth);
 			if(value.CellStyle == null || value.ColHdrStyle == null)
 				throw new ArgumentNullException("Style cannot be null");
 		}
@@ -540,7 +540,7 @@ namespace EvteRio.Windows.iGridLib
 		{
 			this.CheckColIndex(colIndex);
 			iGColData cold = this.fColDatas[colIndex];
-			this.CheckColWidth(value, cold.MinWidth, cold.MaxWidth);
+			CheckColWidth(value, cold.MinWidth, cold.MaxWidth);
 			if(this.SetColWidthInternal(colIndex, value))
 			{
 				if(this.fAutoResizeCols)
