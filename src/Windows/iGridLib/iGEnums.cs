@@ -398,12 +398,16 @@ namespace EvteRio.Windows.iGridLib
     /// Hidden keeps the space of the button without drawing it, Invisible gives the space to the
     /// contents, Absent marks a cell that has no tree button at all.
     /// </summary>
+    /// <summary>
+    /// Visible and Hidden share the bit that the code tests with (state &amp; Visible) for "the row
+    /// keeps the tree button's space"; Invisible and Absent have none of it.
+    /// </summary>
     public enum iGTreeButtonState
     {
-        Hidden,
-        Visible,
-        Invisible,
-        Absent
+        Invisible = 0,
+        Hidden = 1,
+        Visible = 3,
+        Absent = 4
     }
 
     public enum iGUnmergeCellsRequiredReason

@@ -352,7 +352,7 @@ namespace EvteRio.Windows.iGridLib
             }
             else
             {
-                iGCellStyle colStyle = grid.GetColData(colIndex).CellStyle;
+                iGCellStyle colStyle = grid.fColDatas[colIndex].CellStyle;
                 switch (sd.Type)
                 {
                     case iGSortType.ByValue:

@@ -138,7 +138,6 @@ namespace EvteRio.Windows.iGridLib
             editControl.Font = font;
             editControl.BackColor = backColor.IsEmpty ? BackColor : backColor;
             editControl.ForeColor = foreColor.IsEmpty ? ForeColor : foreColor;
-            editControl.RightToLeft = RightToLeft;
 
             // A cell that wraps its text is edited in a multiline editor.
             bool multiline = (ToStringFormatFlags(GetPropFromStyles_TextFormatFlags(cellData.Style, rowStyle, colStyle))
@@ -337,6 +336,9 @@ namespace EvteRio.Windows.iGridLib
             // editor causes find no edit to commit.
             fEditCell = iGCellNavigator.Empty;
             fSaveTextAsIs = false;
+            if (fAutoCompleteControl != null) {
+                fAutoCompleteControl.ValueSelected -= new iGAutoCompleteControlValueSelectedEventHandler(fAutoCompleteControl_ValueSelected);
+            }
             ResetAutoCompleteControl();
 
             bool hadFocus = editControl.ContainsFocus;

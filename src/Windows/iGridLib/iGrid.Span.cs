@@ -6,7 +6,7 @@ namespace EvteRio.Windows.iGridLib
     {
         // The span maps (see Span__SplitRows) hold, for every cell, the flat index of the root cell
         // of its merged block; a standalone cell holds its own index. A block is a rectangle in
-        // display order whose root is its top-left cell.
+        // display order whose root is its cell with the lowest row index and column order.
 
         private int Span__GetMapIndex(int rowIndex, int colOrder)
         {
@@ -189,23 +189,22 @@ namespace EvteRio.Windows.iGridLib
 
         /// <summary>
         /// Heightens the bounds of the single cell at rowIndex (y, height) to the merged cell it
-        /// belongs to. rowIndex becomes the top row of the merged cell and rowCount its row count.
+        /// belongs to. rowIndex becomes the first row (lowest index) of the merged cell and rowCount
+        /// its row count.
         /// </summary>
         private void Span__GetMergedCellBoundsVert(iGGridSection gridSection, ref int rowIndex, ref int rowCount, int colOrder, ref int y, ref int height)
         {
             int near = Span__CalcSpanRowsNearInternal(gridSection, rowIndex, colOrder);
             int far = Span__CalcSpanRowsFarInternal(gridSection, rowIndex, colOrder);
-            for (int r = rowIndex - near + 1; r < rowIndex; r++)
+            // Header row 0 is the bottom row (see HeaderRowToY), footer row 0 the top one.
+            bool lowerIndicesAbove = gridSection != iGGridSection.Header;
+            for (int r = rowIndex - near + 1; r < rowIndex + far; r++)
             {
+                if (r == rowIndex) continue;
                 Span__SectionRowInfo rowInfo = Span__GetSectionRowInfo(gridSection, r);
                 if (!rowInfo.Visible) continue;
-                y -= rowInfo.Height;
+                if ((r < rowIndex) == lowerIndicesAbove) y -= rowInfo.Height;
                 height += rowInfo.Height;
-            }
-            for (int r = rowIndex + 1; r < rowIndex + far; r++)
-            {
-                Span__SectionRowInfo rowInfo = Span__GetSectionRowInfo(gridSection, r);
-                if (rowInfo.Visible) height += rowInfo.Height;
             }
             rowIndex = rowIndex - near + 1;
             rowCount = near + far - 1;

@@ -1,0 +1,210 @@
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+using EvteRio.Windows.iGridLib;
+using Xunit;
+
+namespace iGridLib.Tests
+{
+    public class ObjectModelTests
+    {
+        // A grid that receives typed characters the way a focused grid does.
+        private class TypingGrid : iGrid
+        {
+            public void Type(string text)
+            {
+                foreach (char c in text)
+                    OnKeyPress(new KeyPressEventArgs(c));
+            }
+        }
+
+        private static iGrid NewGrid()
+        {
+            iGrid grid = new iGrid();
+            grid.Size = new Size(300, 200);
+            return grid;
+        }
+
+        [Fact]
+        public void ColsAddedByCountAndByKey_AreFoundByIndexAndKey()
+        {
+            using (iGrid grid = NewGrid())
+            {
+                grid.Cols.Count = 2;
+                iGCol third = grid.Cols.Add("Third");
+                grid.Cols[0].Key = "First";
+
+                Assert.Equal(3, grid.Cols.Count);
+                Assert.Equal(2, third.Index);
+                Assert.Equal(2, grid.Cols["Third"].Index);
+                Assert.Equal(0, grid.Cols["First"].Index);
+                Assert.Equal("Third", grid.Cols[2].Key);
+
+                grid.Cols.Count = 1;
+                Assert.Single(grid.Cols);
+                Assert.False(grid.Cols.KeyExists("Third"));
+            }
+        }
+
+        [Fact]
+        public void RowsAddRange_RowsKeepCellValues()
+        {
+            using (iGrid grid = NewGrid())
+            {
+                grid.Cols.Count = 2;
+                int first = grid.Rows.AddRange(4);
+                for (int i = 0; i < 4; i++)
+                {
+                    grid.CellValues[i, 0] = "r" + i;
+                    grid.CellValues[i, 1] = i * 2;
+                }
+
+                Assert.Equal(0, first);
+                Assert.Equal(4, grid.Rows.Count);
+                Assert.Equal("r3", grid.CellValues[3, 0]);
+                Assert.Equal(4, grid.CellValues[2, 1]);
+                Assert.Equal("r1", grid.Rows[1].Cells[0].Value);
+            }
+        }
+
+        [Fact]
+        public void RowsClear_EmptiesTheGrid()
+        {
+            using (iGrid grid = NewGrid())
+            {
+                grid.Cols.Count = 1;
+                grid.Rows.AddRange(5);
+                grid.SetCurRow(2);
+
+                grid.Rows.Clear();
+
+                Assert.Empty(grid.Rows);
+                Assert.Null(grid.CurRow);
+            }
+        }
+
+        [Fact]
+        public void TreeRows_CollapseAndExpand_HideAndShowChildren()
+        {
+            using (iGrid grid = NewGrid())
+            {
+                grid.Cols.Count = 1;
+                grid.Rows.AddRange(4);
+                // 0 parent, 1 and 2 its children, 3 another root
+                grid.Rows[0].TreeButton = iGTreeButtonState.Visible;
+                grid.Rows[1].Level = 1;
+                grid.Rows[2].Level = 1;
+
+                grid.Rows.CollapseAll();
+                Assert.False(grid.Rows[0].Expanded);
+                grid.SetCurRow(0);
+                grid.PerformAction(iGActions.GoNextRow);
+                Assert.Equal(3, grid.CurRow.Index);
+
+                grid.Rows[0].Expanded = true;
+                Assert.True(grid.Rows[0].Expanded);
+                grid.SetCurRow(0);
+                grid.PerformAction(iGActions.GoNextRow);
+                Assert.Equal(1, grid.CurRow.Index);
+                Assert.Equal(0, grid.CurRow.Parent.Index);
+
+                grid.Rows.CollapseAll();
+                grid.Rows.ExpandAll();
+                grid.SetCurRow(1);
+                grid.PerformAction(iGActions.GoNextRow);
+                Assert.Equal(2, grid.CurRow.Index);
+            }
+        }
+
+        [Fact]
+        public void CurRowSetByProgram_RaisesCurRowChanged()
+        {
+            using (iGrid grid = NewGrid())
+            {
+                grid.Cols.Count = 1;
+                grid.Rows.AddRange(3);
+                int raised = 0;
+                grid.CurRowChanged += (sender, e) => raised++;
+
+                grid.CurRow = grid.Rows[2];
+
+                Assert.Equal(1, raised);
+                Assert.Equal(2, grid.CurRow.Index);
+            }
+        }
+
+        [Fact]
+        public void FooterTotals_ShowSumAndAverage()
+        {
+            using (iGrid grid = NewGrid())
+            {
+                grid.Cols.Count = 2;
+                grid.Rows.AddRange(3);
+                for (int i = 0; i < 3; i++)
+                {
+                    grid.CellValues[i, 0] = i + 1;
+                    grid.CellValues[i, 1] = (i + 1) * 10;
+                }
+                grid.Footer.Visible = true;
+
+                grid.Footer.Cells[0, 0].AggregateFunction = iGAggregateFunction.Sum;
+                grid.Footer.Cells[0, 1].AggregateFunction = iGAggregateFunction.Average;
+
+                Assert.Equal(6m, grid.Footer.Cells[0, 0].Value);
+                Assert.Equal(20m, grid.Footer.Cells[0, 1].Value);
+
+                grid.CellValues[0, 0] = 11;
+                Assert.Equal(16m, grid.Footer.Cells[0, 0].Value);
+            }
+        }
+
+        [Fact]
+        public void SearchAsTypeContains_MovesCurRowToFirstMatch()
+        {
+            using (TypingGrid grid = new TypingGrid())
+            {
+                grid.Size = new Size(300, 200);
+                grid.Cols.Count = 1;
+                grid.Rows.AddRange(4);
+                grid.CellValues[0, 0] = "alpha";
+                grid.CellValues[1, 0] = "beta";
+                grid.CellValues[2, 0] = "gamma";
+                grid.CellValues[3, 0] = "delta";
+                grid.SearchAsType.Mode = iGSearchAsTypeMode.Seek;
+                grid.SearchAsType.MatchRule = iGMatchRule.Contains;
+
+                grid.Type("mm");
+
+                Assert.True(grid.SearchAsType.IsActive);
+                Assert.Equal(2, grid.CurRow.Index);
+
+                grid.SearchAsType.Cancel();
+                grid.Type("lt");
+                Assert.Equal(3, grid.CurRow.Index);
+            }
+        }
+
+        [Fact]
+        public void FillWithData_OneRowPerRecord_OneColPerField()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Size", typeof(int));
+            table.Rows.Add("a", 1);
+            table.Rows.Add("b", 2);
+            table.Rows.Add("c", 3);
+
+            using (iGrid grid = NewGrid())
+            {
+                grid.FillWithData(table);
+
+                Assert.Equal(2, grid.Cols.Count);
+                Assert.Equal(3, grid.Rows.Count);
+                Assert.Equal("Name", grid.Cols[0].Key);
+                Assert.Equal("Size", grid.Cols[1].Text);
+                Assert.Equal("b", grid.CellValues[1, "Name"]);
+                Assert.Equal(3, grid.CellValues[2, 1]);
+            }
+        }
+    }
+}
