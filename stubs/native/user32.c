@@ -1,6 +1,7 @@
 /*
  * Stand-in for the Windows user32.dll functions that EvteRio.Windows.iGridLib imports
- * (iGNativeMethods) and that the help viewer imports (CommonUtils: AllowSetForegroundWindow),
+ * (iGNativeMethods) and that the help viewer imports (CommonUtils: AllowSetForegroundWindow;
+ * HVControlHelper: SendMessage),
  * for running them under Mono on Linux. Built into libuser32.so, which Mono finds for
  * user32.dll beside the assemblies.
  *

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -21,6 +22,7 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(iGSearchAsTypeMode.None)]
         public iGSearchAsTypeMode Mode
         {
             get { return fMode; }
@@ -33,6 +35,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(iGMatchRule.Contains)]
         public iGMatchRule MatchRule
         {
             get { return fMatchRule; }
@@ -48,6 +51,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// Whether the user is typing a search text now.
         /// </summary>
+        [Browsable(false)]
         public bool IsActive
         {
             get { return fManager != null && fManager.IsActive; }
@@ -56,6 +60,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The text typed so far (empty when no search is active).
         /// </summary>
+        [Browsable(false)]
         public string SearchText
         {
             get { return fManager == null ? string.Empty : fManager.SearchText; }

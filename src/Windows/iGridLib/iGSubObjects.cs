@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
@@ -17,6 +18,7 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(true)]
         public bool Visible
         {
             get { return fGrid.HeaderVisible; }
@@ -26,6 +28,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The total height of the visible header rows.
         /// </summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int Height
         {
             get { return fGrid.HeaderVisibleRowsTotalHeight; }
@@ -35,6 +38,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The number of header rows (at least 1).
         /// </summary>
+        [DefaultValue(1)]
         public int Rows
         {
             get { return fGrid.fHeaderRowCount; }
@@ -46,6 +50,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(true)]
         public bool HotTracking
         {
             get { return fGrid.fHeaderHotTracking; }
@@ -56,12 +61,14 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(true)]
         public bool AllowPress
         {
             get { return fGrid.fHeaderAllowPress; }
             set { fGrid.fHeaderAllowPress = value; }
         }
 
+        [DefaultValue(null)]
         public ImageList ImageList
         {
             get { return fGrid.fHeaderImageList; }
@@ -91,6 +98,16 @@ namespace EvteRio.Windows.iGridLib
                 fGrid.InvalidateGridAndAdjustScrollBarsIfRedraw();
             }
         }
+
+
+        internal static readonly iGPenStyle cDefaultLineStyle = new iGPenStyle(SystemColors.ControlDark, 1, DashStyle.Solid);
+
+        private bool ShouldSerializeHGridLinesStyle() { return !cDefaultLineStyle.Equals(HGridLinesStyle); }
+        private void ResetHGridLinesStyle() { HGridLinesStyle = cDefaultLineStyle.Clone(); }
+        private bool ShouldSerializeVGridLinesStyle() { return !cDefaultLineStyle.Equals(VGridLinesStyle); }
+        private void ResetVGridLinesStyle() { VGridLinesStyle = cDefaultLineStyle.Clone(); }
+        private bool ShouldSerializeSeparatingLine() { return !cDefaultLineStyle.Equals(SeparatingLine); }
+        private void ResetSeparatingLine() { SeparatingLine = cDefaultLineStyle.Clone(); }
     }
 
     /// <summary>
@@ -109,6 +126,7 @@ namespace EvteRio.Windows.iGridLib
             fCells = new iGFooterCellCollection(grid);
         }
 
+        [DefaultValue(false)]
         public bool Visible
         {
             get { return fGrid.FooterVisible; }
@@ -118,6 +136,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The total height of the visible footer rows.
         /// </summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int Height
         {
             get { return fGrid.FooterVisibleRowsTotalHeight; }
@@ -127,17 +146,20 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The number of footer rows.
         /// </summary>
+        [DefaultValue(1)]
         public int Rows
         {
             get { return fGrid.fFooterRowCount; }
             set { fGrid.SetFooterRowCount(value); }
         }
 
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public iGFooterCellCollection Cells
         {
             get { return fCells; }
         }
 
+        [DefaultValue(null)]
         public ImageList ImageList
         {
             get { return fGrid.fFooterImageList; }
@@ -155,6 +177,9 @@ namespace EvteRio.Windows.iGridLib
                 fGrid.InvalidateGridAndAdjustScrollBarsIfRedraw();
             }
         }
+
+        private bool ShouldSerializeSeparatingLine() { return !cDefaultSeparatingLine.Equals(SeparatingLine); }
+        private void ResetSeparatingLine() { SeparatingLine = (iGSeparatingLine)cDefaultSeparatingLine.Clone(); }
     }
 
     /// <summary>
@@ -275,6 +300,7 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(true)]
         public bool Visible
         {
             get { return fVisible; }
@@ -287,6 +313,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(cDefaultWidth)]
         public int Width
         {
             get { return fWidth; }
@@ -301,6 +328,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(true)]
         public bool HotTracking
         {
             get { return fHotTracking; }
@@ -318,6 +346,10 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        private bool ShouldSerializeBackColor() { return !fBackColor.IsEmpty; }
+        private void ResetBackColor() { BackColor = Color.Empty; }
+
+        [DefaultValue(true)]
         public bool UseXPStyles
         {
             get { return fControlPaintStyle.UseXPStyles; }
@@ -329,6 +361,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(iGControlPaintAppearance.Style3D)]
         public iGControlPaintAppearance Appearance
         {
             get { return fControlPaintStyle.Appearance; }
@@ -563,6 +596,7 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(false)]
         public bool Visible
         {
             get { return fGrid.fGroupBoxVisible; }
@@ -615,9 +649,19 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        private bool ShouldSerializeHintBackColor() { return HintBackColor != cDefaultHintBackColor; }
+        private void ResetHintBackColor() { HintBackColor = cDefaultHintBackColor; }
+        private bool ShouldSerializeHintForeColor() { return HintForeColor != cDefaultHintForeColor; }
+        private void ResetHintForeColor() { HintForeColor = cDefaultHintForeColor; }
+        private bool ShouldSerializeBackColor() { return BackColor != cDefaultBackColor; }
+        private void ResetBackColor() { BackColor = cDefaultBackColor; }
+        private bool ShouldSerializeColHdrBorderColor() { return ColHdrBorderColor != cDefaultColHdrBorderColor; }
+        private void ResetColHdrBorderColor() { ColHdrBorderColor = cDefaultColHdrBorderColor; }
+
         /// <summary>
         /// Whether the column headers in the group box show a button that ungroups the column.
         /// </summary>
+        [DefaultValue(true)]
         public bool ColHdrXButtons
         {
             get { return fGrid.fGroupBoxColHdrXButtons; }
@@ -629,6 +673,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(true)]
         public bool ConnectorLines
         {
             get { return fGrid.fGroupBoxConnectorLines; }
@@ -639,6 +684,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(iGGroupBoxLayout.Row)]
         public iGGroupBoxLayout Layout
         {
             get { return fGrid.fGroupBoxLayout; }
@@ -654,6 +700,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The space between the column headers in the group box.
         /// </summary>
+        [DefaultValue(6)]
         public int ColHdrSpace
         {
             get { return fGrid.fGroupBoxColHdrSpace; }
@@ -680,12 +727,14 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(0)]
         public int ColCount
         {
             get { return fGrid.FrozenColCount; }
             set { fGrid.FrozenColCount = value; }
         }
 
+        [DefaultValue(0)]
         public int RowCount
         {
             get { return fGrid.FrozenRowCount; }
@@ -710,11 +759,17 @@ namespace EvteRio.Windows.iGridLib
             set { fGrid.FrozenRowsSeparatingLine = value; }
         }
 
+        [DefaultValue(false)]
         public bool SortFrozenRows
         {
             get { return fGrid.SortFrozenRows; }
             set { fGrid.SortFrozenRows = value; }
         }
+
+        private bool ShouldSerializeColsEdge() { return !iGGridLines.cDefaultFrozenAreaGridLineStyle.Equals(ColsEdge); }
+        private void ResetColsEdge() { ColsEdge = iGGridLines.cDefaultFrozenAreaGridLineStyle.Clone(); }
+        private bool ShouldSerializeRowsEdge() { return !iGGridLines.cDefaultFrozenAreaGridLineStyle.Equals(RowsEdge); }
+        private void ResetRowsEdge() { RowsEdge = iGGridLines.cDefaultFrozenAreaGridLineStyle.Clone(); }
     }
 
     /// <summary>
@@ -731,6 +786,7 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(iGGridLinesMode.Horizontal | iGGridLinesMode.Vertical)]
         public iGGridLinesMode Mode
         {
             get { return fGrid.fGridLinesMode; }
@@ -743,6 +799,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(iGGridLinesZOrder.VerticalOverHorizontal)]
         public iGGridLinesZOrder ZOrder
         {
             get { return fGrid.fGridLinesZOrder; }
@@ -787,6 +844,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// Which grid lines continue below the last row and right of the last column.
         /// </summary>
+        [DefaultValue(iGExtendGridLinesMode.None)]
         public iGExtendGridLinesMode ExtendMode
         {
             get { return fGrid.fExtendGridLinesMode; }
@@ -809,6 +867,24 @@ namespace EvteRio.Windows.iGridLib
             get { return fGrid.fVExtendedGridLineStyle; }
             set { fGrid.fVExtendedGridLineStyle = CheckStyle(value); if (fGrid.fRedraw) fGrid.Invalidate(); }
         }
+
+        // The style the grid starts with for all its cell grid lines.
+        internal static readonly iGPenStyle cDefaultGridLineStyle = new iGPenStyle(SystemColors.Control, 1, DashStyle.Solid);
+
+        private bool ShouldSerializeHorizontal() { return !cDefaultGridLineStyle.Equals(Horizontal); }
+        private void ResetHorizontal() { Horizontal = cDefaultGridLineStyle.Clone(); }
+        private bool ShouldSerializeVertical() { return !cDefaultGridLineStyle.Equals(Vertical); }
+        private void ResetVertical() { Vertical = cDefaultGridLineStyle.Clone(); }
+        private bool ShouldSerializeHorizontalLastRow() { return !cDefaultGridLineStyle.Equals(HorizontalLastRow); }
+        private void ResetHorizontalLastRow() { HorizontalLastRow = cDefaultGridLineStyle.Clone(); }
+        private bool ShouldSerializeVerticalLastCol() { return !cDefaultGridLineStyle.Equals(VerticalLastCol); }
+        private void ResetVerticalLastCol() { VerticalLastCol = cDefaultGridLineStyle.Clone(); }
+        private bool ShouldSerializeGroupRows() { return !cDefaultGridLineStyle.Equals(GroupRows); }
+        private void ResetGroupRows() { GroupRows = cDefaultGridLineStyle.Clone(); }
+        private bool ShouldSerializeHorizontalExtended() { return !cDefaultGridLineStyle.Equals(HorizontalExtended); }
+        private void ResetHorizontalExtended() { HorizontalExtended = cDefaultGridLineStyle.Clone(); }
+        private bool ShouldSerializeVerticalExtended() { return !cDefaultGridLineStyle.Equals(VerticalExtended); }
+        private void ResetVerticalExtended() { VerticalExtended = cDefaultGridLineStyle.Clone(); }
 
         private static iGPenStyle CheckStyle(iGPenStyle value)
         {
@@ -834,12 +910,14 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(true)]
         public bool Visible
         {
             get { return fGrid.TreeLinesVisible; }
             set { fGrid.TreeLinesVisible = value; }
         }
 
+        [DefaultValue(true)]
         public bool ShowRootLines
         {
             get { return fGrid.TreeLinesShowRootLines; }
@@ -852,6 +930,10 @@ namespace EvteRio.Windows.iGridLib
             set { fGrid.TreeLineColor = value; }
         }
 
+        private bool ShouldSerializeColor() { return Color != cDefaultColor; }
+        private void ResetColor() { Color = cDefaultColor; }
+
+        [DefaultValue(DashStyle.Dot)]
         public DashStyle DashStyle
         {
             get { return fGrid.TreeLineDashStyle; }
@@ -871,6 +953,7 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(17)]
         public int Height
         {
             get { return fGrid.DefaultAutoGroupRowHeight; }
@@ -881,12 +964,14 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
+        [DefaultValue(true)]
         public bool Expanded
         {
             get { return fGrid.DefaultAutoGroupRowExpanded; }
             set { fGrid.DefaultAutoGroupRowExpanded = value; }
         }
 
+        [DefaultValue(iGTreeButtonState.Visible)]
         public iGTreeButtonState TreeButton
         {
             get { return fGrid.DefaultAutoGroupRowTreeButton; }
@@ -906,6 +991,8 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public iGrid Grid
         {
             get { return fGrid; }
@@ -935,6 +1022,7 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
+        [DefaultValue(cDefaultGroupBoxHintText)]
         public string GroupBoxHintText
         {
             get { return fGroupBoxHintText; }
@@ -948,12 +1036,14 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The group row text of the rows grouped by their selection state.
         /// </summary>
+        [DefaultValue(cDefaultGroupRowTextSelected)]
         public string GroupRowTextSelected
         {
             get { return fGroupRowTextSelected; }
             set { fGroupRowTextSelected = value; }
         }
 
+        [DefaultValue(cDefaultGroupRowTextNotSelected)]
         public string GroupRowTextNotSelected
         {
             get { return fGroupRowTextNotSelected; }
@@ -963,6 +1053,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The label of the key that finds the next match in the search-as-type window.
         /// </summary>
+        [DefaultValue(cDefaultSearchWindowLabelNext)]
         public string SearchWindowLabelNext
         {
             get { return fSearchWindowLabelNext; }
@@ -972,6 +1063,7 @@ namespace EvteRio.Windows.iGridLib
         /// <summary>
         /// The label of the key that finds the previous match in the search-as-type window.
         /// </summary>
+        [DefaultValue(cDefaultSearchWindowLabelPrev)]
         public string SearchWindowLabelPrev
         {
             get { return fSearchWindowLabelPrev; }
