@@ -144,6 +144,8 @@ namespace EvteRio.Windows.iGridLib
             fColData.ShowWhenGrouped = false;
             fColData.IncludeInSelect = true;
             fColData.SortOrder = iGSortOrder.Ascending;
+            // A header click sorts a column only when its SortType is not None.
+            fColData.SortType = iGSortType.ByValue;
             fDefaultCell = new iGCellData();
             fDefaultCell.ImageIndex = -1;
             fDefaultCell.SpanCols = 1;
