@@ -717,7 +717,6 @@ namespace EvteRio.HelpViewer {
                 } catch(Exception ex) {
                     CommonUtils.LogException(ex);
                 } finally {
-                    HtmlToTextTaskCTS.Dispose();
                     HtmlToTextTaskCTS = null;
                 }
             }, ct);

@@ -99,6 +99,16 @@ namespace EvteRio.HelpViewer
             ExecWB(OLECMDID_FIND, OLECMDEXECOPT_PROMPTUSER, null);
         }
 
+        /// <summary>
+        /// Hides WebBrowser's, which Mono does not implement, so that it too does nothing without
+        /// a document.
+        /// </summary>
+        public new void ShowPrintPreviewDialog()
+        {
+            if (Document == null) return;
+            base.ShowPrintPreviewDialog();
+        }
+
         void ExecWB(int cmdID, int cmdExecOpt, object arg)
         {
             dynamic browser = ActiveXInstance;

@@ -35,9 +35,10 @@ namespace EvteRio.HelpViewer.Tests
 
         /// <summary>
         /// A help file with one root ("Root"), its children "Beta" (TocOrder 2) and "Alpha" (1),
-        /// "Alpha child" under Alpha, and an image.
+        /// "Alpha child" under Alpha, and an image. A title prefix sets the file's topics apart from
+        /// another sample's (titles and H1 text).
         /// </summary>
-        public static string WriteSampleMshc(string folder, string fileName)
+        public static string WriteSampleMshc(string folder, string fileName, string titlePrefix = "")
         {
             string path = Path.Combine(folder, fileName);
             using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
@@ -46,12 +47,12 @@ namespace EvteRio.HelpViewer.Tests
                 {
                     using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text);
                 }
-                add("html/root.htm", Topic("root", "Root", "-1", 0, "<p>Welcome to the root page</p>", "start"));
-                add("html/beta.htm", Topic("beta", "Beta", "root", 2, "<p>Beta text about grids and rows</p>", "letters", "beta"));
-                add("html/alpha.htm", Topic("alpha", "Alpha", "root", 1,
+                add("html/root.htm", Topic("root", titlePrefix + "Root", "-1", 0, "<p>Welcome to the root page</p>", "start"));
+                add("html/beta.htm", Topic("beta", titlePrefix + "Beta", "root", 2, "<p>Beta text about grids and rows</p>", "letters", "beta"));
+                add("html/alpha.htm", Topic("alpha", titlePrefix + "Alpha", "root", 1,
                     "<p>Alpha text about grids</p><div class=\"secret\">hidden words</div><div><span class=\"copyCode\">Copy Code</span></div><img src=\"../media/pic.png\" />",
                     "letters", "alpha"));
-                add("html/alphachild.htm", Topic("alphachild", "Alpha child", "alpha", 1, "<p>Child of alpha</p>", "alpha"));
+                add("html/alphachild.htm", Topic("alphachild", titlePrefix + "Alpha child", "alpha", 1, "<p>Child of alpha</p>", "alpha"));
                 using (Stream s = zip.CreateEntry("media/pic.png").Open())
                 {
                     byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
@@ -59,6 +60,15 @@ namespace EvteRio.HelpViewer.Tests
                 }
             }
             return path;
+        }
+
+        /// <summary>
+        /// The .msha file beside a help file, with the title the viewer shows for it.
+        /// </summary>
+        public static void WriteMsha(string folder, string mshcFileName, string title)
+        {
+            File.WriteAllText(Path.Combine(folder, Path.ChangeExtension(mshcFileName, ".msha")),
+                "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><div class=\"details\"><span class=\"name\">" + title + "</span></div></body></html>");
         }
     }
 }
