@@ -224,26 +224,23 @@ namespace EvteRio.Windows.iGridLib
     }
 
     /// <summary>
-    /// The selected or merged cells, kept sorted by row index and then column index. The cells
-    /// follow their rows and columns when these are inserted, removed, moved or sorted.
+    /// A sorted list of items that stand in rows (cells or row indices). The items follow their
+    /// rows when rows are inserted, removed, moved or sorted.
     /// </summary>
-    internal class iGCellList
+    internal abstract class iGRowItemList<T>
     {
-        private List<iGCellNavigator> fItems = new List<iGCellNavigator>();
+        protected readonly List<T> fItems = new List<T>();
 
-        private static readonly IComparer<iGCellNavigator> fComparer = new CellComparer();
+        private readonly IComparer<T> fComparer;
 
-        private class CellComparer : IComparer<iGCellNavigator>
+        protected iGRowItemList(IComparer<T> comparer)
         {
-            public int Compare(iGCellNavigator x, iGCellNavigator y)
-            {
-                if (x.RowIndex != y.RowIndex)
-                    return x.RowIndex < y.RowIndex ? -1 : 1;
-                if (x.ColIndex != y.ColIndex)
-                    return x.ColIndex < y.ColIndex ? -1 : 1;
-                return 0;
-            }
+            fComparer = comparer;
         }
+
+        protected abstract int GetRow(T item);
+
+        protected abstract T WithRow(T item, int rowIndex);
 
         public int Count
         {
@@ -253,7 +250,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
-        public iGCellNavigator GetItem(int index)
+        public T GetItem(int index)
         {
             return fItems[index];
         }
@@ -270,28 +267,21 @@ namespace EvteRio.Windows.iGridLib
         }
 
         /// <summary>
-        /// Adds the cell at its sorted position unless it is in the list already.
+        /// Adds the item at its sorted position unless it is in the list already.
         /// </summary>
-        public void Add(iGCellNavigator cell)
+        public void Add(T item)
         {
-            int index = IndexOf(cell);
+            int index = IndexOf(item);
             if (index < 0)
-                fItems.Insert(~index, cell);
+                fItems.Insert(~index, item);
         }
 
         /// <summary>
-        /// Inserts the cell at index, which must be its sorted position (see IndexOf).
+        /// Inserts the item at index, which must be its sorted position (see IndexOf).
         /// </summary>
-        public void Insert(iGCellNavigator cell, int index)
+        public void Insert(T item, int index)
         {
-            fItems.Insert(index, cell);
-        }
-
-        public void Remove(iGCellNavigator cell)
-        {
-            int index = IndexOf(cell);
-            if (index >= 0)
-                fItems.RemoveAt(index);
+            fItems.Insert(index, item);
         }
 
         public void RemoveAt(int index)
@@ -299,26 +289,120 @@ namespace EvteRio.Windows.iGridLib
             fItems.RemoveAt(index);
         }
 
-        public bool Contains(iGCellNavigator cell)
+        public bool Contains(T item)
         {
-            return IndexOf(cell) >= 0;
+            return IndexOf(item) >= 0;
         }
 
         /// <summary>
-        /// Returns the index of the cell, or the bitwise complement of the index it would be
+        /// Returns the index of the item, or the bitwise complement of the index it would be
         /// inserted at.
         /// </summary>
-        public int IndexOf(iGCellNavigator cell)
+        public int IndexOf(T item)
         {
-            return IndexOf(cell, 0);
+            return IndexOf(item, 0);
         }
 
         /// <summary>
-        /// Like IndexOf(cell), searching from startIndex on.
+        /// Like IndexOf(item), searching from startIndex on.
         /// </summary>
-        public int IndexOf(iGCellNavigator cell, int startIndex)
+        public int IndexOf(T item, int startIndex)
         {
-            return fItems.BinarySearch(startIndex, fItems.Count - startIndex, cell, fComparer);
+            return fItems.BinarySearch(startIndex, fItems.Count - startIndex, item, fComparer);
+        }
+
+        public void OnRowRangeAdded(int rowIndex, int count)
+        {
+            for (int i = 0; i < fItems.Count; i++)
+            {
+                int row = GetRow(fItems[i]);
+                if (row >= rowIndex)
+                    fItems[i] = WithRow(fItems[i], row + count);
+            }
+        }
+
+        public void OnRowRangeRemoved(int rowIndex, int count)
+        {
+            for (int i = fItems.Count - 1; i >= 0; i--)
+            {
+                int row = GetRow(fItems[i]);
+                if (row >= rowIndex + count)
+                    fItems[i] = WithRow(fItems[i], row - count);
+                else if (row >= rowIndex)
+                    fItems.RemoveAt(i);
+            }
+        }
+
+        public void OnRowRangeMoved(int srcIndex, int dstIndex, int count)
+        {
+            for (int i = 0; i < fItems.Count; i++)
+                fItems[i] = WithRow(fItems[i], iGIndexShift.AfterMove(GetRow(fItems[i]), srcIndex, dstIndex, count));
+            fItems.Sort(fComparer);
+        }
+
+        /// <summary>
+        /// Called after the rows rowIndex .. rowIndex + map.Length - 1 were sorted; map[i] holds
+        /// the index that the row now at rowIndex + i had before.
+        /// </summary>
+        public void OnSort(iGRowNavigatorMapItem[] map, int rowIndex)
+        {
+            if (fItems.Count == 0)
+                return;
+
+            // Inverts the map: element old - rowIndex holds the new index of the row that had
+            // the index old.
+            int[] newIndexFromOld = new int[map.Length];
+            for (int i = 0; i < map.Length; i++)
+                newIndexFromOld[map[i].InitialRowIndex - rowIndex] = rowIndex + i;
+            for (int i = 0; i < fItems.Count; i++)
+            {
+                int offset = GetRow(fItems[i]) - rowIndex;
+                if (offset >= 0 && offset < map.Length)
+                    fItems[i] = WithRow(fItems[i], newIndexFromOld[offset]);
+            }
+            fItems.Sort(fComparer);
+        }
+    }
+
+    /// <summary>
+    /// The selected or merged cells, kept sorted by row index and then column index. The cells
+    /// also follow their columns when these are inserted or removed.
+    /// </summary>
+    internal class iGCellList : iGRowItemList<iGCellNavigator>
+    {
+        private static readonly IComparer<iGCellNavigator> fComparer = new CellComparer();
+
+        private class CellComparer : IComparer<iGCellNavigator>
+        {
+            public int Compare(iGCellNavigator x, iGCellNavigator y)
+            {
+                if (x.RowIndex != y.RowIndex)
+                    return x.RowIndex < y.RowIndex ? -1 : 1;
+                if (x.ColIndex != y.ColIndex)
+                    return x.ColIndex < y.ColIndex ? -1 : 1;
+                return 0;
+            }
+        }
+
+        public iGCellList() : base(fComparer)
+        {
+        }
+
+        protected override int GetRow(iGCellNavigator item)
+        {
+            return item.RowIndex;
+        }
+
+        protected override iGCellNavigator WithRow(iGCellNavigator item, int rowIndex)
+        {
+            return new iGCellNavigator(rowIndex, item.ColIndex);
+        }
+
+        public void Remove(iGCellNavigator cell)
+        {
+            int index = IndexOf(cell);
+            if (index >= 0)
+                fItems.RemoveAt(index);
         }
 
         /// <summary>
@@ -333,43 +417,10 @@ namespace EvteRio.Windows.iGridLib
         public int IndexOfRow(int rowIndex, int startIndex)
         {
             // The first cell at or after (rowIndex, lowest column).
-            int index = ~fItems.BinarySearch(startIndex, fItems.Count - startIndex,
-                new iGCellNavigator(rowIndex, int.MinValue), fComparer);
+            int index = ~IndexOf(new iGCellNavigator(rowIndex, int.MinValue), startIndex);
             if (index < fItems.Count && fItems[index].RowIndex == rowIndex)
                 return index;
             return ~index;
-        }
-
-        public void OnRowRangeAdded(int rowIndex, int count)
-        {
-            for (int i = 0; i < fItems.Count; i++)
-            {
-                iGCellNavigator cell = fItems[i];
-                if (cell.RowIndex >= rowIndex)
-                    fItems[i] = new iGCellNavigator(cell.RowIndex + count, cell.ColIndex);
-            }
-        }
-
-        public void OnRowRangeRemoved(int rowIndex, int count)
-        {
-            for (int i = fItems.Count - 1; i >= 0; i--)
-            {
-                iGCellNavigator cell = fItems[i];
-                if (cell.RowIndex >= rowIndex + count)
-                    fItems[i] = new iGCellNavigator(cell.RowIndex - count, cell.ColIndex);
-                else if (cell.RowIndex >= rowIndex)
-                    fItems.RemoveAt(i);
-            }
-        }
-
-        public void OnRowRangeMoved(int srcIndex, int dstIndex, int count)
-        {
-            for (int i = 0; i < fItems.Count; i++)
-            {
-                iGCellNavigator cell = fItems[i];
-                fItems[i] = new iGCellNavigator(iGIndexShift.AfterMove(cell.RowIndex, srcIndex, dstIndex, count), cell.ColIndex);
-            }
-            fItems.Sort(fComparer);
         }
 
         public void OnColRangeAdded(int colIndex, int count)
@@ -393,161 +444,25 @@ namespace EvteRio.Windows.iGridLib
                     fItems.RemoveAt(i);
             }
         }
-
-        /// <summary>
-        /// Called after the rows rowIndex .. rowIndex + map.Length - 1 were sorted; map[i] holds
-        /// the index that the row now at rowIndex + i had before.
-        /// </summary>
-        public void OnSort(iGRowNavigatorMapItem[] map, int rowIndex)
-        {
-            if (fItems.Count == 0)
-                return;
-
-            int[] newIndexFromOld = iGRowList.GetNewIndexFromOld(map, rowIndex);
-            for (int i = 0; i < fItems.Count; i++)
-            {
-                iGCellNavigator cell = fItems[i];
-                int offset = cell.RowIndex - rowIndex;
-                if (offset >= 0 && offset < map.Length)
-                    fItems[i] = new iGCellNavigator(newIndexFromOld[offset], cell.ColIndex);
-            }
-            fItems.Sort(fComparer);
-        }
     }
 
     /// <summary>
-    /// The selected rows, kept sorted by row index. The rows are followed when rows are
-    /// inserted, removed, moved or sorted.
+    /// The selected rows, kept sorted by row index.
     /// </summary>
-    internal class iGRowList
+    internal class iGRowList : iGRowItemList<int>
     {
-        private List<int> fItems = new List<int>();
-
-        public int Count
+        public iGRowList() : base(Comparer<int>.Default)
         {
-            get
-            {
-                return fItems.Count;
-            }
         }
 
-        public int GetItem(int index)
+        protected override int GetRow(int item)
         {
-            return fItems[index];
+            return item;
         }
 
-        public void Clear()
+        protected override int WithRow(int item, int rowIndex)
         {
-            fItems.Clear();
-        }
-
-        public void SetCapacity(int capacity)
-        {
-            if (fItems.Capacity < capacity)
-                fItems.Capacity = capacity;
-        }
-
-        /// <summary>
-        /// Adds the row at its sorted position unless it is in the list already.
-        /// </summary>
-        public void Add(int rowIndex)
-        {
-            int index = IndexOf(rowIndex);
-            if (index < 0)
-                fItems.Insert(~index, rowIndex);
-        }
-
-        /// <summary>
-        /// Inserts the row at index, which must be its sorted position (see IndexOf).
-        /// </summary>
-        public void Insert(int rowIndex, int index)
-        {
-            fItems.Insert(index, rowIndex);
-        }
-
-        public void RemoveAt(int index)
-        {
-            fItems.RemoveAt(index);
-        }
-
-        public bool Contains(int rowIndex)
-        {
-            return IndexOf(rowIndex) >= 0;
-        }
-
-        /// <summary>
-        /// Returns the index of the row, or the bitwise complement of the index it would be
-        /// inserted at.
-        /// </summary>
-        public int IndexOf(int rowIndex)
-        {
-            return IndexOf(rowIndex, 0);
-        }
-
-        /// <summary>
-        /// Like IndexOf(rowIndex), searching from startIndex on.
-        /// </summary>
-        public int IndexOf(int rowIndex, int startIndex)
-        {
-            return fItems.BinarySearch(startIndex, fItems.Count - startIndex, rowIndex, null);
-        }
-
-        public void OnRowRangeAdded(int rowIndex, int count)
-        {
-            for (int i = 0; i < fItems.Count; i++)
-            {
-                if (fItems[i] >= rowIndex)
-                    fItems[i] += count;
-            }
-        }
-
-        public void OnRowRangeRemoved(int rowIndex, int count)
-        {
-            for (int i = fItems.Count - 1; i >= 0; i--)
-            {
-                if (fItems[i] >= rowIndex + count)
-                    fItems[i] -= count;
-                else if (fItems[i] >= rowIndex)
-                    fItems.RemoveAt(i);
-            }
-        }
-
-        public void OnRowRangeMoved(int srcIndex, int dstIndex, int count)
-        {
-            for (int i = 0; i < fItems.Count; i++)
-                fItems[i] = iGIndexShift.AfterMove(fItems[i], srcIndex, dstIndex, count);
-            fItems.Sort();
-        }
-
-        /// <summary>
-        /// Called after the rows rowIndex .. rowIndex + map.Length - 1 were sorted; map[i] holds
-        /// the index that the row now at rowIndex + i had before.
-        /// </summary>
-        public void OnSort(iGRowNavigatorMapItem[] map, int rowIndex)
-        {
-            if (fItems.Count == 0)
-                return;
-
-            int[] newIndexFromOld = GetNewIndexFromOld(map, rowIndex);
-            for (int i = 0; i < fItems.Count; i++)
-            {
-                int offset = fItems[i] - rowIndex;
-                if (offset >= 0 && offset < map.Length)
-                    fItems[i] = newIndexFromOld[offset];
-            }
-            fItems.Sort();
-        }
-
-        /// <summary>
-        /// Inverts a sort map: element old - rowIndex holds the new index of the row that had
-        /// the index old.
-        /// </summary>
-        internal static int[] GetNewIndexFromOld(iGRowNavigatorMapItem[] map, int rowIndex)
-        {
-            int[] newIndexFromOld = new int[map.Length];
-            for (int i = 0; i < map.Length; i++)
-                newIndexFromOld[map[i].InitialRowIndex - rowIndex] = rowIndex + i;
-            return newIndexFromOld;
+            return rowIndex;
         }
     }
 }
