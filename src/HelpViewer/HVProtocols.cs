@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 
@@ -478,8 +477,7 @@ namespace EvteRio.HelpViewer
             }
             Stream result = CommonUtils.GetMyResourceStream(resName, canUseLocalized);
             if (result == null || fields == null) return result;
-            string page = fields.ReplaceParams(CommonUtils.StringFromStream(result));
-            return new MemoryStream(Encoding.UTF8.GetBytes(page));
+            return CommonUtils.StringToStream(fields.ReplaceParams(CommonUtils.StringFromStream(result)));
         }
 
         public Task<Stream> GetStreamAsync(string url)

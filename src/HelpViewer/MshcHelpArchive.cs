@@ -113,16 +113,13 @@ namespace EvteRio.HelpViewer
         /// </summary>
         public Stream OpenUnconverted()
         {
-            MemoryStream result = new MemoryStream();
             lock (fEntry.Archive)
             {
                 using (Stream s = fEntry.Open())
                 {
-                    s.CopyTo(result);
+                    return new MemoryStream(CommonUtils.ReadStreamToByteArray(s));
                 }
             }
-            result.Position = 0;
-            return result;
         }
 
         public Stream Open()
