@@ -25,7 +25,7 @@ namespace GridExample
             grid.Cols.Add("Amount", "Amount").CellStyle.TextAlign = iGContentAlignment.MiddleRight;
             grid.Cols.Add("Done", "Done").CellStyle.Type = iGCellType.Check;
             grid.Cols.Add("Size", "Size").CellStyle.DropDownControl = new SizeList();
-            grid.TreeCol = grid.Cols["Name"];
+            grid.SortByLevels = true;
 
             string[] sizes = { "Small", "Medium", "Large" };
             for (int i = 0; i < 12; i++)

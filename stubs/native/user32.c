@@ -27,11 +27,14 @@ int GetUpdateRect(void *hWnd, void *lpRect, int bErase)
     return 1;
 }
 
-/* No window here answers a message. */
+#define EM_GETPASSWORDCHAR 210
+
+/* No window here answers a message, but for EM_GETPASSWORDCHAR the system password
+   character (U+25CF) that a box with UseSystemPasswordChar gives. */
 void *SendMessage(void *hWnd, unsigned int msg, void *wParam, void *lParam)
 {
-    (void)hWnd; (void)msg; (void)wParam; (void)lParam;
-    return NULL;
+    (void)hWnd; (void)wParam; (void)lParam;
+    return msg == EM_GETPASSWORDCHAR ? (void *)0x25CF : NULL;
 }
 
 /* There is no foreground lock to lift. */

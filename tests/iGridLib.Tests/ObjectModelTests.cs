@@ -16,6 +16,14 @@ namespace iGridLib.Tests
                 foreach (char c in text)
                     OnKeyPress(new KeyPressEventArgs(c));
             }
+
+            public void Click(int x, int y)
+            {
+                MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+                OnMouseMove(e);
+                OnMouseDown(e);
+                OnMouseUp(e);
+            }
         }
 
         private static iGrid NewGrid()
@@ -117,6 +125,32 @@ namespace iGridLib.Tests
         }
 
         [Fact]
+        public void ClickOnTheCheckBoxOfAParentRow_TogglesIt_AndOnlyTheTreeButtonCollapses()
+        {
+            using (TypingGrid grid = new TypingGrid())
+            {
+                grid.Size = new Size(300, 200);
+                grid.Cols.Add("Name").Width = 100;
+                grid.Cols.Add("Done").CellStyle.Type = iGCellType.Check;
+                grid.Rows.AddRange(2);
+                grid.Rows[0].TreeButton = iGTreeButtonState.Visible;
+                grid.Rows[1].Level = 1;
+                grid.CellValues[0, 1] = false;
+                grid.SetCurCell(0, 1);
+                // The tree button sits near the left edge of the first column; the check box at
+                // the same offset in the Done column.
+                int x = grid.CellsAreaBounds.X + 8, y = grid.Rows[0].Y + grid.Rows[0].Height / 2;
+
+                grid.Click(x + 100, y);
+                Assert.Equal(true, grid.CellValues[0, 1]);
+                Assert.True(grid.Rows[0].Expanded);
+
+                grid.Click(x, y);
+                Assert.False(grid.Rows[0].Expanded);
+            }
+        }
+
+        [Fact]
         public void CurRowSetByProgram_RaisesCurRowChanged()
         {
             using (iGrid grid = NewGrid())
@@ -172,15 +206,44 @@ namespace iGridLib.Tests
                 grid.CellValues[3, 0] = "delta";
                 grid.SearchAsType.Mode = iGSearchAsTypeMode.Seek;
                 grid.SearchAsType.MatchRule = iGMatchRule.Contains;
+                grid.RowMode = true;
+                grid.SetCurRow(0);
 
                 grid.Type("mm");
 
                 Assert.True(grid.SearchAsType.IsActive);
                 Assert.Equal(2, grid.CurRow.Index);
+                // The selection moves with the current row, as with the arrow keys.
+                Assert.True(grid.Rows[2].Selected);
+                Assert.False(grid.Rows[0].Selected);
 
                 grid.SearchAsType.Cancel();
                 grid.Type("lt");
                 Assert.Equal(3, grid.CurRow.Index);
+            }
+        }
+
+        [Fact]
+        public void SearchAsTypeCustomMatchRule_FindsTheRowTheCustomCompareHandlerAccepts()
+        {
+            using (TypingGrid grid = new TypingGrid())
+            {
+                grid.Size = new Size(300, 200);
+                grid.Cols.Count = 1;
+                grid.Rows.AddRange(3);
+                grid.CellValues[0, 0] = "one";
+                grid.CellValues[1, 0] = "two";
+                grid.CellValues[2, 0] = "three";
+                grid.SearchAsType.Mode = iGSearchAsTypeMode.Seek;
+                grid.RequestSearchAsTypeMatchRule += (sender, e) => e.MatchRule = iGMatchRule.Custom;
+                // Accepts the cell whose text is as long as the typed number.
+                grid.SearchAsTypeCustomCompare += (sender, e) =>
+                    e.Match = ((string)grid.CellValues[e.RowIndex, e.ColIndex]).Length.ToString() == e.SearchText;
+
+                grid.Type("5");
+
+                Assert.True(grid.SearchAsType.IsActive);
+                Assert.Equal(2, grid.CurRow.Index);
             }
         }
 

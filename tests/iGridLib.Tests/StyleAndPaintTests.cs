@@ -125,6 +125,33 @@ namespace iGridLib.Tests
         }
 
         [Fact]
+        public void PasswordCell_IsDrawnWithTheSystemPasswordChar()
+        {
+            using (Font font = CreateBigFont())
+            using (iGrid grid = new iGrid())
+            {
+                grid.Size = new Size(cColWidth + 60, 200);
+                grid.Font = font;
+                grid.Cols.Add("A").Width = cColWidth;
+                grid.Rows.AddRange(2);
+                // The style's password flag has no public setter; the tests see the internals.
+                grid.Cells[0, 0].Style = new iGCellStyle() { DrawTypeFlags = iGCellDrawTypeFlags.Password };
+                grid.Cells[0, 0].Value = "abc";
+                grid.Cells[1, 0].Value = "\u25CF\u25CF\u25CF";
+
+                using (Bitmap bitmap = Paint(grid))
+                {
+                    // The masked row looks as the row that shows three U+25CF characters, right
+                    // of the tree lines (which differ between the first and the last row).
+                    int x0 = grid.CellsAreaBounds.X, y0 = grid.Rows[0].Y, y1 = grid.Rows[1].Y;
+                    for (int y = 0; y < grid.Rows[0].Height; y++)
+                        for (int x = x0 + 30; x < x0 + cColWidth; x++)
+                            Assert.Equal(bitmap.GetPixel(x, y1 + y), bitmap.GetPixel(x, y0 + y));
+                }
+            }
+        }
+
+        [Fact]
         public void GridWithHeaderTreeButtonsCheckBoxesAndFooter_PaintsTheCellTextColor()
         {
             using (Font font = CreateBigFont())

@@ -196,7 +196,8 @@ namespace EvteRio.Windows.iGridLib
 
     public enum iGMatchRule
     {
-        Contains
+        Contains,
+        Custom
     }
 
     internal enum iGMouseArea
@@ -397,8 +398,6 @@ namespace EvteRio.Windows.iGridLib
     /// <summary>
     /// Hidden keeps the space of the button without drawing it, Invisible gives the space to the
     /// contents, Absent marks a cell that has no tree button at all.
-    /// </summary>
-    /// <summary>
     /// Visible and Hidden share the bit that the code tests with (state &amp; Visible) for "the row
     /// keeps the tree button's space"; Invisible and Absent have none of it.
     /// </summary>

@@ -381,6 +381,8 @@ namespace EvteRio.Windows.iGridLib
 
         private bool IsMatch(int rowIndex, string text)
         {
+            if (fMatchRule == iGMatchRule.Custom)
+                return fGrid.DoSearchAsTypeCustomCompare(rowIndex, fColIndex, text);
             string cellText = fGrid.GetCellTextInternal(rowIndex, fColIndex);
             if (cellText == null)
                 return false;
@@ -396,7 +398,9 @@ namespace EvteRio.Windows.iGridLib
             fIsMovingCurCell = true;
             try
             {
+                iGCellNavigator oldCurCell = fGrid.fCurCell;
                 fGrid.SetCurCellWithEventsEnsureVisible(new iGCellNavigator(rowIndex, fColIndex), false);
+                fGrid.ChangeSelectionOnCurCellKeyboardChange(oldCurCell, false, false);
             }
             finally
             {

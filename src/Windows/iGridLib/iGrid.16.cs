@@ -859,22 +859,15 @@ public partial class iGrid : Control, ISupportInitialize
     {
         treeButtonBounds = Rectangle.Empty;
         bool firstVisibleCol;
-        // For auto group rows the button lives only in the tree column, or in the first visible
-        // column if no tree column is set. Other row types are not filtered by column here.
-        if (rowDataType == iGRowType.AutoGroupRow)
+        // The button lives only in the tree column, or in the first visible column if no tree
+        // column is set.
+        if (IsTreeColSpecified())
         {
-            if (IsTreeColSpecified())
-            {
-                firstVisibleCol = IsTreeCol(GetColIndex(colOrder));
-            }
-            else
-            {
-                firstVisibleCol = GetFirstVisibleColOrder() == colOrder;
-            }
+            firstVisibleCol = IsTreeCol(GetColIndex(colOrder));
         }
         else
         {
-            firstVisibleCol = true;
+            firstVisibleCol = GetFirstVisibleColOrder() == colOrder;
         }
         if (!firstVisibleCol)
         {
