@@ -1873,7 +1873,7 @@ namespace EvteRio.HelpViewer {
         /// </summary>
         void SelectLastViewedOrFirstTopic() {
             bool found = false;
-            if(LastViewedTopicUrls.TryGetValue(HelpFileName, out string lastViewedTopicUrl)) {
+            if(HelpFileName != null && LastViewedTopicUrls.TryGetValue(HelpFileName, out string lastViewedTopicUrl)) {
                 found = FindTopicAndShow(lastViewedTopicUrl, true, FindTopicByFullName);
             }
             if (!found) SelectFirstRowInContentsGrid(true);

@@ -125,7 +125,8 @@ namespace EvteRio.HelpViewer
         public Stream Open()
         {
             if (!CommonUtils.IsFileTypeHtml(Path.GetExtension(FullName).ToLower())) return OpenUnconverted();
-            return HVMainForm.ConvertHelpHtml(OpenUnconverted(), new HVConvertHelpHtmlParams() { DocUri = FullName });
+            return HVMainForm.ConvertHelpHtml(OpenUnconverted(), new HVConvertHelpHtmlParams() { DocUri = FullName,
+                TopicWriterSettings = new System.Xml.XmlWriterSettings() { OmitXmlDeclaration = true } });
         }
     }
 }

@@ -141,15 +141,14 @@ namespace EvteRio.HelpViewer
 				fActiveTabLabel.ForeColor = fParentForm.ForeColor;
 			}
 			if (fActiveControl != null)
-				fActiveControl.Visible = false;
+				this.TableLayoutPanel.Controls.Remove(fActiveControl);
 
 			tab.TabLabel.BackColor = HVMainForm.GridBackColor;
 			tab.TabLabel.ForeColor = cSelectedTabForeColor;
 
-			// Child panels are added to row 1 lazily on their first activation, and only once.
-			// After that they are only shown or hidden.
-			if (!TableLayoutPanel.Controls.Contains(tab.ChildControl))
-				this.TableLayoutPanel.Controls.Add(tab.ChildControl, 0, 1);
+			// Only the active child panel stays in row 1: a hidden control keeps its own cell in
+			// Mono's TableLayoutPanel, so the previous panel is taken out rather than hidden.
+			this.TableLayoutPanel.Controls.Add(tab.ChildControl, 0, 1);
 			tab.ChildControl.Visible = true;
 
 			fActiveTab = tab;

@@ -221,6 +221,11 @@ namespace EvteRio.HelpViewer.Tests
             // With no name (and nothing viewed before) the first file of the library.
             Start("-LibFolder=" + fLib);
             Assert.Equal(Directory.EnumerateFiles(fLib, "*.mshc").First(), fForm.HelpFilePath);
+            // A name not in the library opens nothing; the menu still opens a file.
+            Start("-LibFolder=" + fLib, "Nope.mshc");
+            Assert.Null(fForm.HelpFilePath);
+            HelpFileMenuItem("First Help").PerformClick();
+            Assert.Equal(new[] { "F Alpha", "F Beta" }, VisibleTopTitles(fForm.ContentsGrid));
 
             // With no .mshc file: the no-help-files page is requested and the buttons are disabled.
             string empty = TestHelp.NewFolder();
@@ -559,6 +564,20 @@ namespace EvteRio.HelpViewer.Tests
             Assert.Equal(bounds, fForm.Bounds);
             Assert.Equal(FormWindowState.Normal, fForm.WindowState);
             Assert.Equal(150, Field<Panel>("NavigationPanel").Width);
+        }
+
+        [Fact]
+        public void EachNavigationTabFillsThePaneBelowTheTabLabels()
+        {
+            TestHelp.WriteSampleMshc(fLib, "Sample.mshc");
+            Start("-LibFolder=" + fLib);
+            // The contents grid, shown at start, is the first page in the pane.
+            Rectangle pane = fForm.ContentsGrid.Bounds;
+            foreach (Keys key in new[] { Keys.I, Keys.F, Keys.S, Keys.C, Keys.I })
+            {
+                Assert.True(Key(Keys.Alt | key));
+                Assert.Equal(pane, Field<HVTabControl>("MainTabControl").ActiveTab.ChildControl.Bounds);
+            }
         }
 
         [Fact]

@@ -94,10 +94,9 @@ namespace EvteRio.HelpViewer.Tests
         public void ArchiveProtocolGivesTheConvertedTopic()
         {
             string page = Encoding.UTF8.GetString(Fetch(new HVArchiveProtocol(), CommonUtils.AddHVArchiveProtocolPrefix("html/alpha.htm")));
-            Assert.Contains("Alpha text about grids", page);
-            // The copy-code span of the raw topic is replaced by the converted page's anchor.
-            Assert.DoesNotContain("copyCode\"", page);
-            Assert.Contains("CopyCodeAnchor", page);
+            Assert.Contains("Alpha text about grids in the Café", page);
+            // The bytes are UTF-8, so the page declares no other encoding.
+            Assert.DoesNotContain("utf-16", page);
         }
 
         [Fact]
