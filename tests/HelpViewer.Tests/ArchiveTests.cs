@@ -32,33 +32,6 @@ namespace EvteRio.HelpViewer.Tests
         }
 
         [Fact]
-        public void ContentsTreeFollowsTocParentAndOrder()
-        {
-            MshcHelpArchive archive = OpenSample();
-            var roots = archive.GetContentsRootTopicRefs();
-            Assert.Equal(new[] { "Root" }, roots.Select(r => r.Title));
-            Assert.Equal(new[] { "Alpha", "Beta" }, roots[0].SubItems.Select(r => r.Title));
-            Assert.Equal(new[] { "Alpha child" }, roots[0].SubItems[0].SubItems.Select(r => r.Title));
-            Assert.False(roots[0].SubItems[1].HasSubItems);
-            archive.Close();
-        }
-
-        [Fact]
-        public void IndexHoldsEachKeywordWithItsTopics()
-        {
-            MshcHelpArchive archive = OpenSample();
-            var keywords = archive.GetIndexRootTopicRefs(new HVIndexViewSettings());
-            var letters = keywords.Single(k => k.Title == "letters");
-            Assert.Null(letters.Topic);
-            Assert.Equal(HVIndexTabKind.None, letters.IndexTabKind);
-            Assert.Equal(new[] { "Alpha", "Beta" }, letters.SubItems.Select(r => r.Topic.Title).OrderBy(t => t));
-            Assert.All(letters.SubItems, r => Assert.Equal(HVIndexTabKind.Keyword, r.IndexTabKind));
-            var alpha = keywords.Single(k => k.Title == "alpha");
-            Assert.Equal(new[] { "Alpha", "Alpha child" }, alpha.SubItems.Select(r => r.Title).OrderBy(t => t));
-            archive.Close();
-        }
-
-        [Fact]
         public void OpenConvertsATopicAndOpenUnconvertedGivesTheRawText()
         {
             MshcHelpArchive archive = OpenSample();

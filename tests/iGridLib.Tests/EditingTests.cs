@@ -62,7 +62,7 @@ namespace iGridLib.Tests
 
                 grid.RequestEditCurCell();
                 Assert.True(grid.IsEditing);
-                grid.TextBox.Text = "new";
+                GetShownTextBox(grid).Text = "new";
                 Assert.True(grid.CommitEditCurCell());
 
                 Assert.False(grid.IsEditing);
@@ -71,7 +71,7 @@ namespace iGridLib.Tests
                 Assert.Equal(1, after);
 
                 grid.RequestEditCurCell();
-                grid.TextBox.Text = "discarded";
+                GetShownTextBox(grid).Text = "discarded";
                 grid.CancelEditCurCell();
 
                 Assert.False(grid.IsEditing);
@@ -216,8 +216,9 @@ namespace iGridLib.Tests
 
                 Assert.False(grid.IsEditing);
                 Assert.Equal(3, grid.Cells[0, 0].Value);
-                Assert.Same(list.Items[2], grid.Cells[0, 0].AuxValue);
-                Assert.Equal("Three", grid.Cells[0, 0].Text);
+                // Internal column indices are one more than the public ones.
+                Assert.Same(list.Items[2], grid.GetCellData(0, 1).AuxValue);
+                Assert.Equal("Three", grid.GetCellText(0, 1));
                 Assert.Equal(1, after);
                 Assert.False(popup.Visible);
             }

@@ -34,48 +34,6 @@ namespace iGridLib.Tests
         }
 
         [Fact]
-        public void ColsAddedByCountAndByKey_AreFoundByIndexAndKey()
-        {
-            using (iGrid grid = NewGrid())
-            {
-                grid.Cols.Count = 2;
-                iGCol third = grid.Cols.Add("Third");
-                grid.Cols[0].Key = "First";
-
-                Assert.Equal(3, grid.Cols.Count);
-                Assert.Equal(2, third.Index);
-                Assert.Equal(2, grid.Cols["Third"].Index);
-                Assert.Equal(0, grid.Cols["First"].Index);
-                Assert.Equal("Third", grid.Cols[2].Key);
-
-                grid.Cols.Count = 1;
-                Assert.Single(grid.Cols);
-                Assert.False(grid.Cols.KeyExists("Third"));
-            }
-        }
-
-        [Fact]
-        public void RowsAddRange_RowsKeepCellValues()
-        {
-            using (iGrid grid = NewGrid())
-            {
-                grid.Cols.Count = 2;
-                int first = grid.Rows.AddRange(4);
-                for (int i = 0; i < 4; i++)
-                {
-                    grid.CellValues[i, 0] = "r" + i;
-                    grid.CellValues[i, 1] = i * 2;
-                }
-
-                Assert.Equal(0, first);
-                Assert.Equal(4, grid.Rows.Count);
-                Assert.Equal("r3", grid.CellValues[3, 0]);
-                Assert.Equal(4, grid.CellValues[2, 1]);
-                Assert.Equal("r1", grid.Rows[1].Cells[0].Value);
-            }
-        }
-
-        [Fact]
         public void RowsClear_EmptiesTheGrid()
         {
             using (iGrid grid = NewGrid())
@@ -117,7 +75,7 @@ namespace iGridLib.Tests
                 Assert.Equal(0, grid.CurRow.Parent.Index);
 
                 grid.Rows.CollapseAll();
-                grid.Rows.ExpandAll();
+                grid.PerformAction(iGActions.ExpandAll);
                 grid.SetCurRow(1);
                 grid.PerformAction(iGActions.GoNextRow);
                 Assert.Equal(2, grid.CurRow.Index);

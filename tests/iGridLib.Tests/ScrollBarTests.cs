@@ -39,13 +39,13 @@ namespace iGridLib.Tests
             using (iGrid grid = CreateGrid(50, out col))
             {
                 // 50 rows of 20 pixels in a 200-pixel client area.
-                Assert.Equal(50 * cRowHeight - 1, grid.VScrollBar.Maximum);
-                Assert.Equal(200, grid.VScrollBar.LargeChange);
+                Assert.Equal(50 * cRowHeight - 1, grid.fVScrollBar.Maximum);
+                Assert.Equal(200, grid.fVScrollBar.LargeChange);
 
                 int firstRowTop = grid.Rows[0].Y;
-                grid.VScrollBar.Value = 3 * cRowHeight;
+                grid.fVScrollBar.Value = 3 * cRowHeight;
 
-                Assert.Equal(3 * cRowHeight, grid.VScrollBar.Value);
+                Assert.Equal(3 * cRowHeight, grid.fVScrollBar.Value);
                 Assert.Equal(firstRowTop, grid.Rows[3].Y);
                 Assert.Equal(firstRowTop + cRowHeight, grid.Rows[4].Y);
             }

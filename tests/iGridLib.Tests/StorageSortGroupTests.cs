@@ -30,55 +30,6 @@ namespace iGridLib.Tests
         }
 
         [Fact]
-        public void RowsInsertedAndRemovedInTheMiddle_KeepTheirValues()
-        {
-            using (iGrid grid = CreateGrid(2, new object[] { "a", 1 }, new object[] { "b", 2 }, new object[] { "c", 3 }))
-            {
-                grid.Rows.Insert(1);
-                grid.Cells[1, 0].Value = "new";
-                grid.Rows.InsertRange(3, 2);
-
-                Assert.Equal(new object[] { "a", "new", "b", null, null, "c" }, ColValues(grid, 0));
-                Assert.Equal(new object[] { 1, null, 2, null, null, 3 }, ColValues(grid, 1));
-
-                grid.Rows.RemoveRange(2, 2);
-                grid.Rows.Add();
-                grid.Cells[4, 0].Value = "last";
-
-                Assert.Equal(new object[] { "a", "new", null, "c", "last" }, ColValues(grid, 0));
-                Assert.Equal(new object[] { 1, null, null, 3, null }, ColValues(grid, 1));
-            }
-        }
-
-        [Fact]
-        public void RowAndColKeys_FindTheirItems_AfterInsertsAndRemovals()
-        {
-            using (iGrid grid = CreateGrid(3))
-            {
-                grid.Rows.Add("r0");
-                grid.Rows.Add("r1");
-                grid.Rows.Add("r2");
-
-                grid.Rows.Insert(0);
-                grid.Rows.Insert(2);
-                Assert.Equal(1, grid.Rows["r0"].Index);
-                Assert.Equal(3, grid.Rows["r1"].Index);
-                Assert.Equal(4, grid.Rows["r2"].Index);
-
-                grid.Rows.RemoveAt(3);
-                Assert.False(grid.Rows.KeyExists("r1"));
-                Assert.Equal(3, grid.Rows["r2"].Index);
-
-                grid.Cols.Insert(0);
-                Assert.Equal(3, grid.Cols["c2"].Index);
-                grid.Cols.RemoveAt(1);
-                Assert.False(grid.Cols.KeyExists("c0"));
-                Assert.Equal(1, grid.Cols["c1"].Index);
-                Assert.Equal(2, grid.Cols["c2"].Index);
-            }
-        }
-
-        [Fact]
         public void Sort_OnOneColumn_AscendingDescending_AndEmptyStringAs()
         {
             using (iGrid grid = CreateGrid(1, new object[] { 5 }, new object[] { "" }, new object[] { -3 }, new object[] { 1 }))
@@ -156,7 +107,7 @@ namespace iGridLib.Tests
                 int[] levels = new int[8];
                 for (int i = 0; i < 8; i++)
                 {
-                    types[i] = grid.Rows[i].Type;
+                    types[i] = grid.GetRowData(i).Type;
                     levels[i] = grid.Rows[i].Level;
                 }
                 iGRowType g = iGRowType.AutoGroupRow;
@@ -176,14 +127,14 @@ namespace iGridLib.Tests
             using (iGrid grid = CreateGrid(3, new object[] { "c", 1, 1 }, new object[] { "a", 2, 2 }, new object[] { "b", 3, 3 }))
             {
                 grid.SelectionMode = iGSelectionMode.MultiExtended;
-                grid.Cells[0, 0].Selected = true;
-                grid.Cells[2, 1].Selected = true;
                 // Internal column indices are one more than the public ones.
+                grid.SetCellSelectedAndInvalidateGrid(0, 1, true);
+                grid.SetCellSelectedAndInvalidateGrid(2, 2, true);
                 grid.SetCellSpanCols(1, 2, 2);
 
-                grid.Rows.Insert(1);
-                Assert.True(grid.Cells[0, 0].Selected);
-                Assert.True(grid.Cells[3, 1].Selected);
+                grid.AddRowRange(1, 1);
+                Assert.True(grid.GetCellSelected(0, 1));
+                Assert.True(grid.GetCellSelected(3, 2));
                 Assert.Equal(2, grid.SelectedCells.Count);
                 Assert.Equal(1, grid.MergedCells.Count);
                 Assert.Equal(2, grid.MergedCells[0].RowIndex);
@@ -194,9 +145,9 @@ namespace iGridLib.Tests
 
                 // Rows are now a, b, c, d.
                 Assert.Equal(new object[] { "a", "b", "c", "d" }, ColValues(grid, 0));
-                Assert.True(grid.Cells[2, 0].Selected);
-                Assert.True(grid.Cells[1, 1].Selected);
-                Assert.False(grid.Cells[0, 0].Selected);
+                Assert.True(grid.GetCellSelected(2, 1));
+                Assert.True(grid.GetCellSelected(1, 2));
+                Assert.False(grid.GetCellSelected(0, 1));
                 Assert.Equal(2, grid.SelectedCells.Count);
                 Assert.Equal(0, grid.MergedCells[0].RowIndex);
                 Assert.Equal(1, grid.MergedCells[0].ColIndex);

@@ -150,50 +150,5 @@ namespace iGridLib.Tests
                 }
             }
         }
-
-        [Fact]
-        public void GridWithHeaderTreeButtonsCheckBoxesAndFooter_PaintsTheCellTextColor()
-        {
-            using (Font font = CreateBigFont())
-            using (iGrid grid = new iGrid())
-            {
-                grid.Size = new Size(500, 300);
-                grid.Font = font;
-                iGCol treeCol = grid.Cols.Add("tree", "Tree");
-                treeCol.Width = 250;
-                iGCol checkCol = grid.Cols.Add("check", "Check");
-                checkCol.Width = 80;
-                checkCol.CellStyle.Type = iGCellType.Check;
-                grid.TreeCol = treeCol;
-                grid.Rows.AddRange(3);
-                grid.Rows[0].TreeButton = iGTreeButtonState.Visible;
-                grid.Rows[1].Level = 1;
-                grid.Rows[2].Level = 1;
-                grid.Cells[0, 0].Value = "Root";
-                grid.Cells[1, 0].Value = "WWW";
-                grid.Cells[1, 0].Style = new iGCellStyle() { ForeColor = Color.Red };
-                grid.Cells[2, 0].Value = "Leaf";
-                grid.Cells[0, 1].Value = true;
-                grid.Cells[1, 1].Value = false;
-                grid.Cells[2, 1].Value = CheckState.Indeterminate;
-                // The footer has no fixed public members in the first commit; these are the grid's own.
-                grid.SetFooterRowCount(1);
-                grid.FooterVisible = true;
-
-                using (Bitmap bitmap = Paint(grid))
-                {
-                    // The red text is drawn in the tree column, below the header and the first row.
-                    List<Point> red = FindPixels(bitmap, IsRed);
-                    Assert.NotEmpty(red);
-                    int row1Top = grid.Rows[1].Y;
-                    foreach (Point p in red)
-                    {
-                        Assert.True(p.X < 250);
-                        // A few pixels of slack for the grid's border.
-                        Assert.True(p.Y >= row1Top - 3 && p.Y < row1Top + grid.Rows[1].Height + 3);
-                    }
-                }
-            }
-        }
     }
 }

@@ -39,11 +39,6 @@ namespace EvteRio.Windows.iGridLib
             get { return this[index]; }
         }
 
-        public bool KeyExists(string key)
-        {
-            return fGrid.RowKeyExists(key);
-        }
-
         public iGRow Add()
         {
             return new iGRow(fGrid, fGrid.AddRowRange(fGrid.fRowCount, 1));
@@ -69,31 +64,9 @@ namespace EvteRio.Windows.iGridLib
             return fGrid.AddRowRange(fGrid.fRowCount, count);
         }
 
-        public iGRow Insert(int index)
-        {
-            return new iGRow(fGrid, fGrid.AddRowRange(index, 1));
-        }
-
-        public int InsertRange(int index, int count)
-        {
-            return fGrid.AddRowRange(index, count);
-        }
-
-        public void Remove(iGRow row)
-        {
-            if (row == null)
-                throw new ArgumentNullException("row");
-            fGrid.RemoveRowRange(row.Index, 1);
-        }
-
         public void RemoveAt(int index)
         {
             fGrid.RemoveRowRange(index, 1);
-        }
-
-        public void RemoveRange(int index, int count)
-        {
-            fGrid.RemoveRowRange(index, count);
         }
 
         public void Clear()
@@ -104,11 +77,6 @@ namespace EvteRio.Windows.iGridLib
         public void CollapseAll()
         {
             fGrid.ExpandCollapseAll(false);
-        }
-
-        public void ExpandAll()
-        {
-            fGrid.ExpandCollapseAll(true);
         }
 
         /// <summary>
@@ -194,19 +162,6 @@ namespace EvteRio.Windows.iGridLib
             get { return this[index]; }
         }
 
-        public bool KeyExists(string key)
-        {
-            return fGrid.ColKeyExists(key);
-        }
-
-        /// <summary>
-        /// The column at the given display position.
-        /// </summary>
-        public iGCol FromOrder(int order)
-        {
-            return new iGCol(fGrid, fGrid.GetColIndex(order + 1));
-        }
-
         public iGCol Add()
         {
             return new iGCol(fGrid, fGrid.AddColRange(fGrid.fColCount, null, 1));
@@ -247,39 +202,9 @@ namespace EvteRio.Windows.iGridLib
             return fGrid.AddColRange(fGrid.fColCount, null, count) - 1;
         }
 
-        public iGCol Insert(int index)
-        {
-            return new iGCol(fGrid, fGrid.AddColRange(index + 1, null, 1));
-        }
-
-        public void Remove(iGCol col)
-        {
-            if (col == null)
-                throw new ArgumentNullException("col");
-            fGrid.RemoveColRange(col.fIndex, 1);
-        }
-
-        public void RemoveAt(int index)
-        {
-            fGrid.RemoveColRange(index + 1, 1);
-        }
-
-        public void RemoveRange(int index, int count)
-        {
-            fGrid.RemoveColRange(index + 1, count);
-        }
-
         public void Clear()
         {
             fGrid.ClearCols();
-        }
-
-        /// <summary>
-        /// Fits the width of every column to its contents.
-        /// </summary>
-        public void AutoWidth()
-        {
-            fGrid.AutoWidthCols(false, 0, 0);
         }
 
         public void CopyTo(Array array, int index)

@@ -121,23 +121,5 @@ namespace EvteRio.Windows.iGridLib
         {
             fGrid = grid;
         }
-
-        /// <summary>
-        /// Gets or sets the text in the editor; null when no cell is in text edit.
-        /// </summary>
-        public string Text
-        {
-            get
-            {
-                Control editControl = fGrid.GetTextEditControl();
-                return editControl == null ? null : editControl.Text;
-            }
-            set
-            {
-                Control editControl = fGrid.GetTextEditControl();
-                if (editControl != null)
-                    editControl.Text = value;
-            }
-        }
     }
 }

@@ -17,20 +17,9 @@ namespace EvteRio.Windows.iGridLib
             fIndex = rowIndex;
         }
 
-        public iGrid Grid
-        {
-            get { return fGrid; }
-        }
-
         public int Index
         {
             get { return fIndex; }
-        }
-
-        public string Key
-        {
-            get { return fGrid.GetRowData(fIndex).Key; }
-            set { fGrid.SetRowKey(fIndex, value); }
         }
 
         public int Level
@@ -71,34 +60,10 @@ namespace EvteRio.Windows.iGridLib
             get { return fGrid.GetRowHdrBounds(fIndex).Y; }
         }
 
-        public iGRowType Type
-        {
-            get { return fGrid.GetRowData(fIndex).Type; }
-            set { fGrid.SetRowType(fIndex, value); }
-        }
-
         public iGTreeButtonState TreeButton
         {
             get { return fGrid.GetRowData(fIndex).TreeButton; }
             set { fGrid.SetRowTreeButton(fIndex, value); }
-        }
-
-        public iGCellStyle CellStyle
-        {
-            get { return fGrid.GetRowData(fIndex).CellStyle; }
-            set { fGrid.SetRowCellStyle(fIndex, value); }
-        }
-
-        public bool Sortable
-        {
-            get { return fGrid.GetRowData(fIndex).Sortable; }
-            set { fGrid.SetRowSortable(fIndex, value); }
-        }
-
-        public bool Selectable
-        {
-            get { return fGrid.GetRowData(fIndex).Selectable; }
-            set { fGrid.SetRowSelectable(fIndex, value); }
         }
 
         /// <summary>
@@ -123,11 +88,6 @@ namespace EvteRio.Windows.iGridLib
             fGrid.CheckRowIndex(fIndex);
             fGrid.EnsureVisibleRow(fIndex);
         }
-
-        public void AutoHeight()
-        {
-            fGrid.AutoHeightRow(fIndex);
-        }
     }
 
     /// <summary>
@@ -143,11 +103,6 @@ namespace EvteRio.Windows.iGridLib
         {
             fGrid = grid;
             fIndex = colIndex;
-        }
-
-        public iGrid Grid
-        {
-            get { return fGrid; }
         }
 
         public int Index
@@ -180,42 +135,6 @@ namespace EvteRio.Windows.iGridLib
             set { fGrid.SetColWidth(fIndex, value); }
         }
 
-        public int MinWidth
-        {
-            get { return fGrid.GetColData(fIndex).MinWidth; }
-            set
-            {
-                iGColData colData = fGrid.GetColData(fIndex);
-                iGrid.CheckColWidthMinMaxValues(value, colData.MaxWidth);
-                colData.MinWidth = value;
-                int width = colData.Width;
-                iGrid.AdjustColWidthAfterMinMaxWidthChange(ref width, colData.MinWidth, colData.MaxWidth);
-                colData.Width = width;
-                fGrid.SetColData(fIndex, colData);
-            }
-        }
-
-        public int MaxWidth
-        {
-            get { return fGrid.GetColData(fIndex).MaxWidth; }
-            set
-            {
-                iGColData colData = fGrid.GetColData(fIndex);
-                iGrid.CheckColWidthMinMaxValues(colData.MinWidth, value);
-                colData.MaxWidth = value;
-                int width = colData.Width;
-                iGrid.AdjustColWidthAfterMinMaxWidthChange(ref width, colData.MinWidth, colData.MaxWidth);
-                colData.Width = width;
-                fGrid.SetColData(fIndex, colData);
-            }
-        }
-
-        public bool AllowSizing
-        {
-            get { return fGrid.GetColData(fIndex).AllowSizing; }
-            set { fGrid.SetColAllowSizing(fIndex, value); }
-        }
-
         public bool Visible
         {
             get { return fGrid.GetColData(fIndex).Visible; }
@@ -235,12 +154,6 @@ namespace EvteRio.Windows.iGridLib
             set { fGrid.SetColCellStyle(fIndex, value); }
         }
 
-        public iGColHdrStyle ColHdrStyle
-        {
-            get { return fGrid.GetColData(fIndex).ColHdrStyle; }
-            set { fGrid.SetColColHdrStyle(fIndex, value); }
-        }
-
         /// <summary>
         /// The value the cells of this column get in new rows.
         /// </summary>
@@ -248,32 +161,6 @@ namespace EvteRio.Windows.iGridLib
         {
             get { return fGrid.GetDefaultCell(fIndex).Value; }
             set { fGrid.SetDefaultCellValue(fIndex, value); }
-        }
-
-        public iGSortOrder SortOrder
-        {
-            get { return fGrid.GetColData(fIndex).SortOrder; }
-            set
-            {
-                fGrid.CheckColIndex(fIndex);
-                iGColData colData = fGrid.GetColData(fIndex);
-                colData.SortOrder = value;
-                fGrid.SetColDataNoWidthNoIsRowTextNoAllowSizingChange(fIndex, colData);
-            }
-        }
-
-        /// <summary>
-        /// The display position among the columns (the row text column not counted).
-        /// </summary>
-        public int Order
-        {
-            get { return fGrid.GetColOrder(fIndex) - 1; }
-            set
-            {
-                int order = fGrid.GetColOrder(fIndex);
-                if (order != value + 1)
-                    fGrid.MoveCols(order, value + 1, 1);
-            }
         }
 
         /// <summary>
@@ -313,11 +200,6 @@ namespace EvteRio.Windows.iGridLib
         {
             fGrid.AutoWidthCol(fIndex, false, 0, 0, true);
         }
-
-        public void EnsureVisible()
-        {
-            fGrid.EnsureVisibleCol(fIndex);
-        }
     }
 
     /// <summary>
@@ -336,11 +218,6 @@ namespace EvteRio.Windows.iGridLib
             fColIndex = colIndex;
         }
 
-        public iGrid Grid
-        {
-            get { return fGrid; }
-        }
-
         public int RowIndex
         {
             get { return fRowIndex; }
@@ -351,16 +228,6 @@ namespace EvteRio.Windows.iGridLib
             get { return fColIndex - 1; }
         }
 
-        public iGRow Row
-        {
-            get { return new iGRow(fGrid, fRowIndex); }
-        }
-
-        public iGCol Col
-        {
-            get { return new iGCol(fGrid, fColIndex); }
-        }
-
         // The setters keep the handle on its row when a sorted grid moves the row.
         public object Value
         {
@@ -368,42 +235,10 @@ namespace EvteRio.Windows.iGridLib
             set { fRowIndex = fGrid.SetCellValueAndInvalidateGrid(fRowIndex, fColIndex, value, false, false, true); }
         }
 
-        public object AuxValue
-        {
-            get { return fGrid.GetCellData(fRowIndex, fColIndex).AuxValue; }
-            set { fRowIndex = fGrid.SetCellAuxValueAndInvalidateGrid(fRowIndex, fColIndex, value, false); }
-        }
-
-        public int ImageIndex
-        {
-            get { return fGrid.GetCellData(fRowIndex, fColIndex).ImageIndex; }
-            set { fRowIndex = fGrid.SetCellImageIndexAndInvalidateGrid(fRowIndex, fColIndex, value, false); }
-        }
-
         public iGCellStyle Style
         {
             get { return fGrid.GetCellData(fRowIndex, fColIndex).Style; }
             set { fRowIndex = fGrid.SetCellStyleAndInvalidateGrid(fRowIndex, fColIndex, value, false); }
-        }
-
-        /// <summary>
-        /// The text the cell shows (after formatting).
-        /// </summary>
-        public string Text
-        {
-            get { return fGrid.GetCellText(fRowIndex, fColIndex); }
-        }
-
-        public bool Selected
-        {
-            get { return fGrid.GetCellSelected(fRowIndex, fColIndex); }
-            set { fGrid.SetCellSelectedAndInvalidateGrid(fRowIndex, fColIndex, value); }
-        }
-
-        public void EnsureVisible()
-        {
-            fGrid.CheckCellIndices(fRowIndex, fColIndex);
-            fGrid.EnsureVisibleCell(fRowIndex, fColIndex);
         }
     }
 

@@ -48,58 +48,6 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
-        public int Level
-        {
-            get { return fRowData.Level; }
-            set
-            {
-                iGrid.CheckRowLevel(value);
-                fRowData.Level = value;
-            }
-        }
-
-        public bool Expanded
-        {
-            get { return fRowData.Expanded; }
-            set { fRowData.Expanded = value; }
-        }
-
-        public bool Visible
-        {
-            get { return fRowData.Visible; }
-            set { fRowData.Visible = value; }
-        }
-
-        public bool Sortable
-        {
-            get { return fRowData.Sortable; }
-            set { fRowData.Sortable = value; }
-        }
-
-        public bool Selectable
-        {
-            get { return fRowData.Selectable; }
-            set { fRowData.Selectable = value; }
-        }
-
-        public iGRowType Type
-        {
-            get { return fRowData.Type; }
-            set { fRowData.Type = value; }
-        }
-
-        public iGTreeButtonState TreeButton
-        {
-            get { return fRowData.TreeButton; }
-            set { fRowData.TreeButton = value; }
-        }
-
-        public string Key
-        {
-            get { return fRowData.Key; }
-            set { fRowData.Key = value; }
-        }
-
         public iGCellStyle CellStyle
         {
             get { return fRowData.CellStyle; }
@@ -183,12 +131,6 @@ namespace EvteRio.Windows.iGridLib
             set { fColData.Key = value; }
         }
 
-        public string Text
-        {
-            get { return fColHdr.Value == null ? null : fColHdr.Value.ToString(); }
-            set { fColHdr.Value = value; }
-        }
-
         public int Width
         {
             get { return fColData.Width; }
@@ -197,18 +139,6 @@ namespace EvteRio.Windows.iGridLib
                 iGrid.CheckColWidth(value, fColData.MinWidth, fColData.MaxWidth);
                 fColData.Width = value;
             }
-        }
-
-        public bool Visible
-        {
-            get { return fColData.Visible; }
-            set { fColData.Visible = value; }
-        }
-
-        public bool AllowSizing
-        {
-            get { return fColData.AllowSizing; }
-            set { fColData.AllowSizing = value; }
         }
 
         public iGCellStyle CellStyle
@@ -221,12 +151,6 @@ namespace EvteRio.Windows.iGridLib
         {
             get { return fColData.ColHdrStyle; }
             set { fColData.ColHdrStyle = value; }
-        }
-
-        public object DefaultCellValue
-        {
-            get { return fDefaultCell.Value; }
-            set { fDefaultCell.Value = value; }
         }
     }
 
@@ -249,38 +173,6 @@ namespace EvteRio.Windows.iGridLib
     public class iGCellPattern
     {
         internal iGCellData fData;
-
-        public iGCellPattern()
-        {
-            fData = new iGCellData();
-            fData.ImageIndex = -1;
-            fData.SpanCols = 1;
-            fData.SpanRows = 1;
-        }
-
-        public object Value
-        {
-            get { return fData.Value; }
-            set { fData.Value = value; }
-        }
-
-        public object AuxValue
-        {
-            get { return fData.AuxValue; }
-            set { fData.AuxValue = value; }
-        }
-
-        public int ImageIndex
-        {
-            get { return fData.ImageIndex; }
-            set { fData.ImageIndex = value; }
-        }
-
-        public iGCellStyle Style
-        {
-            get { return fData.Style; }
-            set { fData.Style = value; }
-        }
     }
 
     /// <summary>
@@ -293,22 +185,6 @@ namespace EvteRio.Windows.iGridLib
         public iGHdrRowPattern()
         {
             fData = new iGHdrRowData(19, true);
-        }
-
-        public int Height
-        {
-            get { return fData.Height; }
-            set
-            {
-                iGrid.CheckRowHeight(value);
-                fData.Height = value;
-            }
-        }
-
-        public bool Visible
-        {
-            get { return fData.Visible; }
-            set { fData.Visible = value; }
         }
     }
 }

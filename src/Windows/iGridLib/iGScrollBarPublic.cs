@@ -97,62 +97,12 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
-        /// <summary>
-        /// The scroll position in pixels; the largest value is Maximum - LargeChange + 1.
-        /// </summary>
-        [Browsable(false)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public int Value
-        {
-            get
-            {
-                return Bar.Value;
-            }
-            set
-            {
-                Bar.Value = value;
-            }
-        }
-
-        /// <summary>
-        /// The size in pixels of the scrollable content, less one.
-        /// </summary>
-        [Browsable(false)]
-        public int Maximum
-        {
-            get
-            {
-                return Bar.Maximum;
-            }
-        }
-
-        /// <summary>
-        /// The size in pixels of the visible part of the scrollable content.
-        /// </summary>
-        [Browsable(false)]
-        public int LargeChange
-        {
-            get
-            {
-                return Bar.LargeChange;
-            }
-        }
-
         [Browsable(false)]
         public int Width
         {
             get
             {
                 return Bar.Width;
-            }
-        }
-
-        [Browsable(false)]
-        public int Height
-        {
-            get
-            {
-                return Bar.Height;
             }
         }
     }
@@ -293,7 +243,6 @@ namespace EvteRio.Windows.iGridLib
         private iGActions fAction = iGActions.None;
         private int fImageIndex = -1;
         private string fToolTipText;
-        private object fTag;
 
         internal iGScrollBarCustomButton(iGScrollBarCustomButtonAlign align, iGActions action, string toolTipText)
         {
@@ -361,19 +310,6 @@ namespace EvteRio.Windows.iGridLib
             set
             {
                 fToolTipText = value;
-            }
-        }
-
-        /// <summary>Any data the program keeps with the button.</summary>
-        public object Tag
-        {
-            get
-            {
-                return fTag;
-            }
-            set
-            {
-                fTag = value;
             }
         }
     }

@@ -58,15 +58,6 @@ namespace EvteRio.Windows.iGridLib
         }
 
         /// <summary>
-        /// The text typed so far (empty when no search is active).
-        /// </summary>
-        [Browsable(false)]
-        public string SearchText
-        {
-            get { return fManager == null ? string.Empty : fManager.SearchText; }
-        }
-
-        /// <summary>
         /// Ends the search. In Filter mode all rows are shown again.
         /// </summary>
         public void Cancel()
@@ -133,11 +124,6 @@ namespace EvteRio.Windows.iGridLib
         internal bool IsMovingCurCell
         {
             get { return fIsMovingCurCell; }
-        }
-
-        internal string SearchText
-        {
-            get { return fSearchText; }
         }
 
         /// <summary>

@@ -244,12 +244,6 @@ namespace EvteRio.Windows.iGridLib
             set { fDrawType = (iGCellDrawType)value; }
         }
 
-        public iGCellFlags Flags
-        {
-            get { return (iGCellFlags)fDrawFlags; }
-            set { fDrawFlags = (iGCellDrawFlags)value; }
-        }
-
         public iGCellEditorBase CustomEditor
         {
             get { return fCustomEditor; }
@@ -349,12 +343,6 @@ namespace EvteRio.Windows.iGridLib
         {
         }
 
-        public iGColHdrFlags Flags
-        {
-            get { return (iGColHdrFlags)fDrawFlags; }
-            set { fDrawFlags = (iGCellDrawFlags)value; }
-        }
-
         public iGBool SortInfoVisible
         {
             get { return fSortInfoVisible; }
@@ -372,8 +360,5 @@ namespace EvteRio.Windows.iGridLib
     /// </summary>
     public class iGFooterCellStyle : iGStyleBase
     {
-        public iGFooterCellStyle()
-        {
-        }
     }
 }

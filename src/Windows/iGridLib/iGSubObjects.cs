@@ -25,56 +25,6 @@ namespace EvteRio.Windows.iGridLib
             set { fGrid.HeaderVisible = value; }
         }
 
-        /// <summary>
-        /// The total height of the visible header rows.
-        /// </summary>
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public int Height
-        {
-            get { return fGrid.HeaderVisibleRowsTotalHeight; }
-            set { fGrid.HeaderVisibleRowsTotalHeight = value; }
-        }
-
-        /// <summary>
-        /// The number of header rows (at least 1).
-        /// </summary>
-        [DefaultValue(1)]
-        public int Rows
-        {
-            get { return fGrid.fHeaderRowCount; }
-            set
-            {
-                if (value < 1)
-                    throw new ArgumentOutOfRangeException("value");
-                fGrid.SetHeaderRowCount(value);
-            }
-        }
-
-        [DefaultValue(true)]
-        public bool HotTracking
-        {
-            get { return fGrid.fHeaderHotTracking; }
-            set
-            {
-                fGrid.fHeaderHotTracking = value;
-                fGrid.InvalidateHeaderIfRedraw();
-            }
-        }
-
-        [DefaultValue(true)]
-        public bool AllowPress
-        {
-            get { return fGrid.fHeaderAllowPress; }
-            set { fGrid.fHeaderAllowPress = value; }
-        }
-
-        [DefaultValue(null)]
-        public ImageList ImageList
-        {
-            get { return fGrid.fHeaderImageList; }
-            set { fGrid.SetHeaderImageList(value); }
-        }
-
         public iGPenStyle HGridLinesStyle
         {
             get { return fGrid.HeaderHGridLinesStyle; }
@@ -133,37 +83,10 @@ namespace EvteRio.Windows.iGridLib
             set { fGrid.FooterVisible = value; }
         }
 
-        /// <summary>
-        /// The total height of the visible footer rows.
-        /// </summary>
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public int Height
-        {
-            get { return fGrid.FooterVisibleRowsTotalHeight; }
-            set { fGrid.FooterVisibleRowsTotalHeight = value; }
-        }
-
-        /// <summary>
-        /// The number of footer rows.
-        /// </summary>
-        [DefaultValue(1)]
-        public int Rows
-        {
-            get { return fGrid.fFooterRowCount; }
-            set { fGrid.SetFooterRowCount(value); }
-        }
-
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public iGFooterCellCollection Cells
         {
             get { return fCells; }
-        }
-
-        [DefaultValue(null)]
-        public ImageList ImageList
-        {
-            get { return fGrid.fFooterImageList; }
-            set { fGrid.SetFooterImageList(value); }
         }
 
         public iGSeparatingLine SeparatingLine
@@ -348,55 +271,6 @@ namespace EvteRio.Windows.iGridLib
 
         private bool ShouldSerializeBackColor() { return !fBackColor.IsEmpty; }
         private void ResetBackColor() { BackColor = Color.Empty; }
-
-        [DefaultValue(true)]
-        public bool UseXPStyles
-        {
-            get { return fControlPaintStyle.UseXPStyles; }
-            set
-            {
-                fControlPaintStyle.UseXPStyles = value;
-                if (fGrid.fRedraw)
-                    fGrid.Invalidate();
-            }
-        }
-
-        [DefaultValue(iGControlPaintAppearance.Style3D)]
-        public iGControlPaintAppearance Appearance
-        {
-            get { return fControlPaintStyle.Appearance; }
-            set
-            {
-                fControlPaintStyle.Appearance = value;
-                if (fGrid.fRedraw)
-                    fGrid.Invalidate();
-            }
-        }
-
-        /// <summary>
-        /// Sets the width to fit the glyph and what the CustomDrawRowHdrGetWidth handlers ask for.
-        /// </summary>
-        public void AutoWidth()
-        {
-            int width = 0;
-            using (Graphics g = fGrid.CreateGraphics())
-            {
-                iGIndent indent = GetControlPaint(true).GetRowHdrIndent(fGrid.RightToLeft == RightToLeft.Yes);
-                for (int rowIndex = 0; rowIndex < fGrid.fRowCount; rowIndex++)
-                {
-                    int glyphAreaWidth = cGlyphSize;
-                    int customAreaWidth;
-                    bool includeIndents;
-                    fGrid.DoCustomDrawRowHdrGetWidth(rowIndex, g, ref glyphAreaWidth, out customAreaWidth, out includeIndents);
-                    int rowWidth = glyphAreaWidth + customAreaWidth;
-                    if (includeIndents)
-                        rowWidth += indent.fLeft + indent.fRight;
-                    if (rowWidth > width)
-                        width = rowWidth;
-                }
-            }
-            Width = width + fGrid.fVGridLinesStyle.Width;
-        }
 
         internal int EffectiveWidth()
         {
@@ -673,17 +547,6 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
-        [DefaultValue(true)]
-        public bool ConnectorLines
-        {
-            get { return fGrid.fGroupBoxConnectorLines; }
-            set
-            {
-                fGrid.fGroupBoxConnectorLines = value;
-                fGrid.InvalidateHeaderIfRedraw();
-            }
-        }
-
         [DefaultValue(iGGroupBoxLayout.Row)]
         public iGGroupBoxLayout Layout
         {
@@ -693,23 +556,6 @@ namespace EvteRio.Windows.iGridLib
                 if (fGrid.fGroupBoxLayout == value)
                     return;
                 fGrid.fGroupBoxLayout = value;
-                fGrid.InvalidateGridAndAdjustScrollBarsIfRedraw();
-            }
-        }
-
-        /// <summary>
-        /// The space between the column headers in the group box.
-        /// </summary>
-        [DefaultValue(6)]
-        public int ColHdrSpace
-        {
-            get { return fGrid.fGroupBoxColHdrSpace; }
-            set
-            {
-                if (value < 0)
-                    throw new ArgumentOutOfRangeException("value", "Value cannot be negative");
-                fGrid.fGroupBoxColHdrSpace = value;
-                fGrid.UpdateGroupBoxDrawParams();
                 fGrid.InvalidateGridAndAdjustScrollBarsIfRedraw();
             }
         }
@@ -799,18 +645,6 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
-        [DefaultValue(iGGridLinesZOrder.VerticalOverHorizontal)]
-        public iGGridLinesZOrder ZOrder
-        {
-            get { return fGrid.fGridLinesZOrder; }
-            set
-            {
-                fGrid.fGridLinesZOrder = value;
-                if (fGrid.fRedraw)
-                    fGrid.Invalidate();
-            }
-        }
-
         public iGPenStyle Horizontal
         {
             get { return fGrid.fHGridLinesStyle; }
@@ -839,21 +673,6 @@ namespace EvteRio.Windows.iGridLib
         {
             get { return fGrid.fGroupRowsGridLinesStyle; }
             set { fGrid.fGroupRowsGridLinesStyle = CheckStyle(value); fGrid.InvalidateGridAndAdjustScrollBarsIfRedraw(); }
-        }
-
-        /// <summary>
-        /// Which grid lines continue below the last row and right of the last column.
-        /// </summary>
-        [DefaultValue(iGExtendGridLinesMode.None)]
-        public iGExtendGridLinesMode ExtendMode
-        {
-            get { return fGrid.fExtendGridLinesMode; }
-            set
-            {
-                fGrid.fExtendGridLinesMode = value;
-                if (fGrid.fRedraw)
-                    fGrid.Invalidate();
-            }
         }
 
         public iGPenStyle HorizontalExtended
@@ -910,20 +729,6 @@ namespace EvteRio.Windows.iGridLib
             fGrid = grid;
         }
 
-        [DefaultValue(true)]
-        public bool Visible
-        {
-            get { return fGrid.TreeLinesVisible; }
-            set { fGrid.TreeLinesVisible = value; }
-        }
-
-        [DefaultValue(true)]
-        public bool ShowRootLines
-        {
-            get { return fGrid.TreeLinesShowRootLines; }
-            set { fGrid.TreeLinesShowRootLines = value; }
-        }
-
         public Color Color
         {
             get { return fGrid.TreeLineColor; }
@@ -932,13 +737,6 @@ namespace EvteRio.Windows.iGridLib
 
         private bool ShouldSerializeColor() { return Color != cDefaultColor; }
         private void ResetColor() { Color = cDefaultColor; }
-
-        [DefaultValue(DashStyle.Dot)]
-        public DashStyle DashStyle
-        {
-            get { return fGrid.TreeLineDashStyle; }
-            set { fGrid.TreeLineDashStyle = value; }
-        }
     }
 
     /// <summary>
@@ -1020,34 +818,6 @@ namespace EvteRio.Windows.iGridLib
         internal iGUIStrings(iGrid grid)
         {
             fGrid = grid;
-        }
-
-        [DefaultValue(cDefaultGroupBoxHintText)]
-        public string GroupBoxHintText
-        {
-            get { return fGroupBoxHintText; }
-            set
-            {
-                fGroupBoxHintText = value;
-                fGrid.OnGroupBoxHintTextChanged();
-            }
-        }
-
-        /// <summary>
-        /// The group row text of the rows grouped by their selection state.
-        /// </summary>
-        [DefaultValue(cDefaultGroupRowTextSelected)]
-        public string GroupRowTextSelected
-        {
-            get { return fGroupRowTextSelected; }
-            set { fGroupRowTextSelected = value; }
-        }
-
-        [DefaultValue(cDefaultGroupRowTextNotSelected)]
-        public string GroupRowTextNotSelected
-        {
-            get { return fGroupRowTextNotSelected; }
-            set { fGroupRowTextNotSelected = value; }
         }
 
         /// <summary>

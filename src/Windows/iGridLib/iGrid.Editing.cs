@@ -51,12 +51,6 @@ namespace EvteRio.Windows.iGridLib
                 GetRowDataInternal(rowIndex).CellStyle, fColDatas[colIndex].CellStyle);
         }
 
-        // The edit control of the cell in text edit, for iGTextBox.
-        internal Control GetTextEditControl()
-        {
-            return IsGridInTextEdit() ? fCellEditControl : null;
-        }
-
         #endregion Edit state
 
         #region Starting edits
