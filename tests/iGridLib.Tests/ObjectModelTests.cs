@@ -106,6 +106,22 @@ namespace iGridLib.Tests
                 grid.Click(x, y);
                 Assert.False(grid.Rows[0].Expanded);
             }
+
+            // A group row's tree button toggles its group.
+            using (TypingGrid grid = new TypingGrid())
+            {
+                grid.Size = new Size(300, 200);
+                grid.Cols.Add("Size");
+                grid.Rows.AddRange(2);
+                grid.GroupObject.Add(0);
+                grid.Group();
+                int x = grid.CellsAreaBounds.X + 8, y = grid.Rows[0].Y + grid.Rows[0].Height / 2;
+
+                grid.Click(x, y);
+                Assert.False(grid.GetRowData(1).VisibleParentExpanded);
+                grid.Click(x, y);
+                Assert.True(grid.GetRowData(1).VisibleParentExpanded);
+            }
         }
 
         [Fact]

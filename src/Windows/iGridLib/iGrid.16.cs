@@ -859,7 +859,8 @@ public partial class iGrid : Control, ISupportInitialize
     {
         treeButtonBounds = Rectangle.Empty;
         bool firstVisibleCol;
-        // The button lives only in the tree column, or in the first visible column if no tree
+        // Group rows span the cells area, so any column order they report holds the button. In
+        // other rows it lives only in the tree column, or in the first visible column if no tree
         // column is set.
         if (IsTreeColSpecified())
         {
@@ -869,7 +870,7 @@ public partial class iGrid : Control, ISupportInitialize
         {
             firstVisibleCol = GetFirstVisibleColOrder() == colOrder;
         }
-        if (!firstVisibleCol)
+        if (!firstVisibleCol && !IsGroupRow(rowDataType))
         {
             return false;
         }
