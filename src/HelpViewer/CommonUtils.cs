@@ -309,6 +309,7 @@ namespace EvteRio.HelpViewer
                 return null;
             }
             string protocol = pwzBaseUrl.Substring(0, i);
+            string separator = pwzBaseUrl.Substring(i + 1).StartsWith("///") ? ":///" : "://";
             pwzBaseUrl = pwzBaseUrl.Substring(i + 1).Trim('/');
 
             // Remove the last file part of the URL - hopefully you never have directory in the 
@@ -318,7 +319,7 @@ namespace EvteRio.HelpViewer
 
             // Combine two path parts.
             pwzBaseUrl = pwzBaseUrl.Replace('\\', '/');
-            pwzBaseUrl = protocol + "://" + pwzBaseUrl;
+            pwzBaseUrl = protocol + separator + pwzBaseUrl + (pwzBaseUrl.Length > 0 ? "/" : "");
             pwzUrl = GetFullUriPath(pwzUrl, pwzBaseUrl);
 
             return pwzUrl;
@@ -666,10 +667,10 @@ namespace EvteRio.HelpViewer
                     Version v = new Version(gridVersions[i]);
                     if (gridVersion.CompareTo(v) == 0)
                     {
-                        // Returns the original text because the registry subkey is looked up by
+                        // Returns the installed subkey text because the registry subkey is looked up by
                         // name. For example "10.0.0" and "10.0" compare equal as Version objects,
                         // but only one of them is the real key.
-                        return gridVersionStr;      // must return string, not Version.ToString
+                        return gridVersions[i];      // must return string, not Version.ToString
                     }
                 }
                 return null;
@@ -697,6 +698,7 @@ namespace EvteRio.HelpViewer
                 return string.Empty;
             }
 
+            int latestIndex = 0;
             Version latestVersion = new Version(gridVersions[0]);
             for (int i = 1; i < gridVersions.Length; i++)
             {
@@ -704,11 +706,12 @@ namespace EvteRio.HelpViewer
                 if (latestVersion.CompareTo(v) < 0)
                 {
                     latestVersion = v;
+                    latestIndex = i;
                 }
             }
-            // Version.ToString drops unspecified components, so a subkey like "10.00" comes back
-            // as "10.0". The help folder lookup then uses that normalized text.
-            return latestVersion.ToString();
+            // The installed subkey text is returned, not Version.ToString, which would turn a
+            // subkey like "10.00" into "10.0" that the help folder lookup cannot find.
+            return gridVersions[latestIndex];
         }
 
         public static string GetHelpViewerExePathFromIgridVersion(string gridVersion)
