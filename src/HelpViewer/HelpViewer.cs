@@ -110,9 +110,9 @@ namespace EvteRio.HelpViewer
         private IntPtr pData;
 
         /// <summary>
-        /// ulong makes this field 8 bytes wide regardless of process bitness.
+        /// uint makes this field 4 bytes wide regardless of process bitness.
         /// </summary>
-        private ulong cbData;
+        private uint cbData;
     }
 
     /// <summary>
