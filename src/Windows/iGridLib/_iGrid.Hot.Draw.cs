@@ -1055,7 +1055,8 @@ namespace EvteRio.Windows.iGridLib
 
                 GridLineParams gridLineParams = GetGridLineStyleParams(fVGridLinesStyle, null);
                 int lineX2 = curColX2 + (rightToLeft ? gridLineParams.Width : rowHdrWidth) - gridLineParams.PenOffset;
-                g.DrawLine(gridLineParams.Pen, lineX2, curColBottomY2, lineX2, curColBottomY2 + colHeight + gridLineParams.PenExtra);
+                if (gridLineParams.Visible)
+                    g.DrawLine(gridLineParams.Pen, lineX2, curColBottomY2, lineX2, curColBottomY2 + colHeight + gridLineParams.PenExtra);
                 if (gridLineParams.Pen != null)
                     gridLineParams.Pen.Dispose();
                 // The contents are narrowed by the vertical line only when grid lines are visible.
