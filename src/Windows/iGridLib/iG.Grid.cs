@@ -249,7 +249,7 @@ namespace EvteRio.Windows.iGridLib
                                 if (fSortByLevels)
                                 {
                                     int sortedCount;
-                                    SortNormalRowsHierarchically(curBeg, ind - curBeg, GetRowDataInternal(curBeg).Level, out sortedCount, map, lastMap, hierarchicalRowNavigatorComparer, compNormalRows);
+                                    SortNormalRowsHierarchically(curBeg, ind - curBeg, GetRowDataInternal(rowIndex + curBeg).Level, out sortedCount, map, lastMap, hierarchicalRowNavigatorComparer, compNormalRows);
                                 }
                                 else
                                 {
