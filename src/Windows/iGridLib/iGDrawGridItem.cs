@@ -508,13 +508,13 @@ namespace EvteRio.Windows.iGridLib
             {
                 // The container saves the current transform and EndContainer restores it, so the
                 // horizontal mirror affects only the grip. ScaleTransform(-1, 1) with the
-                // translate prepended maps a point px to w - px.
+                // translate prepended maps a point px to 2 * newX + w - px.
                 GraphicsContainer g_c = null;
                 if (align == iGSizeBoxAlign.Left)
                 {
                     g_c = g.BeginContainer();
                     g.ScaleTransform(-1, 1);
-                    g.TranslateTransform(-w, 0);
+                    g.TranslateTransform(-(2 * newX + w), 0);
                 }
                 ControlPaint.DrawSizeGrip(g, backColor, newX, newY, w, h);
                 if (align == iGSizeBoxAlign.Left)
