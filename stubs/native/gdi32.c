@@ -59,6 +59,12 @@ void *CreateCompatibleDC(void *hdc)
     return NULL;
 }
 
+int DeleteDC(void *hdc)
+{
+    (void)hdc;
+    return 1;
+}
+
 /* NULL: no GDI bitmap exists here. */
 void *CreateCompatibleBitmap(void *hdc, int width, int height)
 {

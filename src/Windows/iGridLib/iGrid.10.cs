@@ -364,7 +364,7 @@ namespace EvteRio.Windows.iGridLib
 			{
 				// Both GDI handles are deleted even if painting throws, so no GDI objects leak on
 				// repeated paints.
-				iGNativeMethods.DeleteObject(bitmap);
+				iGNativeMethods.DeleteDC(bitmap);
 				iGNativeMethods.DeleteObject(dcImage);
 			}
 		}
