@@ -708,6 +708,8 @@ namespace EvteRio.Windows.iGridLib
 
 					for(int c = 0; c < dtColumnsCount; c++)
 					{
+						gridColsData[c] = -1;
+
 						if(!hasRowKeyCol || options.AddRowKeyCol || c != rowKeyIndex)
 						{
 							if(!hasRowLevelCol || options.AddRowLevelCol || c != rowLevelIndex)
