@@ -346,7 +346,7 @@ namespace EvteRio.Windows.iGridLib
             // after it.
             if (fMergedCellCountHorz > 0)
             {
-                if (firstColIndex > 1)
+                if (firstColIndex > 0)
                 {
                     for (int i = 0; i < fRowCount; i++)
                     {
