@@ -1250,6 +1250,7 @@ namespace EvteRio.Windows.iGridLib
       if (detected)
       {
         endColOrder = lastVisibleCol;
+        colData = fColDatas[fColIdxFromOrd[lastVisibleCol]];
         endX = colX;
         // In left-to-right mode colX is the right edge, so the width is taken off to get the end
         // column's left edge.
@@ -1297,6 +1298,7 @@ namespace EvteRio.Windows.iGridLib
       if (!detected)
         return;
 
+      rowData = GetRowDataInternal(endRow);
       endY = rowY - rowData.Height;
       endHeight = rowData.Height;
     }
