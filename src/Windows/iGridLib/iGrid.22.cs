@@ -330,6 +330,7 @@ namespace EvteRio.Windows.iGridLib
             int rowIndex = 0, colOrder = 0;
             if (FindLastCol(ref rowIndex, ref colOrder))
             {
+                colOrder = GetColOrder(colOrder);
                 IfMergedCellSetRowColToRoot(ref rowIndex, ref colOrder);
                 int colIndex = fColIdxFromOrd[colOrder];
                 if (CurCellRowColChangeRequestAccepted(rowIndex, colIndex, initiatedFromCode))
@@ -509,7 +510,7 @@ namespace EvteRio.Windows.iGridLib
                 // The candidate was redirected to a merged root that cannot be selected. Jump past
                 // all the columns it spans, and put back the row, because the redirection may have
                 // changed it to the root's row.
-                iGCellKindAsMerged rootCellKind = GetCellKindAsMerged(rowIndex, colOrder);
+                iGCellKindAsMerged rootCellKind = GetCellKindAsMerged(rowIndex, fColIdxFromOrd[colOrder]);
                 if (rootCellKind == iGCellKindAsMerged.MergedRoot)
                 {
                     iGCellData cellData = GetCellDataInternal(rowIndex, fColIdxFromOrd[colOrder]);
@@ -601,7 +602,7 @@ namespace EvteRio.Windows.iGridLib
                         // The row was redirected to a merged root that cannot be selected.
                         // rowIndex now holds the root row, so adding SpanRows - 1 skips every row
                         // the merged cell covers.
-                        iGCellKindAsMerged rootCellKind = GetCellKindAsMerged(rowIndex, colOrder);
+                        iGCellKindAsMerged rootCellKind = GetCellKindAsMerged(rowIndex, fColIdxFromOrd[colOrder]);
                         if (rootCellKind == iGCellKindAsMerged.MergedRoot)
                         {
                             iGCellData cellData = GetCellDataInternal(rowIndex, fColIdxFromOrd[colOrder]);
@@ -724,7 +725,7 @@ namespace EvteRio.Windows.iGridLib
                             {
                                 canSelect = true;
                                 newCurCellRowIndex = i;
-                                newCurCellColOrder = GetColIndex(colOrder);
+                                newCurCellColOrder = colOrder;
                             }
                             // IfMergedCellSetRowColToRoot may have moved i back to the root row of
                             // a merged cell. Restoring the row that was actually reached keeps the
