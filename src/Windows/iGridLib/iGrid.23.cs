@@ -530,7 +530,9 @@ namespace EvteRio.Windows.iGridLib
 				{
 					return false;
 				}
-				IfMergedCellSetRowColToRoot(ref rowIndex, ref colIndex);
+				int colOrder = GetColOrder(colIndex);
+				IfMergedCellSetRowColToRoot(ref rowIndex, ref colOrder);
+				colIndex = fColIdxFromOrd[colOrder];
 			}
 			else if (!CanSelectCell(rowIndex, GetColOrder(colIndex), false, false))
 			{
@@ -855,7 +857,7 @@ namespace EvteRio.Windows.iGridLib
 
 		public void SetCurCol(string colKey)
 		{
-			SetCurCol(ColKeyToIndex(colKey, true));
+			SetCurCol(ColKeyToIndex(colKey, true) - 1);
 		}
 
 		public void SetCurCol(int colIndex)
@@ -875,7 +877,7 @@ namespace EvteRio.Windows.iGridLib
 			}
 			else
 			{
-				rowIndex = GetRowIndexOfFirstCellToNavigateInCol(colIndex);
+				rowIndex = GetRowIndexOfFirstCellToNavigateInCol(colDispIndex);
 				if (rowIndex < 0)
 				{
 					rowIndex = 0;
