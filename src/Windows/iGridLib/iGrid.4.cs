@@ -57,9 +57,9 @@ namespace EvteRio.Windows.iGridLib {
             int effBorderWidth = GetEffectiveBorderWidth();
             bool vertScrollBarVisible, horzScrollBarVisible;
             GetScrollBarsVisible(out vertScrollBarVisible, out horzScrollBarVisible);
-            // The scroll bar height depends on whether the vertical bar is shown, so both
+            // The scroll bar height depends on whether the horizontal bar is shown, so both
             // visibilities are read first.
-            int hScrollBarHeight = GetHScrollBarHeight(vertScrollBarVisible);
+            int hScrollBarHeight = GetHScrollBarHeight(horzScrollBarVisible);
             return new Rectangle(left, top, fFrozenColsWidth, Height - top - hScrollBarHeight - effBorderWidth);
         }
 
