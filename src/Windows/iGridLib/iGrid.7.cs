@@ -696,7 +696,7 @@ namespace EvteRio.Windows.iGridLib
             iGPage page = fPages[rowNavigator.PageIndex];
             iGRowData oldValue = page.GetRowData(rowNavigator.RowIndex);
            
-            fRowKeys.SetItemKey(rowIndex, value.Key, oldValue.Key, fRowCount);
+
             
             // change GroupRowCount var
             if (!IsGroupRow(oldValue))
@@ -724,6 +724,8 @@ namespace EvteRio.Windows.iGridLib
                     fGroupRowCount--;
                 }
             }
+
+            fRowKeys.SetItemKey(rowIndex, value.Key, oldValue.Key, fRowCount);
 
             // fNotSortableRowCount counts rows whose Sortable is false, and it changes only when
             // the flag actually flips.
@@ -1388,14 +1390,14 @@ namespace EvteRio.Windows.iGridLib
                     object auxValue = dropDownControl.GetItemByValue(value, false);
 
                     // auxValue
-                    SetCellAuxValueAndInvalidateGrid(
+                    rowIndex = SetCellAuxValueAndInvalidateGrid(
                         rowIndex, colIndex, auxValue,
                         ensureVisible);
 
                     // imageIndex
                     if (auxValue != null)
                     {
-                        SetCellImageIndexAndInvalidateGrid(
+                        rowIndex = SetCellImageIndexAndInvalidateGrid(
                             rowIndex, colIndex,
                             dropDownControl.GetItemImageIndex(auxValue),
                             ensureVisible);
