@@ -290,7 +290,7 @@ namespace EvteRio.Windows.iGridLib
 			else
 			{
 				minColOrder = srcOrder;
-				newColIndex = this.fColIdxFromOrd[srcOrder + 1];
+				newColIndex = this.fColIdxFromOrd[srcOrder + count];
 			}
 			// Old-to-new root pairs are collected first so that one pass over the map can rewrite
 			// every cell.
@@ -779,7 +779,10 @@ namespace EvteRio.Windows.iGridLib
 			if(this.fLastVisibleColIndex < 0)
 				biggestOrigColOrderInRowText = -1;
 			else
+			{
 				biggestOrigColOrderInRowText = this.GetColOrder(this.fLastVisibleColIndex);
+				if(biggestOrigColOrderInRowText >= colOrder) biggestOrigColOrderInRowText += count;
+			}
 
 			this.fDefaultCells = (iGCellData[])iGArrayManager.ExtendArray(this.fDefaultCells, typeof(iGCellData), colBeforeIndex, count, this.fColCount, true);
 			// Existing indices at or after colBeforeIndex shift by count before the arrays are
