@@ -571,6 +571,10 @@ namespace EvteRio.Windows.iGridLib {
 				DoRowHeightEndChange(data.NewRowHeight);
 				fIsRowResizing = false;
 				return true;
+			} else if (!fImmediateRowResizing && fMouseData.State == iGControlState.Pressed && fMouseData.Area == iGMouseArea.RowResize) {
+				// Erases the line drawn on mouse down when no drag followed.
+				DrawHResizeLine(fMouseData.CellBounds.Y + ((iGResizeRowData)fMouseData.Tag).NewRowHeight - 1);
+				fMouseData.State = iGControlState.Normal;
 			}
 			return false;
 		}
@@ -593,9 +597,9 @@ namespace EvteRio.Windows.iGridLib {
 				int rowIndex = fMouseData.RowIndex;
 				int rowHeight = ((iGResizeRowData)fMouseData.Tag).BaseRowHeight;
 				EmptyMouse();
-				DoRowHeightStartChange(rowHeight);
+				OnRowHeightStartChange(new iGRowHeightEventArgs(rowIndex, rowHeight));
 				rowHeight = AutoHeightRow(rowIndex);
-				DoRowHeightEndChange(rowHeight);
+				OnRowHeightEndChange(new iGRowHeightEventArgs(rowIndex, rowHeight));
 			}
 		}
 
