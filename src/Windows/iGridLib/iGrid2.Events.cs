@@ -496,6 +496,7 @@ namespace EvteRio.Windows.iGridLib
                 // The first move of a press starts the resize. This raises ColWidthStartChange and
                 // stores the resize data in Tag.
                 BeginColResize();
+                if (fMouseData.IsEmpty) return;//{ User called UnselectAll in ColWidthStartChange }
                 fIsColResizing = true;
             }
 
