@@ -512,6 +512,8 @@ namespace EvteRio.HelpViewer.Tests
             }
             Assert.NotNull(created);
             CommonUtils.SetIgridHelpFolderInRegistry(viewerFolder, version);
+            // A newer version, whose subkey name is not the one Version prints, is the one taken.
+            CommonUtils.SetIgridHelpFolderInRegistry(viewerFolder, "11.00");
             try
             {
                 CommonUtils.CreateTempFolder();

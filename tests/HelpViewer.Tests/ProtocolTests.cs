@@ -114,6 +114,8 @@ namespace EvteRio.HelpViewer.Tests
                 expected = ms.ToArray();
             }
             Assert.Equal(expected, Fetch(new HVArchiveProtocol(), imageUrl));
+            // A zoomed picture is looked up by its name resolved against the topic's folder.
+            Assert.Equal("hvarc://html/sub/media/pic.png", CommonUtils.CombineUrl("hvarc://html/sub/alpha.htm", "media/pic.png"));
         }
 
         [Fact]

@@ -125,6 +125,26 @@ namespace iGridLib.Tests
         }
 
         [Fact]
+        public void EndAndPageDown_AfterAColumnIsMoved_StayInTheColumnShownLast()
+        {
+            using (iGrid grid = NewGrid())
+            {
+                grid.Cols.Count = 3;
+                grid.Rows.AddRange(50);
+                // As a header drag does: the first column is moved to the far right.
+                grid.MoveCols(1, 3, 1);
+                grid.SetCurCell(0, 1);
+
+                grid.PerformAction(iGActions.GoLastCol);
+                Assert.Equal(0, grid.CurCell.ColIndex);
+
+                grid.PerformAction(iGActions.GoNextPage);
+                Assert.True(grid.CurRow.Index > 0);
+                Assert.Equal(0, grid.CurCell.ColIndex);
+            }
+        }
+
+        [Fact]
         public void CurRowSetByProgram_RaisesCurRowChanged()
         {
             using (iGrid grid = NewGrid())
@@ -241,6 +261,13 @@ namespace iGridLib.Tests
                 Assert.Equal("Size", grid.Cols[1].Text);
                 Assert.Equal("b", grid.CellValues[1, "Name"]);
                 Assert.Equal(3, grid.CellValues[2, 1]);
+
+                // From a data reader, a key column that is not added only keys the rows.
+                grid.RowTextCol.Key = "RowText";
+                grid.FillWithData(table.CreateDataReader(), false, "Name", false, null, false, false);
+                Assert.Single(grid.Cols);
+                Assert.Equal(2, grid.Cells["b", "Size"].Value);
+                Assert.Null(grid.CellValues[1, "RowText"]);
             }
         }
     }

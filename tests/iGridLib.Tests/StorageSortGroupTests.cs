@@ -91,6 +91,25 @@ namespace iGridLib.Tests
                 Assert.Equal(new[] { 0, 1, 0, 1, 1 },
                     new[] { grid.Rows[0].Level, grid.Rows[1].Level, grid.Rows[2].Level, grid.Rows[3].Level, grid.Rows[4].Level });
             }
+
+            // Below a frozen row, a row that is not sortable parts the runs; the children after it
+            // are sorted at their own level.
+            using (iGrid grid = CreateGrid(1,
+                new object[] { "f" }, new object[] { "b" }, new object[] { "a" }, new object[] { "p" }, new object[] { "z" }, new object[] { "y" }))
+            {
+                grid.FrozenArea.RowCount = 1;
+                iGRowData data = grid.GetRowData(3);
+                data.Sortable = false;
+                grid.SetRowData(3, data);
+                grid.Rows[4].Level = 1;
+                grid.Rows[5].Level = 1;
+
+                grid.SortByLevels = true;
+                grid.SortObject.Add(0, iGSortOrder.Ascending, iGSortType.ByValue);
+                grid.Sort();
+
+                Assert.Equal(new object[] { "f", "a", "b", "p", "y", "z" }, ColValues(grid, 0));
+            }
         }
 
         [Fact]
