@@ -335,15 +335,15 @@ namespace EvteRio.Windows.iGridLib
 
 		private void DrawTransparent(Graphics g, Rectangle bounds, ImageAttributes attributes, iGDrawTransparentDelegate paint)
 		{
-			IntPtr dcImage;
 			IntPtr bitmap;
+			IntPtr memoryDC;
 			// The HDC is released before g is used again, because a Graphics cannot draw while its
 			// HDC is held.
 			IntPtr g1Hdc = g.GetHdc();
 			try
 			{
-				dcImage = iGNativeMethods.CreateCompatibleBitmap(g1Hdc, bounds.Width, bounds.Height);
-				bitmap = iGNativeMethods.CreateCompatibleDC(g1Hdc);
+				bitmap = iGNativeMethods.CreateCompatibleBitmap(g1Hdc, bounds.Width, bounds.Height);
+				memoryDC = iGNativeMethods.CreateCompatibleDC(g1Hdc);
 			}
 			finally
 			{
@@ -351,21 +351,21 @@ namespace EvteRio.Windows.iGridLib
 			}
 			try
 			{
-				iGNativeMethods.SelectObject(bitmap, dcImage);
+				iGNativeMethods.SelectObject(memoryDC, bitmap);
 				// The paint delegate draws at 0,0 because the offscreen surface is the size of the
 				// bounds, not the whole control.
-				using (Graphics gBitmap = Graphics.FromHdc(bitmap))
+				using (Graphics gBitmap = Graphics.FromHdc(memoryDC))
 					paint(gBitmap, 0, 0);
 				// transparent draw
-				using (Image image = Image.FromHbitmap(dcImage))
+				using (Image image = Image.FromHbitmap(bitmap))
 					g.DrawImage(image, bounds, 0, 0, bounds.Width, bounds.Height, GraphicsUnit.Pixel, attributes);
 			}
 			finally
 			{
 				// Both GDI handles are deleted even if painting throws, so no GDI objects leak on
 				// repeated paints.
-				iGNativeMethods.DeleteDC(bitmap);
-				iGNativeMethods.DeleteObject(dcImage);
+				iGNativeMethods.DeleteDC(memoryDC);
+				iGNativeMethods.DeleteObject(bitmap);
 			}
 		}
 	}
