@@ -925,7 +925,7 @@ namespace EvteRio.Windows.iGridLib
                 // it, the current cell stays where it is.
                 if (!fCurCell.IsEmpty && !fDefaultAutoGroupRowExpanded)
                 {
-                    int first = FindTopLevelAutoGrouRow(fCurCell.RowIndex);
+                    int first = FindTopLevelAutoGroupRow(fCurCell.RowIndex);
                     if (first >= 0)
                     {
                         // relocate CurCell to TopLevel row and column 0
@@ -946,7 +946,7 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
-        private int FindTopLevelAutoGrouRow(int rowIndex)
+        private int FindTopLevelAutoGroupRow(int rowIndex)
         {
             // Scans upward from rowIndex and returns -1 when no level 0 group row lies at or above
             // it.
@@ -1211,7 +1211,7 @@ namespace EvteRio.Windows.iGridLib
 
         private Rectangle GetCellsAndRowHeaderAreaBounds(bool includeRowHdr, bool rightToLeft)
         {
-            Rectangle r = GetCellsAndRowHeaderAreaBounds_NoRighToLeft(includeRowHdr);
+            Rectangle r = GetCellsAndRowHeaderAreaBounds_NoRightToLeft(includeRowHdr);
             if (rightToLeft)
             {
                 // Mirrors the rectangle across the control: with Width 500, X 40 and a width of
@@ -1221,13 +1221,13 @@ namespace EvteRio.Windows.iGridLib
             return r;
         }
 
-        private Rectangle GetCellsAndRowHeaderAreaBounds_NoRighToLeft(bool includeRowHdr)
+        private Rectangle GetCellsAndRowHeaderAreaBounds_NoRightToLeft(bool includeRowHdr)
         {
             int bw = GetEffectiveBorderWidth();
             int canvasLeft;
             if (includeRowHdr)
             {
-                canvasLeft = GetRowHeaderAreaLeft_NoRighToLeft();
+                canvasLeft = GetRowHeaderAreaLeft_NoRightToLeft();
             }
             else
             {

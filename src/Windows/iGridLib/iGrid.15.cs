@@ -546,7 +546,7 @@ namespace EvteRio.Windows.iGridLib
 			// Row -1 is a column header. Only cells raise RequestAutoCompleteControl, where the
 			// host may swap the control or return null to disable auto-complete.
 			if(rowIndex != -1)
-				fAutoCompleteControl = DoRequestAutoCompleteContorol(rowIndex, colIndex, fAutoCompleteControl);
+				fAutoCompleteControl = DoRequestAutoCompleteControl(rowIndex, colIndex, fAutoCompleteControl);
 
 			if(fAutoCompleteControl == null)
 				return;
@@ -1067,7 +1067,7 @@ namespace EvteRio.Windows.iGridLib
 			if(RequestAutoCompleteControl != null)
 				RequestAutoCompleteControl(this, e);
 		}
-		private IiGAutoCompleteControl DoRequestAutoCompleteContorol(int rowIndex, int colIndex,
+		private IiGAutoCompleteControl DoRequestAutoCompleteControl(int rowIndex, int colIndex,
 			IiGAutoCompleteControl control)
 		{
 			iGRequestAutoCompleteControlEventArgs args = new iGRequestAutoCompleteControlEventArgs(rowIndex, colIndex - 1, control);

@@ -292,7 +292,7 @@ namespace EvteRio.Windows.iGridLib {
     }
 
     private int GetRowHeaderAreaLeft(bool rightToLeft) {
-      int left = GetRowHeaderAreaLeft_NoRighToLeft();
+      int left = GetRowHeaderAreaLeft_NoRightToLeft();
 
       if (rightToLeft) {
         // The left edge is mirrored across the grid width. Example: Width 500, border 2, header
@@ -307,7 +307,7 @@ namespace EvteRio.Windows.iGridLib {
     /// <summary>
     /// Without right-to-left the header starts just inside the left border.
     /// </summary>
-    private int GetRowHeaderAreaLeft_NoRighToLeft() {
+    private int GetRowHeaderAreaLeft_NoRightToLeft() {
       return GetEffectiveBorderWidth();
     }
 
@@ -618,7 +618,7 @@ namespace EvteRio.Windows.iGridLib {
 
       // Clearing this makes IsScrollableHorz and CanScrollHorz return false until the bar is set
       // up again.
-      fAreCellsSrollableHorz = false;
+      fAreCellsScrollableHorz = false;
     }
 
     private void HideVScrollBar() {
@@ -632,7 +632,7 @@ namespace EvteRio.Windows.iGridLib {
 
       // Clearing this makes IsScrollableVert and CanScrollVert return false until the bar is set
       // up again.
-      fAreCellsSrollableVert = false;
+      fAreCellsScrollableVert = false;
     }
 
     private void SetHScrollBarValue(int value, bool prohibitNativeScrollWindow) {
@@ -649,11 +649,11 @@ namespace EvteRio.Windows.iGridLib {
     }
 
     private bool IsScrollableVert() {
-      return fAreCellsSrollableVert;
+      return fAreCellsScrollableVert;
     }
 
     private bool IsScrollableHorz() {
-      return fAreCellsSrollableHorz;
+      return fAreCellsScrollableHorz;
     }
 
     /// <summary>
@@ -661,11 +661,11 @@ namespace EvteRio.Windows.iGridLib {
     /// IsScrollableVert ignores the enabled state.
     /// </summary>
     private bool CanScrollVert() {
-      return fAreCellsSrollableVert && fVScrollBar.Enabled;
+      return fAreCellsScrollableVert && fVScrollBar.Enabled;
     }
 
     private bool CanScrollHorz() {
-      return fAreCellsSrollableHorz && fHScrollBar.Enabled;
+      return fAreCellsScrollableHorz && fHScrollBar.Enabled;
     }
 
     internal void GetScrollBarsVisible(out bool hScrollVisible, out bool vScrollVisible) {

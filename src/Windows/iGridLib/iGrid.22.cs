@@ -205,7 +205,7 @@ namespace EvteRio.Windows.iGridLib
 
             //checking for the cell visibility in client area
             if (!IsCellInClientScrollableArea(rowIndex, colOrder,
-                !CanScrollVert() && fAreCellsSrollableVert, !CanScrollHorz() && fAreCellsSrollableHorz)) return false;
+                !CanScrollVert() && fAreCellsScrollableVert, !CanScrollHorz() && fAreCellsScrollableHorz)) return false;
 
             return true;
         }

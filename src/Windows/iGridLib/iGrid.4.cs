@@ -38,7 +38,7 @@ namespace EvteRio.Windows.iGridLib {
         /// gives X 130, width 280.
         /// </summary>
         private Rectangle GetNonFrozenCellsAreaBounds_NoRightToLeft() {
-            Rectangle rect = GetCellsAndRowHeaderAreaBounds_NoRighToLeft(false);
+            Rectangle rect = GetCellsAndRowHeaderAreaBounds_NoRightToLeft(false);
             rect.X += fFrozenColsWidth;
             rect.Width -= fFrozenColsWidth;
             rect.Y += fFrozenRowsHeight;

@@ -124,7 +124,7 @@ namespace EvteRio.Windows.iGridLib
         private Rectangle GetColumnHeadersAreaBoundsNoRowHdr(bool rightToLeft)
         {
             Rectangle r = this.GetColumnHeadersAreaBounds_NoRightToLeft();
-            int left = this.GetRowHeaderAreaLeft_NoRighToLeft();
+            int left = this.GetRowHeaderAreaLeft_NoRightToLeft();
             int right = left + fRowHeader.EffectiveWidth();
             // The width is reduced by the distance from the area's left edge to the row header's
             // right edge, so the right edge stays fixed.
@@ -139,7 +139,7 @@ namespace EvteRio.Windows.iGridLib
         private Rectangle GetColumnHeadersAreaBounds_NoRightToLeft()
         {
             int bw = GetEffectiveBorderWidth();
-            int left = this.GetRowHeaderAreaLeft_NoRighToLeft();
+            int left = this.GetRowHeaderAreaLeft_NoRightToLeft();
             int top = this.GetColumnHeaderAreaTopEdge();
             int width = Width - bw - left;
             // The height is clipped to the space left below the top edge, so a short control does

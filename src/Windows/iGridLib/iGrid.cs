@@ -15,7 +15,7 @@ namespace EvteRio.Windows.iGridLib {
 
 		#region Disposing
 
-		private void DisposePixelsFontsForPrinting() {
+		private void DisposePixelFontsForPrinting() {
 			foreach (KeyValuePair<Font, Font> fontKV in fPixelFontsForPrinting) {
 				fontKV.Value.Dispose();
 			}

@@ -117,10 +117,10 @@ namespace EvteRio.Windows.iGridLib
             {
                 // First-row tracking is reset only on the change from not scrollable to
                 // scrollable, because the adjusters walk from those values.
-                if (!fAreCellsSrollableVert)
+                if (!fAreCellsScrollableVert)
                 {
                     NullViewportFirstRowVars();
-                    fAreCellsSrollableVert = true;
+                    fAreCellsScrollableVert = true;
                 }
                 fVScrollBar.Maximum = scrollableRowsHeight - 1;
                 fVScrollBar.LargeChange = scrollableAreaHeight;
@@ -139,7 +139,7 @@ namespace EvteRio.Windows.iGridLib
                 // Top is set before layout because LayoutVScrollBar derives the height from it.
                 fVScrollBar.Top = borderSize;
                 LayoutVScrollBar(borderSize, hScrollBarVisible);
-                fVScrollBar.Locked = fVScrollBar.LargeChange == 0 || !fAreCellsSrollableVert;
+                fVScrollBar.Locked = fVScrollBar.LargeChange == 0 || !fAreCellsScrollableVert;
                 SetVScrollBarVisible(true);
             }
             else
@@ -162,7 +162,7 @@ namespace EvteRio.Windows.iGridLib
             {
                 // Unlike the vertical case, the flag is set without resetting anything, because no
                 // first-column tracking is kept here.
-                fAreCellsSrollableHorz = true;
+                fAreCellsScrollableHorz = true;
                 fHScrollBar.Maximum = scrollableColsWidth - 1;
                 fHScrollBar.LargeChange = scrollableAreaWidth;
                 if(fHScrollBar.Value > maxValue)
@@ -180,7 +180,7 @@ namespace EvteRio.Windows.iGridLib
                 else
                     fHScrollBar.Left = borderSize;
                 LayoutHScrollBar(borderSize, vScrollBarVisible);
-                fHScrollBar.Locked = fHScrollBar.LargeChange == 0 || !fAreCellsSrollableHorz;
+                fHScrollBar.Locked = fHScrollBar.LargeChange == 0 || !fAreCellsScrollableHorz;
                 SetHScrollBarVisible(true);
             }
             else

@@ -1260,7 +1260,7 @@ namespace EvteRio.Windows.iGridLib {
                             // If the rectangle starts in frozen columns while cells scroll
                             // horizontally, its width is reduced by the scroll offset, which is
                             // hidden under the frozen columns.
-                            if (fAreCellsSrollableHorz && focusRectStartsScrolled == false) {
+                            if (fAreCellsScrollableHorz && focusRectStartsScrolled == false) {
                                 mergedCell_DeltaWidth -= fHScrollBar.Value;
                             }
                             int tmp_lastVisibleColOrder = Math.Min(selectableColLast,
