@@ -1360,12 +1360,12 @@ namespace EvteRio.HelpViewer {
                 // elements are never descended into. When these links are not allowed they become
                 // a plain <b> with the same content; otherwise they stay as written.
                 case "mshelp:link":
-                    if (!CfgTopicAllowMSHelpLinks) ConvertHelpHtml_CheckAhylperlinkNode(ref context, ref nodeContext);
+                    if (!CfgTopicAllowMSHelpLinks) ConvertHelpHtml_CheckMsHelpLinkNode(ref context, ref nodeContext);
                     return true;
                 // Anchors only lose onclick and target. Their content is not visited, so images or
                 // hidden classes nested inside a link are left alone.
                 case "a":
-                    if (ConvertHelpHtml_CheckMsHelpLinkNode(ref nodeContext)) Result = true;
+                    if (ConvertHelpHtml_CheckAnchorNode(ref nodeContext)) Result = true;
                     return Result;
                 // Script and link elements are passed over untouched, children included.
                 case "script":
@@ -1433,7 +1433,7 @@ namespace EvteRio.HelpViewer {
             parentNode.ReplaceChild(dummyNode, nodeContext.xnode);
         }
 
-        static void ConvertHelpHtml_CheckAhylperlinkNode(ref HtmlConvertContext context, ref HtmlNodeContext nodeContext) {
+        static void ConvertHelpHtml_CheckMsHelpLinkNode(ref HtmlConvertContext context, ref HtmlNodeContext nodeContext) {
             ConvertHelpHtml_RemoveHyperlinkNodes(ref context, ref nodeContext);
         }
 
@@ -1476,7 +1476,7 @@ namespace EvteRio.HelpViewer {
             return false;
         }
 
-        static bool ConvertHelpHtml_CheckMsHelpLinkNode(ref HtmlNodeContext nodeContext) {
+        static bool ConvertHelpHtml_CheckAnchorNode(ref HtmlNodeContext nodeContext) {
             bool Result1 = CommonUtils.RemoveXmlNodeAttr(nodeContext.xnode, "onclick");
             bool Result2 = CommonUtils.RemoveXmlNodeAttr(nodeContext.xnode, "target");
             return Result1 || Result2;
