@@ -599,16 +599,16 @@ public partial class iGrid : Control, ISupportInitialize
             {
                 // The glyph color comes from the section painter passed in, not from the plain or
                 // custom painter chosen for the background.
-                Color brush;
+                Color glyphColor;
                 if (buttonState == iGControlState.Disabled)
                 {
-                    brush = controlPaint.ControlsDisabledForeColor;
+                    glyphColor = controlPaint.ControlsDisabledForeColor;
                 }
                 else
                 {
-                    brush = controlPaint.ControlsForeColor;
+                    glyphColor = controlPaint.ControlsForeColor;
                 }
-                iGDrawGridItem.DrawEllipsisGlyph(g, brush, buttonBounds.X, buttonBounds.Y, buttonBounds.Width, buttonBounds.Height);
+                iGDrawGridItem.DrawEllipsisGlyph(g, glyphColor, buttonBounds.X, buttonBounds.Y, buttonBounds.Width, buttonBounds.Height);
             }
             else
             {
@@ -858,66 +858,66 @@ public partial class iGrid : Control, ISupportInitialize
         int cellX, int cellY, int cellWidth, int cellHeight, out Rectangle treeButtonBounds)
     {
         treeButtonBounds = Rectangle.Empty;
-        bool firstVisibleCol;
+        bool firstVisibleColOrTreeCol;
         // Group rows span the cells area, so any column order they report holds the button. In
         // other rows it lives only in the tree column, or in the first visible column if no tree
         // column is set.
         if (IsTreeColSpecified())
         {
-            firstVisibleCol = IsTreeCol(GetColIndex(colOrder));
+            firstVisibleColOrTreeCol = IsTreeCol(GetColIndex(colOrder));
         }
         else
         {
-            firstVisibleCol = GetFirstVisibleColOrder() == colOrder;
+            firstVisibleColOrTreeCol = GetFirstVisibleColOrder() == colOrder;
         }
-        if (!firstVisibleCol && !IsGroupRow(rowDataType))
+        if (!firstVisibleColOrTreeCol && !IsGroupRow(rowDataType))
         {
             return false;
         }
 
         bool rightToLeft = RightToLeft == RightToLeft.Yes;
-        int evenCellsX, evenCellsWidth;
+        int buttonCellX, buttonCellWidth;
         // Group rows whose content does not scroll span the cells area, indented by level. With
         // the area at x 20, level 2 and an indent of 16, x is 52. The width is the smaller of the
         // visible columns plus group area and the area width, minus 32.
         if (IsGroupRow(rowDataType) && !IsGroupRowContentScrollable())
         {
-            Rectangle rowHdrCellsArea = GetCellsAreaBoundsNoRowHdr(rightToLeft);
-            evenCellsWidth = Math.Min(fVisibleColsWidthPlusGroupObjectLevelArea, rowHdrCellsArea.Width)
+            Rectangle cellsArea = GetCellsAreaBoundsNoRowHdr(rightToLeft);
+            buttonCellWidth = Math.Min(fVisibleColsWidthPlusGroupObjectLevelArea, cellsArea.Width)
                               - rowDataLevel * fLevelIndent;
             if (rightToLeft)
             {
                 // In right-to-left layout the level indent is measured from the right edge.
-                evenCellsX = rowHdrCellsArea.Right - rowDataLevel * fLevelIndent - evenCellsWidth;
+                buttonCellX = cellsArea.Right - rowDataLevel * fLevelIndent - buttonCellWidth;
             }
             else
             {
-                evenCellsX = rowHdrCellsArea.X + rowDataLevel * fLevelIndent;
+                buttonCellX = cellsArea.X + rowDataLevel * fLevelIndent;
             }
         }
         else
         {
-            evenCellsX = cellX;
-            evenCellsWidth = cellWidth;
+            buttonCellX = cellX;
+            buttonCellWidth = cellWidth;
         }
 
         int cellYWithoutGridLines = cellY;
         int cellHeightWithoutGridLines = cellHeight;
         iGColDisposition colDisposition = GetColDisposition(colOrder);
-        bool allowAboveRowText = colDisposition == iGColDisposition.AboveRowText; 
-        int evenCellVerticalGridLineWidth = GetColVGridLineWidth(colOrder, colDisposition, rowDataType != iGRowType.AutoGroupRow);
-        int cellWidthWithoutGridLines = evenCellsWidth - evenCellVerticalGridLineWidth;
+        bool aboveRowText = colDisposition == iGColDisposition.AboveRowText; 
+        int vGridLineWidth = GetColVGridLineWidth(colOrder, colDisposition, rowDataType != iGRowType.AutoGroupRow);
+        int cellWidthWithoutGridLines = buttonCellWidth - vGridLineWidth;
         if (rightToLeft)
         {
             // In right-to-left layout the vertical grid line is on the left, so x moves past it.
             // In left-to-right layout only the width shrinks.
-            evenCellsX += evenCellVerticalGridLineWidth;
+            buttonCellX += vGridLineWidth;
         }
-        int evenCellHorizontalGridLineWidth = GetCellHGridLineWidth(rowIndex, rowDataType != iGRowType.AutoGroupRow, allowAboveRowText);
+        int hGridLineWidth = GetCellHGridLineWidth(rowIndex, rowDataType != iGRowType.AutoGroupRow, aboveRowText);
         // The horizontal grid line is taken from the bottom, so y stays the same.
-        cellHeightWithoutGridLines -= evenCellHorizontalGridLineWidth;
+        cellHeightWithoutGridLines -= hGridLineWidth;
 
-        treeButtonBounds = GetTreeButtonBounds(evenCellsX, cellYWithoutGridLines, cellWidthWithoutGridLines, cellHeightWithoutGridLines, rightToLeft);
+        treeButtonBounds = GetTreeButtonBounds(buttonCellX, cellYWithoutGridLines, cellWidthWithoutGridLines, cellHeightWithoutGridLines, rightToLeft);
 
         return treeButtonBounds.Contains(x, y);
     }
@@ -998,7 +998,7 @@ public partial class iGrid : Control, ISupportInitialize
         {
             return iGElemControl.None;
         }
-        iGStyleBase cellStyleX;
+        iGStyleBase cellStyle;
         iGRowData dataRow = new iGRowData();
         iGStyleBase rowStyle = null;
         iGStyleBase colStyle;
@@ -1026,17 +1026,17 @@ public partial class iGrid : Control, ISupportInitialize
         switch (gridSection)
         {
             case iGGridSection.Header:
-                cellStyleX = GetColHdrDataInternal(rowIndex, colIndex).Style;
+                cellStyle = GetColHdrDataInternal(rowIndex, colIndex).Style;
                 colStyle = GetColData(colIndex).ColHdrStyle;
-                drawType = GetPropFromStyles_DrawType(cellStyleX, null, colStyle);
-                drawTypeFlags = GetPropFromStyles_DrawTypeFlags(cellStyleX, null, colStyle);
-                imageAlign = GetPropFromStyles_ImageAlign(cellStyleX, null, colStyle);
-                contentsIndent = GetPropFromStyles_ContentIndent(cellStyleX, null, colStyle);
+                drawType = GetPropFromStyles_DrawType(cellStyle, null, colStyle);
+                drawTypeFlags = GetPropFromStyles_DrawTypeFlags(cellStyle, null, colStyle);
+                imageAlign = GetPropFromStyles_ImageAlign(cellStyle, null, colStyle);
+                contentsIndent = GetPropFromStyles_ContentIndent(cellStyle, null, colStyle);
                 if (rightToLeft)
                 {
                     contentsIndent = iGAligner.RtlTranslateIndent(contentsIndent);
                 }
-                dropDownControl = GetPropFromStyles_DropDownControl(cellStyleX, null, colStyle);
+                dropDownControl = GetPropFromStyles_DropDownControl(cellStyle, null, colStyle);
                 // Header cells are never treated as current or read-only here. Buttons always show
                 // in headers anyway.
                 isCurRow = false;
@@ -1044,22 +1044,22 @@ public partial class iGrid : Control, ISupportInitialize
                 isReadOnly = false;
                 break;
             case iGGridSection.Cells:
-                cellStyleX = GetCellDataInternal(rowIndex, colIndex).Style;
+                cellStyle = GetCellDataInternal(rowIndex, colIndex).Style;
                 dataRow = GetRowDataInternal(rowIndex);
                 rowStyle = dataRow.CellStyle;
                 colStyle = fColDatas[colIndex].CellStyle;
-                drawType = GetPropFromStyles_DrawType(cellStyleX, rowStyle, colStyle);
-                drawTypeFlags = GetPropFromStyles_DrawTypeFlags(cellStyleX, rowStyle, colStyle);
-                imageAlign = GetPropFromStyles_ImageAlign(cellStyleX, rowStyle, colStyle);
-                contentsIndent = GetPropFromStyles_ContentIndent(cellStyleX, rowStyle, colStyle);
+                drawType = GetPropFromStyles_DrawType(cellStyle, rowStyle, colStyle);
+                drawTypeFlags = GetPropFromStyles_DrawTypeFlags(cellStyle, rowStyle, colStyle);
+                imageAlign = GetPropFromStyles_ImageAlign(cellStyle, rowStyle, colStyle);
+                contentsIndent = GetPropFromStyles_ContentIndent(cellStyle, rowStyle, colStyle);
                 if (rightToLeft)
                 {
                     contentsIndent = iGAligner.RtlTranslateIndent(contentsIndent);
                 }
-                dropDownControl = GetPropFromStyles_DropDownControl(cellStyleX, rowStyle, colStyle);
+                dropDownControl = GetPropFromStyles_DropDownControl(cellStyle, rowStyle, colStyle);
                 // The casts require the cell, row and column styles to be iGCellStyle. A null row
                 // style passes the cast.
-                GetCellCurrentAndReadOnlyStatuses(rowIndex, colIndex, (iGCellStyle)cellStyleX, (iGCellStyle)rowStyle, (iGCellStyle)colStyle,
+                GetCellCurrentAndReadOnlyStatuses(rowIndex, colIndex, (iGCellStyle)cellStyle, (iGCellStyle)rowStyle, (iGCellStyle)colStyle,
                     out isCurRow, out isCurCell, out isReadOnly);
                 break;
             case iGGridSection.Footer:
