@@ -92,7 +92,7 @@ namespace EvteRio.Windows.iGridLib
 		/// </param>
 		public void FillWithData(Object dataSource)
 		{
-			iGFillWithDataOptions options = new iGFillWithDataOptions {};
+			iGFillWithDataOptions options = new iGFillWithDataOptions();
 			FillWithData(dataSource, options);
 		}
 
@@ -295,7 +295,7 @@ namespace EvteRio.Windows.iGridLib
 		/// falls into the left-aligned branch. ReadOnly is always set to True or False, never left
 		/// to inherit.
 		/// </summary>
-		private void FillWithData_SetColumnParams(iGCol col, Type type, String name, String caption, Boolean @readonly, Object defautlValue)
+		private void FillWithData_SetColumnParams(iGCol col, Type type, String name, String caption, Boolean @readonly, Object defaultValue)
 		{
 			col.Text = caption;
 			col.Key  = name;
@@ -328,7 +328,7 @@ namespace EvteRio.Windows.iGridLib
 			}
 
 			col.CellStyle.ValueType   = type;
-			col.DefaultCellValue      = defautlValue;
+			col.DefaultCellValue      = defaultValue;
 
 			if (@readonly)
 			{
@@ -507,11 +507,11 @@ namespace EvteRio.Windows.iGridLib
 				// Columns are matched by key, which was set from the data column name, so this
 				// works for both new and reused column sets. A negative index means no matching
 				// grid column, and that value is skipped.
-				int[] gridColsData = new Int32[dataTable.Columns.Count];
+				int[] gridColIndices = new Int32[dataTable.Columns.Count];
 
 				for(int c = (dataTable.Columns.Count - 1); c >= 0; c--)
 				{
-					gridColsData[c] = ColKeyToIndex(dataTable.Columns[c].ColumnName, false);
+					gridColIndices[c] = ColKeyToIndex(dataTable.Columns[c].ColumnName, false);
 				}
 
 				if(dataRowCount > 0)
@@ -528,9 +528,9 @@ namespace EvteRio.Windows.iGridLib
 
 						for(int c = (dataTable.Columns.Count - 1); c >= 0; c--)
 						{
-							if(gridColsData[c] >= 0)
+							if(gridColIndices[c] >= 0)
 							{
-								SetCellValueAndInvalidateGrid(gridRowIndex, gridColsData[c], row[c], false, true, false);
+								SetCellValueAndInvalidateGrid(gridRowIndex, gridColIndices[c], row[c], false, true, false);
 							}
 
 							if(hasRowKeyCol)
@@ -672,7 +672,7 @@ namespace EvteRio.Windows.iGridLib
 					}
 				}
 
-				int[] gridColsData = new Int32[ dtColumnsCount ];
+				int[] gridColIndices = new Int32[ dtColumnsCount ];
 
 				if((!options.AppendRows) && (!options.UseCurColSet))
 				{
@@ -708,7 +708,7 @@ namespace EvteRio.Windows.iGridLib
 
 					for(int c = 0; c < dtColumnsCount; c++)
 					{
-						gridColsData[c] = -1;
+						gridColIndices[c] = -1;
 
 						if(!hasRowKeyCol || options.AddRowKeyCol || c != rowKeyIndex)
 						{
@@ -740,7 +740,7 @@ namespace EvteRio.Windows.iGridLib
 									iGridColIndex--;
 								}
 
-								gridColsData[c] = iGridColIndex + 1;
+								gridColIndices[c] = iGridColIndex + 1;
 
 								FillWithData_SetColumnParams(Cols[iGridColIndex], dtColumn["DataType"] as Type, dtColumn["ColumnName"] as String, dtColumn["ColumnName"] as String, (bool)dtColumn["IsReadOnly"], null);
 							}
@@ -753,7 +753,7 @@ namespace EvteRio.Windows.iGridLib
 					{
 						// When reusing or appending, result columns are matched to existing grid
 						// columns by key. A negative index means the value is skipped.
-						gridColsData[c] = ColKeyToIndex(dataTable.Rows[c]["ColumnName"] as String, false);
+						gridColIndices[c] = ColKeyToIndex(dataTable.Rows[c]["ColumnName"] as String, false);
 					}
 				}
 
@@ -792,9 +792,9 @@ namespace EvteRio.Windows.iGridLib
 
 							for(int c = 0; c < dtColumnsCount; c++)
 							{
-								if(gridColsData[c] >= 0)
+								if(gridColIndices[c] >= 0)
 								{
-									SetCellValueAndInvalidateGrid(gridRowIndex, gridColsData[c], data[c], false, true, false);
+									SetCellValueAndInvalidateGrid(gridRowIndex, gridColIndices[c], data[c], false, true, false);
 								}
 
 								if(hasRowKeyCol)
