@@ -333,13 +333,13 @@ namespace EvteRio.Windows.iGridLib
             int? prevColIndex = null;
             if (srcOrder > 0)
             {
-                prevColIndex = new int?(fColIdxFromOrd[srcOrder - 1]);
+                prevColIndex = fColIdxFromOrd[srcOrder - 1];
             }
             int lastColIndex = fColIdxFromOrd[srcOrder + srcCount - 1];
             int? nextColIndex = null;
             if (srcOrder + srcCount < fColCount)
             {
-                nextColIndex = new int?(fColIdxFromOrd[srcOrder + srcCount]);
+                nextColIndex = fColIdxFromOrd[srcOrder + srcCount];
             }
             // A cell with negative SpanCols is covered by a merge from its left. Moving the block
             // would split that merge if it covers the block's first column or the column just
@@ -919,7 +919,7 @@ namespace EvteRio.Windows.iGridLib
             iGCellNavigator prevCurCell = fCurCell;
             bool navigated = false;
             // Shift extends the selection only in the multi-select modes.
-            bool firstShift = ((fSelectionMode == iGSelectionMode.MultiExtended || fSelectionMode == iGSelectionMode.MultiSimple) && shift);
+            bool skipGroupRows = ((fSelectionMode == iGSelectionMode.MultiExtended || fSelectionMode == iGSelectionMode.MultiSimple) && shift);
             switch (keyCode)
             {
                 case Keys.Return:
@@ -937,8 +937,8 @@ namespace EvteRio.Windows.iGridLib
                         }
                         if (!prevCurCell.IsEmpty)
                         {
-                            iGCellStyle style = GetCellDataInternal(prevCurCell.RowIndex, prevCurCell.ColIndex).Style;
-                            iGCellStyle cellStyle = fColDatas[prevCurCell.ColIndex].CellStyle;
+                            iGCellStyle cellStyle = GetCellDataInternal(prevCurCell.RowIndex, prevCurCell.ColIndex).Style;
+                            iGCellStyle colCellStyle = fColDatas[prevCurCell.ColIndex].CellStyle;
                             iGRowData rowData = GetRowDataInternal(prevCurCell.RowIndex);
                             // Enter on an expandable group row, or on a row in row mode with no
                             // current cell, toggles expansion instead of editing. The Before event
@@ -957,13 +957,13 @@ namespace EvteRio.Windows.iGridLib
                             }
                             else
                             {
-                                if (keyCode == Keys.F4 && !CanEditCellWithDropDown(style, rowData.CellStyle, cellStyle))
+                                if (keyCode == Keys.F4 && !CanEditCellWithDropDown(cellStyle, rowData.CellStyle, colCellStyle))
                                 {
                                     return false;
                                 }
                                 // Enter passes '\r' and F2/F4 pass '\0', so
                                 // StartEditCellOnKeyPress can tell them apart through keyCode.
-                                if (!StartEditCellOnKeyPress((char)(isReturn ? '\r' : '\0'), keyCode, style, rowData.CellStyle, cellStyle, true))
+                                if (!StartEditCellOnKeyPress(isReturn ? '\r' : '\0', keyCode, cellStyle, rowData.CellStyle, colCellStyle, true))
                                 {
                                     return false;
                                 }
@@ -1016,7 +1016,7 @@ namespace EvteRio.Windows.iGridLib
                             {
                                 if (fSelectionMode != iGSelectionMode.None)
                                 {
-                                    ActionPrevRow(false, firstShift);
+                                    ActionPrevRow(false, skipGroupRows);
                                     navigated = true;
                                 }
                             }
@@ -1049,7 +1049,7 @@ namespace EvteRio.Windows.iGridLib
                             {
                                 if (fSelectionMode != iGSelectionMode.None)
                                 {
-                                    ActionNextRow(false, firstShift);
+                                    ActionNextRow(false, skipGroupRows);
                                     navigated = true;
                                 }
                             }
@@ -1063,7 +1063,7 @@ namespace EvteRio.Windows.iGridLib
                 case Keys.Up:
                     if (fSelectionMode != iGSelectionMode.None)
                     {
-                        ActionPrevRow(false, firstShift);
+                        ActionPrevRow(false, skipGroupRows);
                         navigated = true;
                     }
                     else if (CanScrollVert())
@@ -1074,7 +1074,7 @@ namespace EvteRio.Windows.iGridLib
                 case Keys.Down:
                     if (fSelectionMode != iGSelectionMode.None)
                     {
-                        ActionNextRow(false, firstShift);
+                        ActionNextRow(false, skipGroupRows);
                         navigated = true;
                     }
                     else if (CanScrollVert())
@@ -1085,7 +1085,7 @@ namespace EvteRio.Windows.iGridLib
                 case Keys.Prior:
                     if (fSelectionMode != iGSelectionMode.None)
                     {
-                        ActionPrevPage(false, firstShift);
+                        ActionPrevPage(false, skipGroupRows);
                         navigated = true;
                     }
                     else if (CanScrollVert())
@@ -1096,7 +1096,7 @@ namespace EvteRio.Windows.iGridLib
                 case Keys.Next:
                     if (fSelectionMode != iGSelectionMode.None)
                     {
-                        ActionNextPage(false, firstShift);
+                        ActionNextPage(false, skipGroupRows);
                         navigated = true;
                     }
                     else if (CanScrollVert())
@@ -1109,7 +1109,7 @@ namespace EvteRio.Windows.iGridLib
                     // or in row mode when there is no current cell.
                     if (control || (fRowMode && !fRowModeHasCurCell))
                     {
-                        ActionLastRowCol(false, firstShift);
+                        ActionLastRowCol(false, skipGroupRows);
                     }
                     else
                     {
@@ -1120,7 +1120,7 @@ namespace EvteRio.Windows.iGridLib
                 case Keys.Home:
                     if (control || (fRowMode && !fRowModeHasCurCell))
                     {
-                        ActionFirstRowCol(false, firstShift);
+                        ActionFirstRowCol(false, skipGroupRows);
                     }
                     else
                     {
