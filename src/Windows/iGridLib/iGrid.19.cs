@@ -306,7 +306,7 @@ namespace EvteRio.Windows.iGridLib
 			var cellValues = new object[colIndices.Length];
 
 			for (int i = 0; i < colIndices.Length; i++) {
-				int? nearCellRowIndex = null;
+				int? runStartRowIndex = null;
 				iGCellStyle mergedCellStyle = null;
 				if (mergedCellStyles != null) {
 					// If fewer styles than columns are given, the last style is reused for the
@@ -325,11 +325,11 @@ namespace EvteRio.Windows.iGridLib
 					// Group rows and the end sentinel only close an open run. They never start
 					// one, so a merge never crosses a group row.
 					if (j == fRowCount || IsGroupRow(j)) {
-						if (nearCellRowIndex != null)
+						if (runStartRowIndex != null)
 							cellValueDoesNotMatch = true;
 					}
 					else {
-						if (nearCellRowIndex == null)
+						if (runStartRowIndex == null)
 							findNewMatchingCell = true;
 						else {
 							// A run in column i breaks when the value changes in this column or in
@@ -351,21 +351,21 @@ namespace EvteRio.Windows.iGridLib
 					if (cellValueDoesNotMatch) {
 						// The run covers rows from its start up to j exclusive. A run starting at
 						// row 3 and broken at row 6 spans 3 rows.
-						int spanRows = j - nearCellRowIndex.Value;
+						int spanRows = j - runStartRowIndex.Value;
 						int colIndex = colIndices[i] + 1;
 						if (spanRows > 1)
-							SetCellSpanRowsCore(nearCellRowIndex.Value, colIndex, spanRows);
+							SetCellSpanRowsCore(runStartRowIndex.Value, colIndex, spanRows);
 						// The style goes on every run's first cell, including single-row runs that
 						// get no span.
 						if (mergedCellStyle != null)
-							SetCellStyleInternal(nearCellRowIndex.Value,colIndex, mergedCellStyle);
-						nearCellRowIndex = null;
+							SetCellStyleInternal(runStartRowIndex.Value,colIndex, mergedCellStyle);
+						runStartRowIndex = null;
 					}
 
 					// A mismatch both closes the old run and starts a new one at j. The values of
 					// columns 0..i are recorded here for comparison with the following rows.
 					if (findNewMatchingCell) {
-						nearCellRowIndex = j;
+						runStartRowIndex = j;
 						for (int k = 0; k <= i; k++)
 							cellValues[k] = GetCellDataInternal(j, colIndices[k] + 1).Value;
 					}
@@ -502,14 +502,14 @@ namespace EvteRio.Windows.iGridLib
 				int colIndex = colIndices[k] + 1;
 				for (int i = 0; i < fRowCount; ) {
 					iGCellData data = GetCellDataInternal(i, colIndex);
-					bool spanRows = false;
+					bool wasSpanned = false;
 					if (data.SpanRows > 1) {
-						spanRows = true;
+						wasSpanned = true;
 						SetCellSpanRowsCore(i, colIndex, 1);
 					}
 					if (clearCellStyles)
 						SetCellStyleAndInvalidateGrid(i, colIndex, null, false);
-					if (spanRows)
+					if (wasSpanned)
 						i += data.SpanRows;
 					else
 						i++;
@@ -1111,8 +1111,8 @@ namespace EvteRio.Windows.iGridLib
 			iGCellStyle rowCellStyle = GetRowDataInternal(fMouseData.RowIndex).CellStyle;
 			iGCellStyle colCellStyle = fColDatas[colIndex].CellStyle;
 			iGCellDrawType drawType = GetPropFromStyles_DrawType(cellStyle, rowCellStyle, colCellStyle);
-			bool isCurrent, isReadOnly, isReadOnlyForButtons;
-			GetCellCurrentAndReadOnlyStatuses(fMouseData.RowIndex, colIndex, cellStyle, rowCellStyle, colCellStyle, out isCurrent, out isReadOnly, out isReadOnlyForButtons);
+			bool isCurRow, isCurCell, isReadOnly;
+			GetCellCurrentAndReadOnlyStatuses(fMouseData.RowIndex, colIndex, cellStyle, rowCellStyle, colCellStyle, out isCurRow, out isCurCell, out isReadOnly);
 			// Check boxes count whether or not the cell is read-only. Buttons count only when
 			// ShowButtonsInCell allows them.
 			if (drawType == iGCellDrawType.Check)
@@ -1120,7 +1120,7 @@ namespace EvteRio.Windows.iGridLib
 			iGCellDrawTypeFlags drawTypeFlags = GetPropFromStyles_DrawTypeFlags(cellStyle, rowCellStyle, colCellStyle);
 			IiGDropDownControl dropDownControl = GetPropFromStyles_DropDownControl(cellStyle, rowCellStyle, colCellStyle);
 			return (ShouldDrawComboButton(drawType, drawTypeFlags, dropDownControl) || ShouldDrawEllipsisButton(drawTypeFlags))
-				&& ShowButtonsInCell(iGGridSection.Cells, isCurrent, isReadOnly, isReadOnlyForButtons);
+				&& ShowButtonsInCell(iGGridSection.Cells, isCurRow, isCurCell, isReadOnly);
 		}
 		#endregion
 
