@@ -439,13 +439,13 @@ namespace EvteRio.Windows.iGridLib
                 bool rightToLeft = (RightToLeft == RightToLeft.Yes);
                 // In right-to-left layout the frozen columns sit at the right edge, so the test is
                 // measured from Width.
-                bool hozitontalOverFrozen = (!rightToLeft && x < borderSize + rowHdrWidth + fFrozenColsWidth)
+                bool horizontalOverFrozen = (!rightToLeft && x < borderSize + rowHdrWidth + fFrozenColsWidth)
                     || (rightToLeft && x >= Width - borderSize - rowHdrWidth - fFrozenColsWidth);
                 if (startSelColOrder < fFrozenColCount)
                 {
                     if (!GetColFromXInternal(x, 0, true, out colOrder, out colX, out colWidth))
                     {
-                        if (hozitontalOverFrozen)
+                        if (horizontalOverFrozen)
                         {
                             GetFirstVisibleColIncludingFrozen(rightToLeft, borderSize, rowHdrWidth,
                                 out colOrder, out colX, out colWidth);
@@ -458,7 +458,7 @@ namespace EvteRio.Windows.iGridLib
                         cellFoundAtPoint = false;
                     }
                 }
-                else if (fFrozenColCount > 1 && hozitontalOverFrozen)
+                else if (fFrozenColCount > 1 && horizontalOverFrozen)
                 {
                     // Same rule as for rows: frozen columns join the range only while the grid is
                     // not scrolled horizontally.
@@ -937,17 +937,17 @@ namespace EvteRio.Windows.iGridLib
             bool isPointOnCell = GetCellFromPointInternal(x, y, false, out rowIndex, out colOrder, out cellBounds);
             if (isPointOnCell)
             {
-                int curCol = this.GetColIndex(colOrder);
-                int bpLeft = cellBounds.X;
-                int bpTop = cellBounds.Y;
-                int bpWidth = cellBounds.Width;
-                int bpHeight = cellBounds.Height;
+                int colIndex = this.GetColIndex(colOrder);
+                int contentsX = cellBounds.X;
+                int contentsY = cellBounds.Y;
+                int contentsWidth = cellBounds.Width;
+                int contentsHeight = cellBounds.Height;
                 bool rightToLeft = (RightToLeft == RightToLeft.Yes);
                 // The element hit test uses the cell interior without grid lines.
-                ExcludeGridLinesFromCellBounds(rowIndex, colOrder, rightToLeft, ref bpLeft, ref bpWidth, ref bpHeight);
+                ExcludeGridLinesFromCellBounds(rowIndex, colOrder, rightToLeft, ref contentsX, ref contentsWidth, ref contentsHeight);
                 Rectangle realElemRect;
-                iGElemControl elemControl = GetElemControlUnderMouse(iGGridSection.Cells, rowIndex, curCol, x, y,
-                    bpLeft, bpTop, bpWidth, bpHeight, rightToLeft, false, out realElemRect);
+                iGElemControl elemControl = GetElemControlUnderMouse(iGGridSection.Cells, rowIndex, colIndex, x, y,
+                    contentsX, contentsY, contentsWidth, contentsHeight, rightToLeft, false, out realElemRect);
                 iGMouseEventsData mouseData = new iGMouseEventsData(x, y, button, iGMouseArea.Cells,
                     rowIndex, 1, colOrder, 1, IsAnyDropDownActive() ? iGControlState.Normal : iGControlState.Hot,
                     cellBounds, false, -1, elemControl, realElemRect, null);
@@ -978,7 +978,7 @@ namespace EvteRio.Windows.iGridLib
                     // Repaints so the element under the mouse is drawn in its hot state.
                     if (elemControl != iGElemControl.None)
                     {
-                        GridToolTipAdjustForElemControl(rowIndex, curCol, false, elemControl);
+                        GridToolTipAdjustForElemControl(rowIndex, colIndex, false, elemControl);
                         Invalidate(cellBounds);
                     }
                 }
@@ -991,7 +991,7 @@ namespace EvteRio.Windows.iGridLib
                         // invalidate when we move between elem controls in the same cell
                         if (elemControl != iGElemControl.None)
                         {
-                            GridToolTipAdjustForElemControl(rowIndex, curCol, false, elemControl);
+                            GridToolTipAdjustForElemControl(rowIndex, colIndex, false, elemControl);
                         }
                         else // none
                         {
@@ -1190,11 +1190,11 @@ namespace EvteRio.Windows.iGridLib
 
                     // Cell, row and column styles are combined in that order to resolve
                     // single-click edit and read-only.
-                    iGCellStyle cs = GetCellDataInternal(fMouseData.RowIndex, colIndex).Style;
-                    iGCellStyle rs = GetRowDataInternal(fMouseData.RowIndex).CellStyle;
-                    iGCellStyle ds = this.fColDatas[colIndex].CellStyle;
-                    bool singleClickEdit = GetPropFromStyles_SingleClickEdit(cs, rs, ds);
-                    bool notEnabledOrReadOnly = IsCellReadOnlyOrDisabled(cs, rs, ds);
+                    iGCellStyle cellStyle = GetCellDataInternal(fMouseData.RowIndex, colIndex).Style;
+                    iGCellStyle rowCellStyle = GetRowDataInternal(fMouseData.RowIndex).CellStyle;
+                    iGCellStyle colCellStyle = this.fColDatas[colIndex].CellStyle;
+                    bool singleClickEdit = GetPropFromStyles_SingleClickEdit(cellStyle, rowCellStyle, colCellStyle);
+                    bool notEnabledOrReadOnly = IsCellReadOnlyOrDisabled(cellStyle, rowCellStyle, colCellStyle);
 
                     if (!notEnabledOrReadOnly)
                     {
@@ -1217,7 +1217,7 @@ namespace EvteRio.Windows.iGridLib
                             // Editing starts on release only over the current cell. In extended
                             // mode it also needs no modifier keys and the cell as the sole
                             // selection.
-                            iGCellDrawType drawType = GetPropFromStyles_DrawType(cs, rs, ds);
+                            iGCellDrawType drawType = GetPropFromStyles_DrawType(cellStyle, rowCellStyle, colCellStyle);
 
                             if ((singleClickEdit || fMouseData.MouseDownOnTheCurCell)
                                 && ((drawType == iGCellDrawType.Check
