@@ -299,7 +299,7 @@ namespace EvteRio.Windows.iGridLib
         {
             if (fCurCell.IsEmpty)
             {
-            //this fixes the issue when the first column becomes not visible (sometimes  after a cell gets cleared)
+            // Tries each row in turn; a row is skipped when it has no cell to navigate to or its first such cell cannot be selected.
                 for (int rowIdx = 0; rowIdx < fRowCount; ++rowIdx)
                 {
                     int colOrder = IsGroupRow(rowIdx) ? 0 : GetColOrderOfFirstCellToNavigateInRow(rowIdx);
@@ -327,10 +327,10 @@ namespace EvteRio.Windows.iGridLib
 
         private void ActionLastCol(bool initiatedFromCode)
         {
-            int rowIndex = 0, colOrder = 0;
-            if (FindLastCol(ref rowIndex, ref colOrder))
+            int rowIndex = 0, lastColIndex = 0;
+            if (FindLastCol(ref rowIndex, ref lastColIndex))
             {
-                colOrder = GetColOrder(colOrder);
+                int colOrder = GetColOrder(lastColIndex);
                 IfMergedCellSetRowColToRoot(ref rowIndex, ref colOrder);
                 int colIndex = fColIdxFromOrd[colOrder];
                 if (CurCellRowColChangeRequestAccepted(rowIndex, colIndex, initiatedFromCode))
@@ -630,7 +630,7 @@ namespace EvteRio.Windows.iGridLib
             }
             // The scroll bar's large change serves as the page height in pixels.
             int heightSum = 0,
-                rowMaxHeight = fVScrollBar.fLargeChange,
+                pageHeight = fVScrollBar.fLargeChange,
                 newCurCellRowIndex = fCurCell.RowIndex,
                 newCurCellColOrder = GetColOrder(fCurCell.ColIndex);
             bool canSelect = false;
@@ -639,7 +639,7 @@ namespace EvteRio.Windows.iGridLib
             // at row 0. Only visible rows add to heightSum, and the starting row's height counts
             // too. For example, with a page of 200 and rows of 20 pixels, about ten visible rows
             // are passed.
-            for (int i = fCurCell.RowIndex; i >= 0 && (heightSum < rowMaxHeight || !canSelect); --i)
+            for (int i = fCurCell.RowIndex; i >= 0 && (heightSum < pageHeight || !canSelect); --i)
             {
                 iGRowData rowData = GetRowDataInternal(i);
                 if (IsRowVisibleInternal(rowData.Visible, rowData.VisibleParentExpanded, rowData.VisibleFiltered))
@@ -698,14 +698,14 @@ namespace EvteRio.Windows.iGridLib
                 return;
             }
             int heightSum = 0,
-                rowMaxHeight = fVScrollBar.fLargeChange,
+                pageHeight = fVScrollBar.fLargeChange,
                 newCurCellRowIndex = fCurCell.RowIndex,
                 newCurCellColOrder = GetColOrder(fCurCell.ColIndex);
             bool canSelect = false;
             int rowWithEnterMergedCellRowIndex = -1, rowWithEnterMergedCellColOrder = -1;
             // Same as the upward walk: at least a page of visible row height, then on until a
             // selectable row is found or the last row is passed.
-            for (int i = fCurCell.RowIndex; i < fRowCount && (heightSum < rowMaxHeight || !canSelect); ++i)
+            for (int i = fCurCell.RowIndex; i < fRowCount && (heightSum < pageHeight || !canSelect); ++i)
             {
                 iGRowData rowData = GetRowDataInternal(i);
                 if (IsRowVisibleInternal(rowData.Visible, rowData.VisibleParentExpanded, rowData.VisibleFiltered))
