@@ -14,22 +14,22 @@ namespace EvteRio.Windows.iGridLib
 		/// </summary>
 		private bool SetCellSelectedToTrue(int rowIndex, int colIndex, bool multiSelect, bool invalidate)
 		{
-			bool oneSelectedSelectedNow;
+			bool cellIsTheOnlySelectedCell;
 			if (fSelectedCells.Count == 1 && fSelectedCells.GetItem(0) == new iGCellNavigator(rowIndex, colIndex))
 			{
-				oneSelectedSelectedNow = true;
+				cellIsTheOnlySelectedCell = true;
 			}
 			else
 			{
-				oneSelectedSelectedNow = false;
+				cellIsTheOnlySelectedCell = false;
 			}
-			if (!oneSelectedSelectedNow && !multiSelect)
+			if (!cellIsTheOnlySelectedCell && !multiSelect)
 			{
 				// Clearing raises no event here; the caller raises one event for the whole change.
 				DeselectAllCells(invalidate, false);
 			}
 			bool becameSelected = false;
-			if (!oneSelectedSelectedNow && !GetCellSelectedInternal(rowIndex, colIndex))
+			if (!cellIsTheOnlySelectedCell && !GetCellSelectedInternal(rowIndex, colIndex))
 			{
 				fSelectedCells.Add(new iGCellNavigator(rowIndex, colIndex));
 				becameSelected = true;
@@ -38,7 +38,7 @@ namespace EvteRio.Windows.iGridLib
 			{
 				InvalidateCell(rowIndex, colIndex);
 			}
-			return !oneSelectedSelectedNow;
+			return !cellIsTheOnlySelectedCell;
 		}
 
 		private bool SetItemSelectedToFalse(int rowIndex, int colIndex, bool invalidate)
@@ -175,18 +175,18 @@ namespace EvteRio.Windows.iGridLib
 				int r = fSelectedCells.IndexOfRow(fromRow);
 				for (int row = fromRow; row <= toRow; row++)
 				{
-					int rowIdx;
+					int rowSearchStart;
 					if (r >= 0)
 					{
-						rowIdx = r;
+						rowSearchStart = r;
 					}
 					else
 					{
-						rowIdx = ~r;
+						rowSearchStart = ~r;
 					}
-					if (rowIdx < fSelectedCells.Count)
+					if (rowSearchStart < fSelectedCells.Count)
 					{
-						r = fSelectedCells.IndexOfRow(row, rowIdx);
+						r = fSelectedCells.IndexOfRow(row, rowSearchStart);
 					}
 					else
 					{
@@ -197,27 +197,27 @@ namespace EvteRio.Windows.iGridLib
 						// col is a display order here; fColIdxFromOrd maps it to the column index
 						// stored in the navigator.
 						iGCellNavigator cell = new iGCellNavigator(row, fColIdxFromOrd[col]);
-						int colIdx;
+						int selCellPos;
 						if (r >= 0)
 						{
-							colIdx = fSelectedCells.IndexOf(cell, r);
+							selCellPos = fSelectedCells.IndexOf(cell, r);
 						}
 						else
 						{
 							// With no cells yet in this row, the complemented insertion point is
-							// passed on, and ~colIdx below turns it back into an index.
-							colIdx = r;
+							// passed on, and ~selCellPos below turns it back into an index.
+							selCellPos = r;
 						}
-						if (colIdx >= 0)
+						if (selCellPos >= 0)
 						{
 							if (!select)
 							{
-								fSelectedCells.RemoveAt(colIdx);
+								fSelectedCells.RemoveAt(selCellPos);
 							}
 						}
 						else if (select && CanSelectCell(row, col, true))
 						{
-							fSelectedCells.Insert(cell, ~colIdx);
+							fSelectedCells.Insert(cell, ~selCellPos);
 							if (r < 0)
 							{
 								// Once one cell of the row exists, r becomes a real index so later
@@ -240,13 +240,13 @@ namespace EvteRio.Windows.iGridLib
 					int c = col;
 					IfMergedCellSetRowColToRoot(ref r, ref c);
 					int colIndex = fColIdxFromOrd[c];
-					iGCellNavigator curCellPoint = new iGCellNavigator(r, colIndex);
-					int cellIdx2 = fSelectedCells.IndexOf(curCellPoint);
-					if (cellIdx2 >= 0)
+					iGCellNavigator rootCell = new iGCellNavigator(r, colIndex);
+					int rootSelPos = fSelectedCells.IndexOf(rootCell);
+					if (rootSelPos >= 0)
 					{
 						if (!select)
 						{
-							fSelectedCells.RemoveAt(cellIdx2);
+							fSelectedCells.RemoveAt(rootSelPos);
 						}
 					}
 					else if (select)
@@ -258,8 +258,8 @@ namespace EvteRio.Windows.iGridLib
 						}
 						else
 						{
-							bool atLeaseOneRowFullyVisible = false;
-							bool atLeaseOneColFullyVisible = false;
+							bool atLeastOneRowVisible = false;
+							bool atLeastOneColVisible = false;
 							iGCellData cd = GetCellDataInternal(r, colIndex);
 							int cellFrom, cellTo, roiFrom, roiTo;
 							// roiFrom and roiTo clip the merged span to the requested range.
@@ -271,28 +271,28 @@ namespace EvteRio.Windows.iGridLib
 							{
 								if (IsRowVisibleInternal(rr))
 								{
-									atLeaseOneRowFullyVisible = true;
+									atLeastOneRowVisible = true;
 									break;
 								}
 							}
 							GetMinMax(c, fromCol, out cellFrom, out roiFrom);
 							GetMinMax(c + cd.SpanCols - 1, toCol, out roiTo, out cellTo);
-							for (int rr = roiFrom; rr <= roiTo; rr++)
+							for (int cc = roiFrom; cc <= roiTo; cc++)
 							{
-								if (IsColVisible(fColIdxFromOrd[rr]))
+								if (IsColVisible(fColIdxFromOrd[cc]))
 								{
-									atLeaseOneColFullyVisible = true;
+									atLeastOneColVisible = true;
 									break;
 								}
 							}
 							// A merged cell is checked normally only if part of it within the
 							// range has a visible row and a visible column. Otherwise
 							// fSelectInvisibleCells decides.
-							cellIsSelectable = atLeaseOneRowFullyVisible && atLeaseOneColFullyVisible ? CanSelectCell(r, c, false, false) : fSelectInvisibleCells;
+							cellIsSelectable = atLeastOneRowVisible && atLeastOneColVisible ? CanSelectCell(r, c, false, false) : fSelectInvisibleCells;
 						}
 						if (cellIsSelectable)
 						{
-							fSelectedCells.Insert(curCellPoint, ~cellIdx2);
+							fSelectedCells.Insert(rootCell, ~rootSelPos);
 						}
 					}
 				}
@@ -632,7 +632,7 @@ namespace EvteRio.Windows.iGridLib
 				return;
 			}
 			bool changed = false;
-			bool mulltipleRows = ctrlPressed && fRowSelectionInCellMode == iGRowSelectionInCellModeTypes.MultipleRows;
+			bool multipleRows = ctrlPressed && fRowSelectionInCellMode == iGRowSelectionInCellModeTypes.MultipleRows;
 			// Shift-click on a row header extends from the last clicked header row and copies that
 			// row's selection state to the range.
 			if (shiftPressed && fRowSelectionInCellMode == iGRowSelectionInCellModeTypes.MultipleRows && fLastSelectedInCellModeRowIndex >= 0 && GetRowDataInternal(rowIndex).Type == iGRowType.DataRow)
@@ -640,7 +640,7 @@ namespace EvteRio.Windows.iGridLib
 				bool selValue = GetRowSelectedInternal(fLastSelectedInCellModeRowIndex);
 				if (fLastSelectedInCellModeRowIndex != rowIndex)
 				{
-					if (!mulltipleRows)
+					if (!multipleRows)
 					{
 						DeselectAllRows(false, false);
 					}
@@ -663,13 +663,13 @@ namespace EvteRio.Windows.iGridLib
 				else
 				{
 					fLastSelectedInCellModeRowIndex = rowIndex;
-					if ((isSelected && mulltipleRows) || singleSelected)
+					if ((isSelected && multipleRows) || singleSelected)
 					{
 						changed |= SetRowSelectedToFalse(rowIndex, true);
 					}
 					else
 					{
-						changed |= SetRowSelectedToTrue(rowIndex, mulltipleRows, true);
+						changed |= SetRowSelectedToTrue(rowIndex, multipleRows, true);
 					}
 				}
 			}
@@ -686,17 +686,17 @@ namespace EvteRio.Windows.iGridLib
 				return;
 			}
 			bool changed = false;
-			bool mulltipleRows = fCtrlWasPressedWhenMouseDown && fRowSelectionInCellMode == iGRowSelectionInCellModeTypes.MultipleRows;
+			bool multipleRows = fCtrlWasPressedWhenMouseDown && fRowSelectionInCellMode == iGRowSelectionInCellModeTypes.MultipleRows;
 			bool isSelected = GetRowSelectedInternal(rowIndex);
 			bool singleSelected = isSelected && fSelectedRows.Count == 1;
 			fLastSelectedInCellModeRowIndex = rowIndex;
-			if ((isSelected && mulltipleRows) || singleSelected)
+			if ((isSelected && multipleRows) || singleSelected)
 			{
 				changed |= SetRowSelectedToFalse(rowIndex, true);
 			}
 			else
 			{
-				changed |= SetRowSelectedToTrue(rowIndex, mulltipleRows, true);
+				changed |= SetRowSelectedToTrue(rowIndex, multipleRows, true);
 			}
 			if (changed)
 			{
@@ -863,27 +863,27 @@ namespace EvteRio.Windows.iGridLib
 		public void SetCurCol(int colIndex)
 		{
 			CheckColIndex(colIndex);
-			int colDispIndex = colIndex + 1;
-			if (fCurCell.ColIndex == colDispIndex)
+			int internalColIndex = colIndex + 1;
+			if (fCurCell.ColIndex == internalColIndex)
 			{
 				return;
 			}
 			int rowIndex;
 			// The current row is kept if its cell in the new column can be selected. Otherwise the
 			// first navigable row is used, or row 0 if none.
-			if (!fCurCell.IsEmpty && CanSelectCell(fCurCell.RowIndex, GetColOrder(colDispIndex), false))
+			if (!fCurCell.IsEmpty && CanSelectCell(fCurCell.RowIndex, GetColOrder(internalColIndex), false))
 			{
 				rowIndex = fCurCell.RowIndex;
 			}
 			else
 			{
-				rowIndex = GetRowIndexOfFirstCellToNavigateInCol(colDispIndex);
+				rowIndex = GetRowIndexOfFirstCellToNavigateInCol(internalColIndex);
 				if (rowIndex < 0)
 				{
 					rowIndex = 0;
 				}
 			}
-			SetCurCellWithEventsEnsureVisible(new iGCellNavigator(rowIndex, colDispIndex), true);
+			SetCurCellWithEventsEnsureVisible(new iGCellNavigator(rowIndex, internalColIndex), true);
 		}
 
 		public void SetCurRow(string rowKey)
@@ -922,9 +922,9 @@ namespace EvteRio.Windows.iGridLib
 
 		public void SetCurCell(int rowIndex, int colIndex)
 		{
-			int colDispIndex = colIndex + 1;
-			CheckCellIndices(rowIndex, colDispIndex);
-			SetCurCellWithEventsEnsureVisible(new iGCellNavigator(rowIndex, colDispIndex), true);
+			int internalColIndex = colIndex + 1;
+			CheckCellIndices(rowIndex, internalColIndex);
+			SetCurCellWithEventsEnsureVisible(new iGCellNavigator(rowIndex, internalColIndex), true);
 		}
 
 		public void SetCurCell(string rowKey, string colKey)
@@ -944,9 +944,8 @@ namespace EvteRio.Windows.iGridLib
 
 		public void SetCurCell(int rowIndex, string colKey)
 		{
-			int r = rowIndex;
 			int c = ColKeyToIndex(colKey, true);
-			SetCurCellWithEventsEnsureVisible(new iGCellNavigator(r, c), true);
+			SetCurCellWithEventsEnsureVisible(new iGCellNavigator(rowIndex, c), true);
 		}
 		private void SetCurCellToNone()
 		{
