@@ -17,19 +17,19 @@ namespace EvteRio.Windows.iGridLib
 
         private void ProcessCellsMouseMovePressed(int x, int y, MouseButtons button)
         {
-            bool anySelection = (fSelectionMode == iGSelectionMode.MultiExtended || fSelectionMode == iGSelectionMode.MultiSimple);
-            bool colSelection;
+            bool isMultiSelectMode = (fSelectionMode == iGSelectionMode.MultiExtended || fSelectionMode == iGSelectionMode.MultiSimple);
+            bool canSelectPressedItem;
             if (fRowMode)
-                colSelection = CanSelectRow(fMouseData.RowIndex, false);
+                canSelectPressedItem = CanSelectRow(fMouseData.RowIndex, false);
             else
-                colSelection = CanSelectCell(fMouseData.RowIndex, fMouseData.ColOrder, false);
+                canSelectPressedItem = CanSelectCell(fMouseData.RowIndex, fMouseData.ColOrder, false);
 
             if (fMouseData.MouseButton == MouseButtons.Left && fPressedMouseMoveMode == iGPressedMouseMoveMode.Selection)
             {	//{ It's mouse selection } 
                 // Drag-selection starts only when the pointer leaves the pressed cell, or the
                 // pressed row in row mode, where the column is ignored. If it starts, the drag and
                 // move events for this move are skipped.
-                if (anySelection && colSelection) //then
+                if (isMultiSelectMode && canSelectPressedItem) //then
                 {
                     int rowIndex, colOrder;
                     Rectangle cellBounds;
@@ -463,11 +463,11 @@ namespace EvteRio.Windows.iGridLib
             OnColHdrDoubleClick(e);
         }
 
-        private bool DoColHdrClick(Keys mofifierKeys, iGElemControl elemControl)
+        private bool DoColHdrClick(Keys modifierKeys, iGElemControl elemControl)
         {
             iGColHdrClickEventArgs e = new iGColHdrClickEventArgs(fMouseData.RowIndex,
                 GetColIndexOfColHdrFromMouseData() - 1, GetColHdrKindFromMouseData(),
-                fMouseData.CellBounds, mofifierKeys, elemControl);
+                fMouseData.CellBounds, modifierKeys, elemControl);
             OnColHdrClick(e);
             return e.DoDefault;
         }
@@ -772,7 +772,7 @@ namespace EvteRio.Windows.iGridLib
                             if (cData.MinWidth > 0)
                                 totalMinAutoW += cData.MinWidth;
                             // Once any right-hand column has no maximum, the total stays at
-                            // int.MaxValue, and tmp1 then clamps to 0.
+                            // int.MaxValue, and minFromViewport then clamps to 0.
                             if (cData.MaxWidth > 0 && totalMaxAutoW < int.MaxValue)
                                 totalMaxAutoW += cData.MaxWidth;
                             else
@@ -794,14 +794,14 @@ namespace EvteRio.Windows.iGridLib
                     actualViewportRight = Width - GetEffectiveBorderWidth() - GetVScrollBarWidth() - colLeft;
 
                 //auto resizing the last column could take all space even for that column
-                int tmp1 = actualViewportRight - totalMaxAutoW; //max allowed decrease
-                int tmp2 = actualViewportRight - totalMinAutoW; //min allowed
+                int minFromViewport = actualViewportRight - totalMaxAutoW; //max allowed decrease
+                int maxFromViewport = actualViewportRight - totalMinAutoW; //min allowed
 
-                if (tmp2 < 0) tmp2 = 0;
-                if (tmp1 < 0) tmp1 = 0;
+                if (maxFromViewport < 0) maxFromViewport = 0;
+                if (minFromViewport < 0) minFromViewport = 0;
 
-                if (tmp1 > min) min = tmp1;
-                if (tmp2 < max) max = tmp2;
+                if (minFromViewport > min) min = minFromViewport;
+                if (maxFromViewport < max) max = maxFromViewport;
             }
 
             // Ensures min <= max for callers even when the limits conflict. min wins.
@@ -1023,14 +1023,14 @@ namespace EvteRio.Windows.iGridLib
 
                 int maxW;
                 int minW;
-                bool withTinyWidth;
+                bool isFirstVisibleCol;
 
-                int lastColLeft = colOrder;
+                int leftmostColOrder = colOrder;
                 // In right-to-left layout the last column in order is the leftmost on screen.
                 if (RightToLeft == RightToLeft.Yes)
-                    lastColLeft += colCount - 1;
+                    leftmostColOrder += colCount - 1;
 
-                int viewportLeft = ColToX(lastColLeft, false, out withTinyWidth);
+                int viewportLeft = ColToX(leftmostColOrder, false, out isFirstVisibleCol);
                 GetColsMinMaxWidth(colOrder, colCount, viewportLeft, viewportLeft + desiredVisibleWidth, true, true,
                     out maxW, out minW);
 
@@ -1048,8 +1048,8 @@ namespace EvteRio.Windows.iGridLib
         {
             if (StartColMove(x, y))
             {
-                int yd, yHdr;
-                DrawColMoveHdr(x, y, out yd, out yHdr);
+                int colHdrDrawX, colHdrDrawY;
+                DrawColMoveHdr(x, y, out colHdrDrawX, out colHdrDrawY);
 
                 iGColMoveData moveData = fMouseData.Tag as iGColMoveData;
 
@@ -1057,7 +1057,7 @@ namespace EvteRio.Windows.iGridLib
                 Rectangle groupBox = GetGroupBoxBounds(RightToLeft == RightToLeft.Yes);
 
                 // While the dragged header image is over the group box, no auto-scroll happens.
-                bool aboveGroupBoxArea = fGroupBoxVisible && yHdr + moveData.ColHdrBitmap.Height < groupBox.Bottom;
+                bool aboveGroupBoxArea = fGroupBoxVisible && colHdrDrawY + moveData.ColHdrBitmap.Height < groupBox.Bottom;
 
                 if (!viewport.Contains(fMouseData.MousePos) && !aboveGroupBoxArea)
                 {
