@@ -264,7 +264,7 @@ namespace EvteRio.Windows.iGridLib
 		{
 			if(this.fHeaderRowCount <= 1) return;
 
-			int detRow = 1;
+			int firstRemapRow = 1;
 			// If the moved block is itself one merged header of exactly count columns, that row
 			// and the rows before it keep their roots, so remapping starts on the next row.
 			if(count > 1)
@@ -272,7 +272,7 @@ namespace EvteRio.Windows.iGridLib
 				for(int row = 1; row < this.fHeaderRowCount; row++)
 					if(this.Span__IsRoot(iGGridSection.Header, row, srcOrder) && this.Span__CalcSpanColsFarInternal(iGGridSection.Header, row, srcOrder) == count)
 					{
-						detRow = row + 1;
+						firstRemapRow = row + 1;
 						break;
 					}
 			}
@@ -294,7 +294,7 @@ namespace EvteRio.Windows.iGridLib
 			}
 			// Old-to-new root pairs are collected first so that one pass over the map can rewrite
 			// every cell.
-			for(int row = detRow; row < this.fHeaderRowCount; row++)
+			for(int row = firstRemapRow; row < this.fHeaderRowCount; row++)
 			{
 				if(this.Span__IsRoot(iGGridSection.Header, row, minColOrder) && this.Span__CalcSpanColsFarInternal(iGGridSection.Header, row, minColOrder) > 1)
 				{
@@ -312,14 +312,14 @@ namespace EvteRio.Windows.iGridLib
 
 			// Updating the map (efficiently !).
 			// Run thru the map
-			for(int row = detRow; row < this.fHeaderRowCount; row++)
+			for(int row = firstRemapRow; row < this.fHeaderRowCount; row++)
 				for(int col = 0; col < this.fColCount; col++)
 				{
 					int currMapValue = this.fHeaderSpanMap[row * this.fColCount + col];
 
-					int delMapValue;
-					if(newMergedCellHeadersMap.TryGetValue(currMapValue, out delMapValue))
-						this.fHeaderSpanMap[row * this.fColCount + col] = delMapValue;
+					int newMapValue;
+					if(newMergedCellHeadersMap.TryGetValue(currMapValue, out newMapValue))
+						this.fHeaderSpanMap[row * this.fColCount + col] = newMapValue;
 				}
 		}
 
@@ -493,8 +493,8 @@ namespace EvteRio.Windows.iGridLib
 		/// Do not include hidden and 'show when grouped=false' columns in the result.</summary>
 		int GetRowTextStartVisibleColOrder()
 		{
-			int fRowTextEndColOrder = this.GetRowTextEndColOrder();
-			for(int i = this.fRowTextStartColNear; i <= fRowTextEndColOrder; i++)
+			int rowTextEndColOrder = this.GetRowTextEndColOrder();
+			for(int i = this.fRowTextStartColNear; i <= rowTextEndColOrder; i++)
 			{
 				int colIndex = this.GetColIndex(i);
 				if(this.IsColVisible(colIndex))
@@ -523,8 +523,7 @@ namespace EvteRio.Windows.iGridLib
 			// Grouping hides a column unless ShowWhenGrouped is set or takeIntoAccountGrouping is
 			// false.
 			bool showWhenGrouped = colDataShowWhenGrouped || !takeIntoAccountGrouping || !this.IsColGrouped(colIndex);
-			bool isColVisible = colDataVisible && showWhenGrouped && !this.IsExtraCol(colIndex);
-			return isColVisible;
+			return colDataVisible && showWhenGrouped && !this.IsExtraCol(colIndex);
 		}
 
 		internal void SetColKey(int colIndex, string key)
@@ -539,8 +538,8 @@ namespace EvteRio.Windows.iGridLib
 		internal void SetColWidth(int colIndex, int value)
 		{
 			this.CheckColIndex(colIndex);
-			iGColData cold = this.fColDatas[colIndex];
-			CheckColWidth(value, cold.MinWidth, cold.MaxWidth);
+			iGColData colData = this.fColDatas[colIndex];
+			CheckColWidth(value, colData.MinWidth, colData.MaxWidth);
 			if(this.SetColWidthInternal(colIndex, value))
 			{
 				if(this.fAutoResizeCols)
@@ -559,9 +558,9 @@ namespace EvteRio.Windows.iGridLib
 		internal void SetColAllowSizing(int colIndex, bool value)
 		{
 			this.CheckColIndex(colIndex);
-			bool tmp = this.fColDatas[colIndex].AllowSizing;
+			bool oldAllowSizing = this.fColDatas[colIndex].AllowSizing;
 			this.fColDatas[colIndex].AllowSizing = value;
-			this.OnColAllowSizingChanged(value, tmp);
+			this.OnColAllowSizingChanged(value, oldAllowSizing);
 		}
 
 		/// <summary>
@@ -603,7 +602,7 @@ namespace EvteRio.Windows.iGridLib
 			this.fColKeys.SetItemKey(colIndex, value.Key, oldColData.Key, this.fColCount);
 			this.OnColAllowSizingChanged(value.AllowSizing, oldColData.AllowSizing);
 
-			bool isVisbilityAcquired = false;
+			bool isVisibilityChanged = false;
 			bool isWidthChanged = false;
 
 			// The visible count, the total visible width and the last visible column must stay in
@@ -627,7 +626,7 @@ namespace EvteRio.Windows.iGridLib
 						this.fLastVisibleColIndex = this.GetLastVisibleColIndex();
 					this.fVisibleColsWidthPlusGroupObjectLevelArea -= oldColData.Width;
 					this.fVisibleColCount--;
-					isVisbilityAcquired = true;
+					isVisibilityChanged = true;
 				}
 			}
 			else if(this.IsColVisible(value.Visible, value.ShowWhenGrouped, colIndex))
@@ -636,29 +635,29 @@ namespace EvteRio.Windows.iGridLib
 					this.fLastVisibleColIndex = colIndex;
 				this.fVisibleColsWidthPlusGroupObjectLevelArea += value.Width;
 				this.fVisibleColCount++;
-				isVisbilityAcquired = true;
+				isVisibilityChanged = true;
 			}
 
-			bool autoResizeSuits = isVisbilityAcquired || isWidthChanged;
+			bool layoutChanged = isVisibilityChanged || isWidthChanged;
 			iGAutoHeightEvents autoHeightEvent = iGAutoHeightEvents.None;
-			if(isVisbilityAcquired)
+			if(isVisibilityChanged)
 			{
 				if(value.Visible) autoHeightEvent |= iGAutoHeightEvents.OnShowCol;
 				else autoHeightEvent |= iGAutoHeightEvents.OnHideCol;
 			}
 			if(isWidthChanged)
 				autoHeightEvent |= iGAutoHeightEvents.OnResizeCol;
-			if(this.fAutoResizeCols && (isVisbilityAcquired || isWidthChanged))
+			if(this.fAutoResizeCols && (isVisibilityChanged || isWidthChanged))
 			{
 				this.NullOldColWidths();
 				this.DoAutoResizeCols(this.GetColOrder(colIndex), 1,
-									  !autoResizeSuits, !this.ShallHeaderAutoHeightOnEvent(autoHeightEvent), !this.ShallFooterAutoHeightOnEvent(autoHeightEvent));
+									  !layoutChanged, !this.ShallHeaderAutoHeightOnEvent(autoHeightEvent), !this.ShallFooterAutoHeightOnEvent(autoHeightEvent));
 			}
 
-			this.AutoHeightHeaderOnEvent(autoHeightEvent, !autoResizeSuits);
-			this.AutoHeightFooterOnEvent(autoHeightEvent, !autoResizeSuits);
+			this.AutoHeightHeaderOnEvent(autoHeightEvent, !layoutChanged);
+			this.AutoHeightFooterOnEvent(autoHeightEvent, !layoutChanged);
 
-			this.InvalidateGridAndAdjustScrollBarsIfRedraw(autoResizeSuits);
+			this.InvalidateGridAndAdjustScrollBarsIfRedraw(layoutChanged);
 		}
 
 		internal iGColData GetColData(int colIndex)
@@ -861,8 +860,7 @@ namespace EvteRio.Windows.iGridLib
 				for(int pi = 0; pi < this.fPageCount; pi++)
 					this.fPages[pi].AddCol(colBeforeIndex, count, this.fDefaultCells);
 
-			iGColHdrData[] colHdrsData = null;
-			colHdrsData = new iGColHdrData[count];
+			iGColHdrData[] colHdrsData = new iGColHdrData[count];
 			if(colPatterns != null)
 			{
 				for(int i = 0; i < count; i++)
