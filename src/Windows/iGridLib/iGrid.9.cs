@@ -50,21 +50,21 @@ namespace EvteRio.Windows.iGridLib {
 				CheckSortGroupBreakMergedCells();
 
 			/* check whether the removing merged cells will break other merged cells blocks */
-			bool[] tmpArr = new bool[fColCount];
-			// tmpArr marks, by display position, whether the column there survives; position 0 is
+			bool[] isKeptAtOrder = new bool[fColCount];
+			// isKeptAtOrder marks, by display position, whether the column there survives; position 0 is
 			// skipped because it always holds the row text column. Each switch between kept and
 			// removed neighbours is a boundary that must not cut a merged block. For example, if
 			// positions 2 and 3 are removed out of 1..5, the boundaries 1|2 and 3|4 are checked.
 			for (int i = 1; i < fColCount; i++) {
 				int v = fColIdxFromOrd[i];
-				tmpArr[i] = v < colIndex || v >= (colIndex + count);
+				isKeptAtOrder[i] = v < colIndex || v >= (colIndex + count);
 			}
-			bool tmpCollapsed = tmpArr[1];
+			bool prevKept = isKeptAtOrder[1];
 			for (int i = 2; i < fColCount; i++) {
-				if (tmpCollapsed != tmpArr[i]) {
+				if (prevKept != isKeptAtOrder[i]) {
 					if (!CanSeparateCols(fColIdxFromOrd[i - 1], fColIdxFromOrd[i], null))
 						throw new ArgumentException("Cannot break merged cells");
-					tmpCollapsed = tmpArr[i];
+					prevKept = isKeptAtOrder[i];
 				}
 			}
 
@@ -520,20 +520,20 @@ namespace EvteRio.Windows.iGridLib {
 			int top = clientArea.Y + borderWidth;
 			int width = clientArea.Width - 2 * borderWidth;
 			int height = clientArea.Height - 2 * borderWidth;
-			int hHeight = GetHeaderAreaHeight();
-			int fHeight = GetFooterAreaHeight();
+			int headerHeight = GetHeaderAreaHeight();
+			int footerHeight = GetFooterAreaHeight();
 			// Cells come first, so the footer, header, border and scroll bars are painted over
 			// them.
 			if (fRedraw) {
-				DrawCellsAndRowHdrs(e.Graphics, left, top + hHeight,
-					width, height - hHeight - fHeight, e.ClipRectangle);
+				DrawCellsAndRowHdrs(e.Graphics, left, top + headerHeight,
+					width, height - headerHeight - footerHeight, e.ClipRectangle);
 				DrawControlNameAtDesignTime(e.Graphics);
 			}
 			// The footer sits above the horizontal scroll bar when that bar is shown.
-			int bottom = top + height - fHeight;
+			int bottom = top + height - footerHeight;
 			if (fHScrollBar.Visible)
 				bottom -= fHScrollBar.Height;
-			DrawFooter(e.Graphics, left, bottom, width, fHeight, e.ClipRectangle);
+			DrawFooter(e.Graphics, left, bottom, width, footerHeight, e.ClipRectangle);
 			DrawHeader(e.Graphics, left, top, width, e.ClipRectangle);
 			DrawBorder(e.Graphics, clientArea.X, clientArea.Y, clientArea.Width, clientArea.Height);
 			DrawScrollBars(e.Graphics);
@@ -733,8 +733,7 @@ namespace EvteRio.Windows.iGridLib {
 				try {
 					// In small space a single bar is drawn at half the height.
 					if (remainSpace < 7) {
-						int mod = remainSpace;
-						int sizeX = mod;
+						int sizeX = remainSpace;
 						int sizeY = remainSpace / 2;
 						if (sizeY <= 0) return;
 						int drawX = bounds.X + ((bounds.Width - sizeX) / 2);
