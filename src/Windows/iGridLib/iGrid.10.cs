@@ -101,12 +101,12 @@ namespace EvteRio.Windows.iGridLib
 					y = bounds.Y + (bounds.Height - w) / 2 + th / 2;
 					// The two middle rectangles are two thirds as wide and right-aligned, which
 					// gives the ExpandAll indented look.
-					int x1 = 2 * w / 3;
+					int shortLineWidth = 2 * w / 3;
 					using (Pen pen = new Pen(color, th))
 					{
 						g.DrawRectangle(pen, x, y, w - th, th + dy);
-						g.DrawRectangle(pen, x + w - x1, y + (th + dy), x1 - th, th + dy);
-						g.DrawRectangle(pen, x + w - x1, y + 2 * (th + dy), x1 - th, th + dy);
+						g.DrawRectangle(pen, x + w - shortLineWidth, y + (th + dy), shortLineWidth - th, th + dy);
+						g.DrawRectangle(pen, x + w - shortLineWidth, y + 2 * (th + dy), shortLineWidth - th, th + dy);
 						g.DrawRectangle(pen, x, y + 3 * (th + dy), w - th, th + dy);
 					}
 				}
@@ -127,7 +127,7 @@ namespace EvteRio.Windows.iGridLib
 		}
 
 		// Draws the GoFirstRow, GoFirstCol, GoLastRow, GoLastCol icons
-		void DrawLastPrevRowCol(Graphics g, Rectangle bounds, iGActions action, Color color)
+		void DrawFirstLastRowCol(Graphics g, Rectangle bounds, iGActions action, Color color)
 		{
 			// Keeps a 2-pixel margin inside the bounds. The Width - 4 and Height - 4 passed below
 			// match this margin.
@@ -159,10 +159,10 @@ namespace EvteRio.Windows.iGridLib
 					dir = iGArrowDirection.Down;
 					break;
 			}
-			int a = iGDrawGridItem.GetTriangleArrowHeight(ref x, ref y, bounds.Width - 4, bounds.Height - 4, dir, false);
-			// The bar thickness is a quarter of the arrow height, rounded. For example, a=6 gives
+			int arrowHeight = iGDrawGridItem.GetTriangleArrowHeight(ref x, ref y, bounds.Width - 4, bounds.Height - 4, dir, false);
+			// The bar thickness is a quarter of the arrow height, rounded. For example, arrowHeight=6 gives
 			// (int)(1.5+0.5)=2.
-			int thickness = (int)(((double)a) / 4 + .5);
+			int thickness = (int)(((double)arrowHeight) / 4 + .5);
 			if (thickness <= 0)
 				thickness = 0;	// 0 is the default thickness -> the same as 1
 			switch (dir)
@@ -185,30 +185,30 @@ namespace EvteRio.Windows.iGridLib
 					y -= thickness;
 					break;
 			}
-			int b = iGDrawGridItem.DrawTriangleArrow(g, color, x, y, a, dir);
+			int arrowBaseLength = iGDrawGridItem.DrawTriangleArrow(g, color, x, y, arrowHeight, dir);
 			// Draw the bar beside the arrow
-			if (b > 0)
+			if (arrowBaseLength > 0)
 			{
 				using (Brush brush = new SolidBrush(color))
 				{
 					switch (dir)
 					{
 						case iGArrowDirection.Left:
-							g.FillRectangle(brush, x - 2 * thickness, y, thickness, b);
+							g.FillRectangle(brush, x - 2 * thickness, y, thickness, arrowBaseLength);
 							break;
 
 						case iGArrowDirection.Right:
-							// a - 1 is the far edge of an arrow a pixels deep. The bar starts
+							// arrowHeight - 1 is the far edge of an arrow arrowHeight pixels deep. The bar starts
 							// 2*thickness beyond it, mirroring the Left case.
-							g.FillRectangle(brush, x + a + 2 * thickness - 1, y, thickness, b);
+							g.FillRectangle(brush, x + arrowHeight + 2 * thickness - 1, y, thickness, arrowBaseLength);
 							break;
 
 						case iGArrowDirection.Up:
-							g.FillRectangle(brush, x, y - 2 * thickness, b, thickness);
+							g.FillRectangle(brush, x, y - 2 * thickness, arrowBaseLength, thickness);
 							break;
 
 						case iGArrowDirection.Down:
-							g.FillRectangle(brush, x, y + a + 2 * thickness - 1, b, thickness);
+							g.FillRectangle(brush, x, y + arrowHeight + 2 * thickness - 1, arrowBaseLength, thickness);
 							break;
 					}
 				}
@@ -240,7 +240,7 @@ namespace EvteRio.Windows.iGridLib
 				case iGActions.GoFirstCol:
 				case iGActions.GoLastRow:
 				case iGActions.GoLastCol:
-					DrawLastPrevRowCol(g, bounds, action, color);
+					DrawFirstLastRowCol(g, bounds, action, color);
 					break;
 
 				case iGActions.GoPrevPage:
@@ -339,15 +339,15 @@ namespace EvteRio.Windows.iGridLib
 			IntPtr memoryDC;
 			// The HDC is released before g is used again, because a Graphics cannot draw while its
 			// HDC is held.
-			IntPtr g1Hdc = g.GetHdc();
+			IntPtr hdc = g.GetHdc();
 			try
 			{
-				bitmap = iGNativeMethods.CreateCompatibleBitmap(g1Hdc, bounds.Width, bounds.Height);
-				memoryDC = iGNativeMethods.CreateCompatibleDC(g1Hdc);
+				bitmap = iGNativeMethods.CreateCompatibleBitmap(hdc, bounds.Width, bounds.Height);
+				memoryDC = iGNativeMethods.CreateCompatibleDC(hdc);
 			}
 			finally
 			{
-				g.ReleaseHdc(g1Hdc);
+				g.ReleaseHdc(hdc);
 			}
 			try
 			{
