@@ -172,41 +172,41 @@ namespace EvteRio.Windows.iGridLib {
          // Index of the last level part that starts inside the column, capped at level - 1.
          // Example: width 50, indent 16, level 5 gives min(49 / 16, 4) = 3, so parts 0..3 are
          // drawn and part 3 is cut off by the clip at 48..50.
-         int camLevel = System.Math.Min((colWithAutoLevelWidth - 1) / fLevelIndent, level - 1);
+         int lastLevelPart = System.Math.Min((colWithAutoLevelWidth - 1) / fLevelIndent, level - 1);
 
          // For non-group rows in an AboveRowText column other than the first one, the part is
          // limited to the normal cell height instead of the full row height.
-         bool extendLevelAreaVertically = (!isGroupRow && !isFirstVisibleAboveRowTextCol) && isAboveRowText;
+         bool limitToNormalCellHeight = (!isGroupRow && !isFirstVisibleAboveRowTextCol) && isAboveRowText;
 
-         for (int i = 0; i <= camLevel; i++) {
+         for (int i = 0; i <= lastLevelPart; i++) {
             int localLevelX;
             if (rightToLeft)
                localLevelX = colWithAutoLevelX + colWithAutoLevelWidth - levelX - fLevelIndent;
             else
                localLevelX = colWithAutoLevelX + levelX;
-            int xIdented = localLevelX;
+            int xIndented = localLevelX;
             // In right-to-left mode the vertical grid line sits on the left edge of the part, so
             // the brush fill starts after it.
             if (rightToLeft)
-               xIdented += levelAreaHGridLineWidth;
+               xIndented += levelAreaHGridLineWidth;
 
             bool brushExisted;
-            int levelIndentWidth;
-            if (extendLevelAreaVertically)
-               levelIndentWidth = System.Math.Min(normalCellHeight, rowHeight);
+            int levelIndentHeight;
+            if (limitToNormalCellHeight)
+               levelIndentHeight = System.Math.Min(normalCellHeight, rowHeight);
             else
-               levelIndentWidth = rowHeight;
+               levelIndentHeight = rowHeight;
             // When the next row's level does not reach this part, the part is shortened so the
             // fill area's horizontal grid line stays visible.
             if (nextLevel <= i && fillAreaHGridLineVisible)
-               levelIndentWidth -= fillAreaHGridLineWidth;
+               levelIndentHeight -= fillAreaHGridLineWidth;
 
             // The default fill and the vertical group line are drawn only when this returns true.
             // The tree branch below is drawn either way.
-            if (DoCustomDrawLevelIndentPart(rowIndex, i, g, new Rectangle(localLevelX, rowY, fLevelIndent, levelIndentWidth))) {
+            if (DoCustomDrawLevelIndentPart(rowIndex, i, g, new Rectangle(localLevelX, rowY, fLevelIndent, levelIndentHeight))) {
                if (i < levelAreaBrushes.Length && levelAreaBrushes[i] != null) {
                   if (!levelAreaBrushes[i].Color.IsEmpty)
-                     g.FillRectangle(levelAreaBrushes[i], xIdented, rowY, levelAreaWidthNoHGridLine, levelIndentWidth);
+                     g.FillRectangle(levelAreaBrushes[i], xIndented, rowY, levelAreaWidthNoHGridLine, levelIndentHeight);
                   brushExisted = true;
                } else {
                   // colorize the level indentation bg with this area (the group row cols) bg color
@@ -218,7 +218,7 @@ namespace EvteRio.Windows.iGridLib {
                                                     isEven, isOdd);
                      if (!levelBgColor.IsEmpty) {
                         using (Brush solidBgColorBrush = new SolidBrush(levelBgColor)) {
-                           g.FillRectangle(solidBgColorBrush, localLevelX, rowY, fLevelIndent, levelIndentWidth);
+                           g.FillRectangle(solidBgColorBrush, localLevelX, rowY, fLevelIndent, levelIndentHeight);
                         }
                      }
                   }
@@ -228,7 +228,7 @@ namespace EvteRio.Windows.iGridLib {
                   if (fColorizeRowLevelIndent || !isFirstVisibleIncludedInRowSelectionCol) {
                      if (drawAsRowSelected) {
                         using (Brush solidBrush = new SolidBrush(selRowsBgColor)) {
-                           g.FillRectangle(solidBrush, localLevelX, rowY, fLevelIndent, levelIndentWidth);
+                           g.FillRectangle(solidBrush, localLevelX, rowY, fLevelIndent, levelIndentHeight);
                         }
                      }
                   }
@@ -242,21 +242,21 @@ namespace EvteRio.Windows.iGridLib {
             if (hGridLinesGroupRow.Visible && brushExisted) {
                if (rightToLeft)
                   g.DrawLine(hGridLinesGroupRow.Pen,
-                             xIdented - hGridLinesGroupRow.PenOffset, rowY,
-                             xIdented - hGridLinesGroupRow.PenOffset, rowY + rowHeight + hGridLinesGroupRow.PenExtra);
+                             xIndented - hGridLinesGroupRow.PenOffset, rowY,
+                             xIndented - hGridLinesGroupRow.PenOffset, rowY + rowHeight + hGridLinesGroupRow.PenExtra);
                else
                   g.DrawLine(hGridLinesGroupRow.Pen,
-                             xIdented + fLevelIndent - hGridLinesGroupRow.PenOffset, rowY,
-                             xIdented + fLevelIndent - hGridLinesGroupRow.PenOffset, rowY + rowHeight + hGridLinesGroupRow.PenExtra);
+                             xIndented + fLevelIndent - hGridLinesGroupRow.PenOffset, rowY,
+                             xIndented + fLevelIndent - hGridLinesGroupRow.PenOffset, rowY + rowHeight + hGridLinesGroupRow.PenExtra);
             }
 
-            // When treeBranchData is given, it needs an entry for every part up to camLevel.
+            // When treeBranchData is given, it needs an entry for every part up to lastLevelPart.
             if (treeBranchData != null)
                if (treeBranchData[i] == iGTreeBranchState.Full) {
                   int treeX = GetTreeButtonX(treeButtonFullSize.Width, localLevelX, fLevelIndent, rightToLeft) + treeButtonFullSize.Width / 2;
                   int y1, y2;
                   y1 = rowY;
-                  if (extendLevelAreaVertically)
+                  if (limitToNormalCellHeight)
                      y2 = rowY + System.Math.Min(normalCellHeight, rowHeight);
                   else
                      y2 = rowY + rowHeight;
@@ -368,12 +368,12 @@ namespace EvteRio.Windows.iGridLib {
       }
 
       private int GetLastVisibleColOrder() {
-         for (int colOrder = fColCount - 1; colOrder >= 0; colOrder--) {
+         for (int drawColOrder = fColCount - 1; drawColOrder >= 0; drawColOrder--) {
             // This walks draw orders from the end and returns the mapped column order of the first
             // visible column, or -1 when every column is hidden.
-            int drawColOrder = DrawColOrderToColOrder(colOrder);
-            if (IsColVisible(fColIdxFromOrd[drawColOrder]))
-               return drawColOrder;
+            int colOrder = DrawColOrderToColOrder(drawColOrder);
+            if (IsColVisible(fColIdxFromOrd[colOrder]))
+               return colOrder;
          }
          return -1;
       }
@@ -422,10 +422,9 @@ namespace EvteRio.Windows.iGridLib {
          // Min keeps the search inside existing columns when fFrozenColCount exceeds fColCount.
          // Unlike GetLastVisibleColOrder, this does no draw-order mapping.
          for (int colOrder = System.Math.Min(fFrozenColCount - 1, fColCount - 1); colOrder >= 0; colOrder--) {
-            int drawColOrder = colOrder;
-            int colIndex = fColIdxFromOrd[drawColOrder];
+            int colIndex = fColIdxFromOrd[colOrder];
             if (IsColVisible(colIndex))
-               return drawColOrder;
+               return colOrder;
          }
          return -1;
       }
@@ -533,15 +532,15 @@ namespace EvteRio.Windows.iGridLib {
          iGCellStyle colStyle = GetColData(colIndex).CellStyle;
          iGRowData rd = GetRowDataInternal(rowIndex);
 
-         IiGControlPaint oldControlPaint;
+         IiGControlPaint cellControlPaint;
          // When printing with XP styles on, the plain painter is used both for the tree button
          // size and for drawing.
          if (adjustForPrinter && fCellControlPaintStyle.RenderWithXPStyles)
-            oldControlPaint = cControlPaintPlain;
+            cellControlPaint = cControlPaintPlain;
          else
-            oldControlPaint = fCellControlPaintStyle.ControlPaint;
+            cellControlPaint = fCellControlPaintStyle.ControlPaint;
 
-         var treeButtonFullSize = GetTreeButtonFullSize(oldControlPaint);
+         var treeButtonFullSize = GetTreeButtonFullSize(cellControlPaint);
          var treeButtonAreaWidth = GetTreeButtonAreaWidth(treeButtonFullSize);
 
          iGTreeButtonState treeButtonState;
@@ -557,38 +556,38 @@ namespace EvteRio.Windows.iGridLib {
          fAdjustDrawingForPrinter = adjustForPrinter;
          iGControlState cellControlState = Enabled && GetPropFromStyles_Enabled(cd.Style, rd.CellStyle, colStyle) ? iGControlState.Normal : iGControlState.Disabled;
 
-         Color cellFgColor;
-         Color cellBorderColor;
+         Color cellBackColor;
+         Color cellForeColor;
          Font cellFont;
 
-         GetUniCellFormattingNoSelected(iGGridSection.Cells, rowIndex, colIndex, cd.Style, rd.CellStyle, colStyle, cellControlState, isEven, isOdd, false, false, out cellFgColor,
-            out cellBorderColor, out cellFont);
+         GetUniCellFormattingNoSelected(iGGridSection.Cells, rowIndex, colIndex, cd.Style, rd.CellStyle, colStyle, cellControlState, isEven, isOdd, false, false, out cellBackColor,
+            out cellForeColor, out cellFont);
 
          // The printer flag set above is cleared in finally once drawing ends.
          try {
-            DrawUniCellContents(iGGridSection.Cells, g, oldControlPaint, rowIndex, colIndex, x, y, width, height,
+            DrawUniCellContents(iGGridSection.Cells, g, cellControlPaint, rowIndex, colIndex, x, y, width, height,
                 drawBackground, backgroundX, backgroundY, backgroundWidth, backgroundHeight,
                 cd.Value, cd.AuxValue, cd.ImageIndex, cd.Style, rd.CellStyle, colStyle,
-                false, // don't evaluate HideContentOnEllipsisMode.IfElementIsActivated
-                false, // don't force empty cell
-                false, // don't draw empty cell non-present content
-                false, // don't draw cell selection indication
-                false, // don't draw cell focus indication
-                cellControlState, // control state for this cell
+                false, // isCurCell
+                false, // isCurRow
+                false, // drawCellAsCurrent
+                false, // drawCellAsSelected
+                false, // drawCellAsRowSelected
+                cellControlState, // cellState
                 GetPropFromStyles_ReadOnly(cd.Style, rd.CellStyle, colStyle),
                 GetPropFromStyles_SingleClickEdit(cd.Style, rd.CellStyle, colStyle),
-                true, // draw this cell
+                true, // drawAsFocused
                 rd.Type, treeButtonState, rd.Expanded || forceTreeButtonExpanded, treeButtonFullSize, treeButtonAreaWidth, treeBranchState, 
                 customTreeLinesPen,
                 drawComboButton,
                 drawEllipsisButton,
                 plainElemControls,
-                cellFgColor, cellBorderColor, cellFont,
-                null, // default multi edit elem control list
-                iGSortOrder.None, -1, // no sorting indication needed 
-                false, // don't use dynamic transparency
-                false, // this cell is not selected
-                false);// no directed linking        
+                cellBackColor, cellForeColor, cellFont,
+                null, // headerControlPaint
+                iGSortOrder.None, -1, // headerSortOrder, headerSortIndex
+                false, // headerForceDrawSortInfo
+                false, // headerPlainSortInfo
+                false);// drawXButton
          }
          finally {
             fAdjustDrawingForPrinter = false;
