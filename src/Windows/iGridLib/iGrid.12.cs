@@ -247,7 +247,7 @@ public partial class iGrid : Control, ISupportInitialize
                     } else {
                         // always draws before image and text
                         int sortRectWidth;
-                        StringAlignment textHAlignTemp = GetPropFromStyles_TextHAlign(cellStyle, rowStyle, colStyle);
+                        StringAlignment textHAlign = GetPropFromStyles_TextHAlign(cellStyle, rowStyle, colStyle);
                         // For left-aligned image and near-aligned LTR text, the sort info follows
                         // directly after the image and text. E.g. width 120, sort 20, image+text
                         // 50 gives sortRectX = X+50; image+text 110 is capped at 100. In all other
@@ -255,7 +255,7 @@ public partial class iGrid : Control, ISupportInitialize
                         if ((imageAlign == ContentAlignment.TopLeft ||
                              imageAlign == ContentAlignment.MiddleLeft ||
                              imageAlign == ContentAlignment.BottomLeft) &&
-                            textHAlignTemp == StringAlignment.Near &&
+                            textHAlign == StringAlignment.Near &&
                             (stringFormat.FormatFlags & StringFormatFlags.DirectionRightToLeft) == 0) {
                             sortRectWidth = Math.Min(
                                 GetImageAndTextWidth(gridSection, g, cellContents, rowIndex, colIndex, cellFont,
@@ -514,31 +514,31 @@ public partial class iGrid : Control, ISupportInitialize
                     // makeOpaqueColorSemitransparent set, opaque colors are drawn with alpha 90 so
                     // the items stay visible beneath them.
                     if (drawBackground && fHighlightSelCellItems != iGHighlightSelCellItems.None) {
-                        bool hlContAreas =
+                        bool highlightControls =
                             (fHighlightSelCellItems & iGHighlightSelCellItems.Controls) ==
                             iGHighlightSelCellItems.Controls;
-                        bool hlImgCells = (fHighlightSelCellItems & iGHighlightSelCellItems.Images) ==
+                        bool highlightImages = (fHighlightSelCellItems & iGHighlightSelCellItems.Images) ==
                                           iGHighlightSelCellItems.Images;
                         if (drawCellAsRowSelected) {
                             FillCellPartsWithSemitransparentSelColor(g,
                                 selRowsBackColor,
                                 backgroundX, backgroundY, backgroundWidth, backgroundHeight,
                                 contentRect.X, contentRect.Width,
-                                hlContAreas, hlImgCells, true);
+                                highlightControls, highlightImages, true);
                         }
                         if (drawCellAsSelected) {
                             FillCellPartsWithSemitransparentSelColor(g,
                                 selCellsBackColor,
                                 backgroundX, backgroundY, backgroundWidth, backgroundHeight,
                                 contentRect.X, contentRect.Width,
-                                hlContAreas, hlImgCells, true);
+                                highlightControls, highlightImages, true);
                         }
                         if (drawCellAsCurrent) {
                             FillCellPartsWithSemitransparentSelColor(g,
                                 curCellBackColor,
                                 backgroundX, backgroundY, backgroundWidth, backgroundHeight,
                                 contentRect.X, contentRect.Width,
-                                hlContAreas, hlImgCells, true);
+                                highlightControls, highlightImages, true);
                         }
                     }
 
