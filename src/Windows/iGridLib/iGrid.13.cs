@@ -321,10 +321,10 @@ namespace EvteRio.Windows.iGridLib
 
     internal string GetCellTextInternal(int rowIndex, int colIndex)
     {
-      iGCellData dataInternal = this.GetCellDataInternal(rowIndex, colIndex);
-      iGCellStyle cellStyle = this.GetRowDataInternal(rowIndex).CellStyle;
-      iGCellStyle cellStyle2 = this.fColDatas[colIndex].CellStyle;
-      return this.GetUniCellContentsInternal(iGGridSection.Cells, rowIndex, colIndex, dataInternal.Value, dataInternal.AuxValue, dataInternal.ImageIndex, (iGStyleBase) dataInternal.Style, (iGStyleBase) cellStyle, (iGStyleBase) cellStyle2).Text;
+      iGCellData cellData = this.GetCellDataInternal(rowIndex, colIndex);
+      iGCellStyle rowStyle = this.GetRowDataInternal(rowIndex).CellStyle;
+      iGCellStyle colStyle = this.fColDatas[colIndex].CellStyle;
+      return this.GetUniCellContentsInternal(iGGridSection.Cells, rowIndex, colIndex, cellData.Value, cellData.AuxValue, cellData.ImageIndex, cellData.Style, rowStyle, colStyle).Text;
     }
 
     internal string GetFooterCellText(int rowIndex, int colIndex)
@@ -339,7 +339,7 @@ namespace EvteRio.Windows.iGridLib
       // Footer cells have no row style. Passing null makes the cascade go from footer cell style
       // to column cell style.
       iGFooterCellStyle footerCellStyle = null;
-      return this.GetUniCellContentsInternal(iGGridSection.Footer, rowIndex, colIndex, footerCellData.Value, footerCellData.AuxValue, footerCellData.ImageIndex, (iGStyleBase) footerCellData.Style, (iGStyleBase) footerCellStyle, (iGStyleBase) this.fColDatas[colIndex].CellStyle).Text;
+      return this.GetUniCellContentsInternal(iGGridSection.Footer, rowIndex, colIndex, footerCellData.Value, footerCellData.AuxValue, footerCellData.ImageIndex, footerCellData.Style, footerCellStyle, this.fColDatas[colIndex].CellStyle).Text;
     }
 
     internal string GetUniCellTextInternal(
@@ -411,10 +411,10 @@ namespace EvteRio.Windows.iGridLib
       if (cellType == iGCellDrawType.Check)
       {
         cellContents.DrawText = false;
-        cellContents.Text = cellDataValue == null ? (string) null : cellDataValue.ToString();
+        cellContents.Text = cellDataValue == null ? null : cellDataValue.ToString();
         cellContents.DrawImage = false;
         cellContents.ImageIndex = -1;
-        cellContents.ImageList = (ImageList) null;
+        cellContents.ImageList = null;
         cellContents.CheckState = this.GetCheckStateFromObjectValue(cellDataValue, cellTypeFlags);
       }
       else
@@ -460,42 +460,41 @@ namespace EvteRio.Windows.iGridLib
       iGCellDrawType type,
       IiGDropDownControl dropDown)
     {
-      ImageList imageList1;
+      ImageList styleImageList;
       // Image list lookup order: the style cascade (the column level reads the field directly),
       // then the drop-down control's list if the cell is edited with it, then the grid's list for
       // the section. The result is null if none is set.
       if (cellStyle == null || cellStyle.ImageList == null)
       {
         if (rowStyle == null || rowStyle.ImageList == null)
-          imageList1 = colStyle.fImageList;
+          styleImageList = colStyle.fImageList;
         else
-          imageList1 = rowStyle.ImageList;
+          styleImageList = rowStyle.ImageList;
       }
       else
-        imageList1 = cellStyle.ImageList;
-      ImageList imageList2 = imageList1;
-      if (imageList2 != null)
-        return imageList2;
+        styleImageList = cellStyle.ImageList;
+      if (styleImageList != null)
+        return styleImageList;
       if (this.CanEditCellWithDropDown(type, dropDown))
       {
-        ImageList imageList3 = dropDown.ImageList;
-        if (imageList3 != null)
-          return imageList3;
+        ImageList dropDownImageList = dropDown.ImageList;
+        if (dropDownImageList != null)
+          return dropDownImageList;
       }
-      ImageList imageList4 = (ImageList) null;
+      ImageList sectionImageList = null;
       switch (gridSection)
       {
         case iGGridSection.Header:
-          imageList4 = this.fHeaderImageList;
+          sectionImageList = this.fHeaderImageList;
           break;
         case iGGridSection.Cells:
-          imageList4 = this.fImageList;
+          sectionImageList = this.fImageList;
           break;
         case iGGridSection.Footer:
-          imageList4 = this.fFooterImageList;
+          sectionImageList = this.fFooterImageList;
           break;
       }
-      return imageList4;
+      return sectionImageList;
     }
 
     internal bool GetCellTextNoDynamicInternal(
@@ -511,19 +510,19 @@ namespace EvteRio.Windows.iGridLib
       IiGDropDownControl dropDownControl,
       out string text)
     {
-      bool flag = (flags & iGCellDrawFlags.DisplayText) == iGCellDrawFlags.DisplayText;
+      bool displayText = (flags & iGCellDrawFlags.DisplayText) == iGCellDrawFlags.DisplayText;
       // Drop-down cells in the body show the aux value, typically the item text, unless
       // ComboPreferValue is set or the aux value is null. The return value depends only on the
       // DisplayText flag, never on the text produced.
       if (gridSection == iGGridSection.Cells && this.CanEditCellWithDropDown(type, dropDownControl) && ((typeFlags & iGCellDrawTypeFlags.ComboPreferValue) != iGCellDrawTypeFlags.ComboPreferValue && dropDownControl != null) && cellDataAuxValue != null)
       {
         text = cellDataAuxValue.ToString();
-        return flag;
+        return displayText;
       }
       else if (cellDataValue == null)
       {
-        text = (string) null;
-        return flag;
+        text = null;
+        return displayText;
       }
       else
       {
@@ -531,16 +530,16 @@ namespace EvteRio.Windows.iGridLib
         if (formatString == null)
         {
           text = cellDataValue.ToString();
-          return flag;
+          return displayText;
         }
         else
         {
-          IFormatProvider propFromStylesFormatProvider = this.GetPropFromStyles_FormatProvider(cellStyle, rowStyle, colStyle);
+          IFormatProvider formatProvider = this.GetPropFromStyles_FormatProvider(cellStyle, rowStyle, colStyle);
           // The format string is a composite format, e.g. "{0:N2}" with 3.14159 gives "3.14" in an
           // invariant-style culture. A malformed format string makes string.Format throw
           // FormatException.
-          text = string.Format(propFromStylesFormatProvider, formatString, cellDataValue);
-          return flag;
+          text = string.Format(formatProvider, formatString, cellDataValue);
+          return displayText;
         }
       }
     }
@@ -571,8 +570,8 @@ namespace EvteRio.Windows.iGridLib
       }
       else
       {
-        headerControlPaint = (IiGControlPaint) this.cControlPaintPlain;
-        comboControlPaint = (IiGControlPaint) this.cControlPaintPlain;
+        headerControlPaint = this.cControlPaintPlain;
+        comboControlPaint = this.cControlPaintPlain;
         comboRenderWithXPStyles = false;
       }
       // The indent depends on the control's own RightToLeft, not on a caller's flag.
@@ -597,7 +596,7 @@ namespace EvteRio.Windows.iGridLib
     {
       // Contents height is the header row height minus its horizontal grid line. Only header row 0
       // is used for the group box.
-      return this.fHeaderRows[headerRowIndex].Height - this.GetHeaderHGridLineWidth(headerRowIndex, new bool?(headerHasBorder));
+      return this.fHeaderRows[headerRowIndex].Height - this.GetHeaderHGridLineWidth(headerRowIndex, headerHasBorder);
     }
 
     private int GetGroupObjectColCount()
@@ -680,7 +679,7 @@ namespace EvteRio.Windows.iGridLib
       this.GetGroupBoxDrawParams(drawSystemBackground, out contentsWithIndentsHeight, out headerControlPaint, out comboControlPaint, out headerControlPaintIndent, out headerHasBorder, out comboRenderWithXPStyles);
       // When printing, XP-styled combo buttons are replaced by the plain painter.
       if (this.fAdjustDrawingForPrinter & comboRenderWithXPStyles)
-        comboControlPaint = (IiGControlPaint) this.cControlPaintPlain;
+        comboControlPaint = this.cControlPaintPlain;
       if (drawBackground)
       {
         if (this.fCustomControlPaint != null && (this.fCustomControlPaint.SupportedFunctions & iGControlPaintFunctions.GroupBoxBackground) != iGControlPaintFunctions.None)
@@ -689,7 +688,7 @@ namespace EvteRio.Windows.iGridLib
         }
         else
         {
-          using (Brush brush = (Brush) new SolidBrush(this.fGroupBoxBackColor))
+          using (Brush brush = new SolidBrush(this.fGroupBoxBackColor))
             g.FillRectangle(brush, x, y, width, height);
         }
       }
@@ -697,11 +696,11 @@ namespace EvteRio.Windows.iGridLib
       // the bottom edge of the clipped box.
       if (drawSeparatingLine && !headerHasBorder)
       {
-        iGrid.GridLineParams propFromStylesHeaderHline = this.GetGridLineStyleParams(this.fHeaderHGridLinesStyle, new iGOrientation?());
-        if (propFromStylesHeaderHline.Visible)
+        iGrid.GridLineParams headerHLineParams = this.GetGridLineStyleParams(this.fHeaderHGridLinesStyle, null);
+        if (headerHLineParams.Visible)
         {
-          int num = y + height - propFromStylesHeaderHline.PenOffset;
-          g.DrawLine(propFromStylesHeaderHline.Pen, x, num, x + width + propFromStylesHeaderHline.PenExtra, num);
+          int lineY = y + height - headerHLineParams.PenOffset;
+          g.DrawLine(headerHLineParams.Pen, x, lineY, x + width + headerHLineParams.PenExtra, lineY);
         }
       }
       int groupObjectColCount = this.GetGroupObjectColCount();
@@ -714,89 +713,88 @@ namespace EvteRio.Windows.iGridLib
       {
         // Header widths must be computed before the layout loop reads fGroupBoxColHdrWidths.
         this.AdjustGroupBoxColHdrWidths(g, drawSystemBackground);
-        int num1 = x + this.fGroupBoxDrawPadding;
-        int num2 = y + this.fGroupBoxDrawPadding;
-        int colHdrContentsHeight = contentsWithIndentsHeight;
+        int colHdrLeft = x + this.fGroupBoxDrawPadding;
+        int colHdrY = y + this.fGroupBoxDrawPadding;
+        int colHdrFrameHeight = contentsWithIndentsHeight;
         // Without a header border, a 1-pixel frame in lineColor is drawn around the header. The
         // frame is contents height + 2, and the header is inset by 1 on each side. For example,
         // contents 20 gives a 22-pixel frame, and the header is drawn at +1,+1 with height 20 and
         // width w-2.
         if (!headerHasBorder)
-          colHdrContentsHeight = colHdrContentsHeight + 2;
-        using (Brush brush = (Brush) new SolidBrush(lineColor))
+          colHdrFrameHeight = colHdrFrameHeight + 2;
+        using (Brush brush = new SolidBrush(lineColor))
         {
-          for (int index1 = 0; index1 < groupObjectColCount; ++index1)
+          for (int i = 0; i < groupObjectColCount; ++i)
           {
-            int colIndex = data[index1].ColIndex;
-            int width1 = this.fGroupBoxColHdrWidths[index1];
+            int colIndex = data[i].ColIndex;
+            int colHdrWidth = this.fGroupBoxColHdrWidths[i];
             // Right-to-left mirrors the header inside the box. For example, x=10, width=300,
-            // header width 80 and num1=14 give 226, so the header ends at 306, which is 4 pixels
+            // header width 80 and colHdrLeft=14 give 226, so the header ends at 306, which is 4 pixels
             // from the right edge, just as it started 4 pixels from the left.
-            int num3 = !rightToLeft ? num1 : 2 * x + width - width1 - num1;
+            int num3 = !rightToLeft ? colHdrLeft : 2 * x + width - colHdrWidth - colHdrLeft;
             int borderX = num3;
-            int borderY = num2;
-            int borderWidth = width1;
-            int height1 = contentsWithIndentsHeight;
+            int borderY = colHdrY;
+            int borderWidth = colHdrWidth;
             if (!headerHasBorder)
             {
-              iGDrawGridItem.DrawRectangleWithBrush(g, brush, borderX, borderY, width1, colHdrContentsHeight);
+              iGDrawGridItem.DrawRectangleWithBrush(g, brush, borderX, borderY, colHdrWidth, colHdrFrameHeight);
               ++borderX;
               borderWidth -= 2;
               ++borderY;
             }
-            this.DoDrawColHdr(g, headerControlPaint, comboControlPaint, this.GetColHdrState(0, colIndex), colIndex, 0, colIndex, borderX, borderY, borderWidth, height1, data[index1].Order, 0, true, plainSortInfo, drawColHdrBackground, drawSystemBackground, drawComboButton, drawXButton, plainElemControls);
+            this.DoDrawColHdr(g, headerControlPaint, comboControlPaint, this.GetColHdrState(0, colIndex), colIndex, 0, colIndex, borderX, borderY, borderWidth, contentsWithIndentsHeight, data[i].Order, 0, true, plainSortInfo, drawColHdrBackground, drawSystemBackground, drawComboButton, drawXButton, plainElemControls);
             // A connector joins each header to the next one. The last header gets none, and none
             // is drawn when there is no gap (DX <= 0).
-            if (this.fGroupBoxConnectorLines && index1 != groupObjectColCount - 1 && this.fGroupBoxDrawColHdrDX > 0)
+            if (this.fGroupBoxConnectorLines && i != groupObjectColCount - 1 && this.fGroupBoxDrawColHdrDX > 0)
             {
-              int num4;
-              int num5;
-              int num6 = 0;
-              int num7 = 0;
-              int num8 = 0;
+              int lineX;
+              int lineLength;
+              int dropX = 0;
+              int dropY = 0;
+              int dropHeight = 0;
               if (this.fGroupBoxLayout == iGGroupBoxLayout.Banners)
               {
-                num5 = this.fGroupBoxDrawColHdrDX;
-                num4 = !rightToLeft ? num3 + width1 : num3 - num5;
-                num3 = num2 + colHdrContentsHeight / 2;
+                lineLength = this.fGroupBoxDrawColHdrDX;
+                lineX = !rightToLeft ? num3 + colHdrWidth : num3 - lineLength;
+                num3 = colHdrY + colHdrFrameHeight / 2;
               }
               else
               {
-                num5 = this.fGroupBoxDrawHLineWidth;
-                num8 = System.Math.Max(this.fGroupBoxDrawColHdrDY - colHdrContentsHeight / 4, 1);
+                lineLength = this.fGroupBoxDrawHLineWidth;
+                dropHeight = System.Math.Max(this.fGroupBoxDrawColHdrDY - colHdrFrameHeight / 4, 1);
                 if (!rightToLeft)
                 {
                   // The horizontal line ends exactly at the next header's left edge (num3 + width
                   // + DX), and the vertical drop sits at its left end.
-                  num4 = num3 + width1 + this.fGroupBoxDrawColHdrDX - this.fGroupBoxDrawHLineWidth;
-                  num6 = num4;
+                  lineX = num3 + colHdrWidth + this.fGroupBoxDrawColHdrDX - this.fGroupBoxDrawHLineWidth;
+                  dropX = lineX;
                 }
                 else
                 {
                   // num3 - DX is the next header's right edge when mirrored. The horizontal line
                   // starts there, and the drop sits at its right end.
-                  num4 = num3 - this.fGroupBoxDrawColHdrDX;
-                  num6 = num4 + this.fGroupBoxDrawHLineWidth - 1;
+                  lineX = num3 - this.fGroupBoxDrawColHdrDX;
+                  dropX = lineX + this.fGroupBoxDrawHLineWidth - 1;
                 }
-                num7 = num2 + colHdrContentsHeight;
-                num3 = num7 + num8;
+                dropY = colHdrY + colHdrFrameHeight;
+                num3 = dropY + dropHeight;
               }
               // When the drop was clamped up to DY or more, the line would not meet the next
               // header's side, so no connector is drawn.
-              bool flag = true;
-              if (this.fGroupBoxLayout == iGGroupBoxLayout.Steps && num8 >= this.fGroupBoxDrawColHdrDY)
-                flag = false;
-              if (flag)
+              bool drawConnector = true;
+              if (this.fGroupBoxLayout == iGGroupBoxLayout.Steps && dropHeight >= this.fGroupBoxDrawColHdrDY)
+                drawConnector = false;
+              if (drawConnector)
               {
-                g.FillRectangle(brush, num4, num3, num5, 1);
+                g.FillRectangle(brush, lineX, num3, lineLength, 1);
                 if (this.fGroupBoxLayout == iGGroupBoxLayout.Steps)
-                  g.FillRectangle(brush, num6, num7, 1, num8);
+                  g.FillRectangle(brush, dropX, dropY, 1, dropHeight);
               }
             }
             // Headers advance by their width plus DX. In Steps layout, each one is also DY lower.
-            num1 += width1 + this.fGroupBoxDrawColHdrDX;
+            colHdrLeft += colHdrWidth + this.fGroupBoxDrawColHdrDX;
             if (this.fGroupBoxLayout == iGGroupBoxLayout.Steps)
-              num2 += this.fGroupBoxDrawColHdrDY;
+              colHdrY += this.fGroupBoxDrawColHdrDY;
           }
         }
       }
@@ -811,22 +809,22 @@ namespace EvteRio.Windows.iGridLib
     {
       g.TextRenderingHint = this.fTextRenderingHint;
       Font headerFont = this.GetHeaderFont();
-      SizeF sizeF = g.MeasureString(this.fUIStrings.fGroupBoxHintText, headerFont);
+      SizeF textSize = g.MeasureString(this.fUIStrings.fGroupBoxHintText, headerFont);
       // The hint size is the measured text plus the super indent on each side. The height is
       // capped at the group box header height and centered vertically within it. In right-to-left
       // mode, the hint sits at the right padding.
-      int num1 = (int) System.Math.Ceiling((double) sizeF.Width) + iGStyleBase.cSuperIndent.fLeft + iGStyleBase.cSuperIndent.fRight;
-      int num2 = (int) System.Math.Ceiling((double) sizeF.Height) + iGStyleBase.cSuperIndent.fTop + iGStyleBase.cSuperIndent.fBottom;
+      int hintWidth = (int) System.Math.Ceiling(textSize.Width) + iGStyleBase.cSuperIndent.fLeft + iGStyleBase.cSuperIndent.fRight;
+      int hintHeight = (int) System.Math.Ceiling(textSize.Height) + iGStyleBase.cSuperIndent.fTop + iGStyleBase.cSuperIndent.fBottom;
       int colHdrHeight = this.GetGroupBoxColHdrHeight();
-      if (num2 > colHdrHeight)
-        num2 = colHdrHeight;
-      int x = rightToLeft ? groupBoxX + groupBoxWidth - this.fGroupBoxDrawPadding - num1 : groupBoxX + this.fGroupBoxDrawPadding;
-      int y = groupBoxY + this.fGroupBoxDrawPadding + (colHdrHeight - num2) / 2;
+      if (hintHeight > colHdrHeight)
+        hintHeight = colHdrHeight;
+      int x = rightToLeft ? groupBoxX + groupBoxWidth - this.fGroupBoxDrawPadding - hintWidth : groupBoxX + this.fGroupBoxDrawPadding;
+      int y = groupBoxY + this.fGroupBoxDrawPadding + (colHdrHeight - hintHeight) / 2;
       using (SolidBrush solidBrush = new SolidBrush(this.fGroupBoxHintBackColor))
-        g.FillRectangle((Brush) solidBrush, x, y, num1, num2);
+        g.FillRectangle(solidBrush, x, y, hintWidth, hintHeight);
       this.AdjustGroupBoxHintStringFormat(rightToLeft);
       using (SolidBrush solidBrush = new SolidBrush(this.fGroupBoxHintForeColor))
-        g.DrawString(this.fUIStrings.fGroupBoxHintText, headerFont, (Brush) solidBrush, (RectangleF) new Rectangle(x, y, num1, num2), this.fGroupBoxHintStringFormat);
+        g.DrawString(this.fUIStrings.fGroupBoxHintText, headerFont, solidBrush, new Rectangle(x, y, hintWidth, hintHeight), this.fGroupBoxHintStringFormat);
     }
 
     private void AdjustGroupBoxHintStringFormat(bool rightToLeft)
