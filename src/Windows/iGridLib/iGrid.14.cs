@@ -201,7 +201,7 @@ namespace EvteRio.Windows.iGridLib
             int rowLevel = GetRowDataInternal(rowIndex).Level;
 
             // adjust count
-            int lineCounter = rowLevel + 1;
+            int openLevel = rowLevel + 1;
             int curRow = rowIndex;
 
             // clear branch data
@@ -221,12 +221,12 @@ namespace EvteRio.Windows.iGridLib
 
             // The loop runs one step past the last row. That step uses level -1, a virtual row
             // below the grid that closes every open branch.
-            for (int viewIndex = rowIndex + 1; viewIndex <= fRowCount; ++viewIndex) {
+            for (int nextRowIndex = rowIndex + 1; nextRowIndex <= fRowCount; ++nextRowIndex) {
                 int nextRowLevel;
-                if (viewIndex == fRowCount) {
+                if (nextRowIndex == fRowCount) {
                     nextRowLevel = -1;
                 } else {
-                    iGRowData nextRowData = GetRowDataInternal(viewIndex);
+                    iGRowData nextRowData = GetRowDataInternal(nextRowIndex);
                     // When a tree column is set, non-normal rows break the tree and count as level
                     // -1. Going back, they count as int.MinValue, which stops the search.
                     if (nextRowData.Type != iGRowType.Normal && IsTreeColSpecified()) {
@@ -236,7 +236,7 @@ namespace EvteRio.Windows.iGridLib
                         // flags, for example when laying out a different view. Hidden rows are
                         // skipped in both directions.
                         if (isRowVisible != null) {
-                            if (!isRowVisible(viewIndex)) {
+                            if (!isRowVisible(nextRowIndex)) {
                                 continue;
                             }
                         } else {
@@ -251,7 +251,7 @@ namespace EvteRio.Windows.iGridLib
 
                 // Only a row at or above the current unresolved depth closes lines. A deeper row
                 // only continues the current subtree.
-                if (nextRowLevel < lineCounter) {
+                if (nextRowLevel < openLevel) {
                     // try to find parent for lines above
                     iGTreeBranchState thisBranchData = iGTreeBranchState.None;
                     // Walks back from curRow to find a visible row that ties the closing branch to
@@ -282,14 +282,14 @@ namespace EvteRio.Windows.iGridLib
                         // On the first pass, a following row shallower than this row means nothing
                         // at this row's level continues below. The marker is then Up when the row
                         // above is a sibling or the parent, and None otherwise.
-                        if (lineCounter == rowLevel + 1 && nextRowLevel < rowLevel && curRow < rowIndex) {
+                        if (openLevel == rowLevel + 1 && nextRowLevel < rowLevel && curRow < rowIndex) {
                             if (prevRowLevel == rowLevel || prevRowLevel == rowLevel - 1) {
                                 // up branch close
                                 if (data[rowLevel] == iGTreeBranchState.NotSpecified) {
                                     data[rowLevel] = iGTreeBranchState.Up;
                                     // On the virtual final row, breaking out instead of returning
                                     // lets the remaining levels still be finished as Right.
-                                    if (viewIndex == fRowCount)
+                                    if (nextRowIndex == fRowCount)
                                         break; // additional level adjustment
                                     if (!checkAllLevels)
                                         return;
@@ -297,7 +297,7 @@ namespace EvteRio.Windows.iGridLib
                             } else if (prevRowLevel < rowLevel) {
                                 if (data[rowLevel] == iGTreeBranchState.NotSpecified) {
                                     data[rowLevel] = iGTreeBranchState.None;
-                                    if (viewIndex == fRowCount)
+                                    if (nextRowIndex == fRowCount)
                                         break; // additional level adjustment
                                     if (!checkAllLevels)
                                         return;
@@ -310,7 +310,7 @@ namespace EvteRio.Windows.iGridLib
                         // level needs one more step to settle between Down and Full.
                         if (prevRowLevel == nextRowLevel || prevRowLevel == nextRowLevel - 1) {
                             bool continueSearch = false;
-                            if (lineCounter == rowLevel + 1 && nextRowLevel == rowLevel) {
+                            if (openLevel == rowLevel + 1 && nextRowLevel == rowLevel) {
                                 if (thisBranchData == iGTreeBranchState.None) {
                                     thisBranchData = iGTreeBranchState.Down;
                                     continueSearch = true;
@@ -337,7 +337,7 @@ namespace EvteRio.Windows.iGridLib
                     }
 
                     // finish right lines
-                    for (int l = lineCounter - 1; l > nextRowLevel; --l) {
+                    for (int l = openLevel - 1; l > nextRowLevel; --l) {
                         if (data[l] == iGTreeBranchState.NotSpecified)
                             data[l] = iGTreeBranchState.Right;
                     }
@@ -350,7 +350,7 @@ namespace EvteRio.Windows.iGridLib
                             data[nextRowLevel] = thisBranchData;
                         }
 
-                        lineCounter = nextRowLevel;
+                        openLevel = nextRowLevel;
                     }
 
                     if (!checkAllLevels)
@@ -975,7 +975,7 @@ namespace EvteRio.Windows.iGridLib
         /// </summary>
         public void RequestEditCurCell()
         {
-            RequestEditCurCellPublic('\0', false);
+            RequestEditCurCellCore('\0', false);
         }
 
         /// <summary>
@@ -985,7 +985,7 @@ namespace EvteRio.Windows.iGridLib
         /// does not necessarily need to send the Char.</param>
         public void RequestEditCurCell(char keyChar)
         {
-            RequestEditCurCellPublic(keyChar, false);
+            RequestEditCurCellCore(keyChar, false);
         }
 
         /// <summary>
@@ -995,10 +995,10 @@ namespace EvteRio.Windows.iGridLib
         /// it will be edited within that drop-down control.</param>
         public void RequestEditCurCell(bool openDropDown)
         {
-            RequestEditCurCellPublic('\0', openDropDown);
+            RequestEditCurCellCore('\0', openDropDown);
         }
 
-        private void RequestEditCurCellPublic(char keyChar, bool openDropDown)
+        private void RequestEditCurCellCore(char keyChar, bool openDropDown)
         {
             // With no current cell there is nothing to edit. Editing starts only if the grid
             // actually has focus, because the editors rely on it.
