@@ -107,24 +107,24 @@ namespace EvteRio.Windows.iGridLib
 						// for decimal and gives double, and "abc" stays a string.
 						if(originalType == null)
 						{
-							int int32;
-							if(int.TryParse(text, NumberStyles.Any, formatProvider, out int32))
-								conv = int32;
+							int intValue;
+							if(int.TryParse(text, NumberStyles.Any, formatProvider, out intValue))
+								conv = intValue;
 							else
 							{
-								long int64;
-								if(long.TryParse(text, NumberStyles.Any, formatProvider, out int64))
-									conv = int64;
+								long longValue;
+								if(long.TryParse(text, NumberStyles.Any, formatProvider, out longValue))
+									conv = longValue;
 								else
 								{
-									decimal decimal1;
-									if(decimal.TryParse(text, NumberStyles.Any, formatProvider, out decimal1))
-										conv = decimal1;
+									decimal decimalValue;
+									if(decimal.TryParse(text, NumberStyles.Any, formatProvider, out decimalValue))
+										conv = decimalValue;
 									else
 									{
-										double double1;
-										if(double.TryParse(text, NumberStyles.Any, formatProvider, out double1))
-											conv = double1;
+										double doubleValue;
+										if(double.TryParse(text, NumberStyles.Any, formatProvider, out doubleValue))
+											conv = doubleValue;
 										else
 											conv = text;
 									}
