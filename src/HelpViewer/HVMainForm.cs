@@ -414,11 +414,11 @@ namespace EvteRio.HelpViewer {
             CfgAppMainFontSize = Properties.Settings.Default.AppMainFontSize;
             CfgSearchHighlightBackColor = Properties.Settings.Default.SearchHighlightBackColor;
             CfgSearchHighlightForeColor = Properties.Settings.Default.SearchHighlightForeColor;
-            string[] arr1 = CommonUtils.DecodeFromCommaText(Properties.Settings.Default.SearchIgnoreClasses, false);
+            string[] searchIgnoreClasses = CommonUtils.DecodeFromCommaText(Properties.Settings.Default.SearchIgnoreClasses, false);
             // IgnoreClasses and IgnoreIds are static and are only added to here.
-            if (arr1 != null) foreach (string s in arr1) HtmlToText.IgnoreClasses.Add(s);
-            string[] arr2 = CommonUtils.DecodeFromCommaText(Properties.Settings.Default.SearchIgnoreIds, false);
-            if (arr2 != null) foreach (string s in arr2) HtmlToText.IgnoreIds.Add(s);
+            if (searchIgnoreClasses != null) foreach (string s in searchIgnoreClasses) HtmlToText.IgnoreClasses.Add(s);
+            string[] searchIgnoreIds = CommonUtils.DecodeFromCommaText(Properties.Settings.Default.SearchIgnoreIds, false);
+            if (searchIgnoreIds != null) foreach (string s in searchIgnoreIds) HtmlToText.IgnoreIds.Add(s);
         }
 
         /// <summary>
@@ -494,11 +494,11 @@ namespace EvteRio.HelpViewer {
         /// Without files, the error page is shown and HVMainForm_Shown skips loading.
         /// </summary>
         void CheckNoHelpFiles() {
-            bool Value = (GetHelpFilesCount() > 0);
-            HelpFilesButton.Enabled = Value;
-            ShowTopicInContentsButton.Enabled = Value;
-            PrintTopicButton.Enabled = Value;
-            if (!Value) {
+            bool hasHelpFiles = (GetHelpFilesCount() > 0);
+            HelpFilesButton.Enabled = hasHelpFiles;
+            ShowTopicInContentsButton.Enabled = hasHelpFiles;
+            PrintTopicButton.Enabled = hasHelpFiles;
+            if (!hasHelpFiles) {
                 ReportErrorNoHelpFiles();
                 LoadContentsAndIndexOnShown = false;
             }
@@ -566,8 +566,7 @@ namespace EvteRio.HelpViewer {
             HVKeyDefinition kd = new HVKeyDefinition(KeyCode, IsAltPressed, IsControlPressed, IsShiftPressed);
             bool Handled = ProcessKeyDefinition(kd);
             if (Handled) return Handled;
-            Handled = base.ProcessCmdKey(ref msg, keyData);
-            return Handled;
+            return base.ProcessCmdKey(ref msg, keyData);
         }
 
         /// <summary>
@@ -828,7 +827,7 @@ namespace EvteRio.HelpViewer {
         /// </summary>
         public bool ProcessUrl(Uri url) {
             // hvarc: and rsrc: are the viewer's internal schemes and always proceed.
-            if (url.Scheme == "hvarc" || url.Scheme == "rsrc") return true;
+            if (url.Scheme == HVArchiveProtocol.cName || url.Scheme == HVAppResProtocol.cName) return true;
             // Web and mail links go to the system handler and are kept out of the embedded
             // browser.
             if (url.Scheme == Uri.UriSchemeHttp || url.Scheme == Uri.UriSchemeHttps || url.Scheme == Uri.UriSchemeMailto) {
@@ -991,9 +990,9 @@ namespace EvteRio.HelpViewer {
             // The version comes from the attributes if present, otherwise the highest one found in
             // the registry.
             if (helpFileName == null) {
-                string assemblyStr = CommonUtils.GetUsedIgridVersionFromHCA(attributes);
-                if (assemblyStr != null) {
-                    Version IGridVersion = new Version(assemblyStr);
+                string usedIgridVersion = CommonUtils.GetUsedIgridVersionFromHCA(attributes);
+                if (usedIgridVersion != null) {
+                    Version IGridVersion = new Version(usedIgridVersion);
                     helpFileName = string.Format(CfgHelpFileNameTemplate, IGridVersion.Major, IGridVersion.Minor);
                 }
                 else {
@@ -1268,15 +1267,15 @@ namespace EvteRio.HelpViewer {
             Size getZoomedImageSize() {
                 // Example with zoom 2: a pixel width of 100 gives 200, a percent width gives 0,
                 // and no width with a 120-pixel-wide bitmap gives 240.
-                int getZoomedDimension(HVHtmlNodeDimension p, int fromB) {
+                int getZoomedDimension(HVHtmlNodeDimension p, int bitmapDimension) {
                     if (p.IsPercent) return 0;      // return empty dimension
                     if (p.HasPixelValue) return p.IntValue * TopicImageZoomValue;
-                    return fromB * TopicImageZoomValue;
+                    return bitmapDimension * TopicImageZoomValue;
                 }
                 Size getFromBitmap() {
                     Size result = Size.Empty;
-                    string tempUrl = CommonUtils.CombineUrl(doc, src);
-                    IHVArchiveEntry entry = GetArchiveEntryForImage(HelpArchive, tempUrl);
+                    string imageUrl = CommonUtils.CombineUrl(doc, src);
+                    IHVArchiveEntry entry = GetArchiveEntryForImage(HelpArchive, imageUrl);
                     // An unknown image gives Size.Empty, so dimensions not taken from attributes
                     // end up as 0.
                     if (entry == null) return result;
@@ -1365,15 +1364,13 @@ namespace EvteRio.HelpViewer {
                 // Anchors only lose onclick and target. Their content is not visited, so images or
                 // hidden classes nested inside a link are left alone.
                 case "a":
-                    if (ConvertHelpHtml_CheckAnchorNode(ref nodeContext)) Result = true;
-                    return Result;
+                    return ConvertHelpHtml_CheckAnchorNode(ref nodeContext);
                 // Script and link elements are passed over untouched, children included.
                 case "script":
                 case "link":
                     return Result;
                 case "img":
-                    if (ConvertHelpHtml_CheckImgNode(ref context, ref nodeContext)) Result = true;
-                    return Result;
+                    return ConvertHelpHtml_CheckImgNode(ref context, ref nodeContext);
                 default:
                     foreach (object child in nodeContext.xnode) {
                         if (ConvertHelpHtml_CheckNode((XmlNode)child, ref context)) Result = true;
@@ -1408,9 +1405,9 @@ namespace EvteRio.HelpViewer {
         /// </summary>
         static void ConvertHelpHtml_RemoveHyperlinkNodes(ref HtmlConvertContext context, ref HtmlNodeContext nodeContext) {
             XmlNode ParentNode = nodeContext.xnode.ParentNode;
-            XmlNode DummyNode = context.xDoc.CreateElement("b");
-            DummyNode.InnerXml = nodeContext.xnode.InnerXml;
-            ParentNode.ReplaceChild(DummyNode, nodeContext.xnode);
+            XmlNode boldNode = context.xDoc.CreateElement("b");
+            boldNode.InnerXml = nodeContext.xnode.InnerXml;
+            ParentNode.ReplaceChild(boldNode, nodeContext.xnode);
         }
 
         /// <summary>
@@ -1419,18 +1416,18 @@ namespace EvteRio.HelpViewer {
         /// </summary>
         static void ConvertHelpHtml_CheckCopyCodeSpanNode(ref HtmlConvertContext context, ref HtmlNodeContext nodeContext) {
             XmlNode parentNode = nodeContext.xnode.ParentNode;
-            XmlElement dummyNode = context.xDoc.CreateElement("a");
+            XmlElement anchorNode = context.xDoc.CreateElement("a");
             string innerXml = nodeContext.xnode.InnerXml;
             innerXml = innerXml.Replace("Copy Code", HVUIStrings.Me.TopicInjectCopyCodeText);
-            dummyNode.InnerXml = innerXml;
+            anchorNode.InnerXml = innerXml;
             // "javascript:" is one of the schemes ProcessUrl lets through. The click goes to
             // window.external, which is the ScriptingHost set as ObjectForScripting in
             // WebBrowserCreate.
-            dummyNode.SetAttribute("href", "javascript:");
-            dummyNode.SetAttribute("class", "CopyCodeAnchor");
-            dummyNode.SetAttribute("onclick", "window.external.CopyCode(this);");
-            dummyNode.SetAttribute("style", "font-weight:normal;float: right");
-            parentNode.ReplaceChild(dummyNode, nodeContext.xnode);
+            anchorNode.SetAttribute("href", "javascript:");
+            anchorNode.SetAttribute("class", "CopyCodeAnchor");
+            anchorNode.SetAttribute("onclick", "window.external.CopyCode(this);");
+            anchorNode.SetAttribute("style", "font-weight:normal;float: right");
+            parentNode.ReplaceChild(anchorNode, nodeContext.xnode);
         }
 
         static void ConvertHelpHtml_CheckMsHelpLinkNode(ref HtmlConvertContext context, ref HtmlNodeContext nodeContext) {
@@ -1448,25 +1445,25 @@ namespace EvteRio.HelpViewer {
                 string width = nodeContext.xnode.Attributes["width"]?.Value;
                 string height = nodeContext.xnode.Attributes["height"]?.Value;
                 if (context.prm.ZoomImagesIfDpi && TopicImageZoomValue > 1) {
-                    Size tmp = GetZoomedImageSize(context.doc, src, width, height);
+                    Size zoomedSize = GetZoomedImageSize(context.doc, src, width, height);
                     // Size.Empty means neither dimension got a value (both percent, or no bitmap
                     // found), so the style is left untouched.
-                    if (tmp != Size.Empty) {
+                    if (zoomedSize != Size.Empty) {
                         string OldStyle = ((XmlElement)nodeContext.xnode).GetAttribute("style");
                         // Nearest-neighbor interpolation keeps scaled-up images sharp instead of
                         // blurred. It is put in front of the existing style.
                         string NewStyle = "-ms-interpolation-mode: nearest-neighbor; " + OldStyle;
-                        if (tmp.Width != 0) {
+                        if (zoomedSize.Width != 0) {
                             // change width if it is not set to 0/0px
                             NewStyle = NewStyle.Replace(" width:0;", "");
                             // !important lets the computed pixel size override width rules in the
                             // topic's own styles. Only the exact text " width:0;" is removed.
-                            NewStyle += string.Format("width:{0}px!important;", tmp.Width);
+                            NewStyle += string.Format("width:{0}px!important;", zoomedSize.Width);
                         }
-                        if (tmp.Height != 0) {
+                        if (zoomedSize.Height != 0) {
                             // change height if it is not set to 0/0px
                             NewStyle = NewStyle.Replace(" height:0;", "");
-                            NewStyle += string.Format("height:{0}px!important", tmp.Height);
+                            NewStyle += string.Format("height:{0}px!important", zoomedSize.Height);
                         }
                         ((XmlElement)nodeContext.xnode).SetAttribute("style", NewStyle);
                     }
@@ -1477,9 +1474,9 @@ namespace EvteRio.HelpViewer {
         }
 
         static bool ConvertHelpHtml_CheckAnchorNode(ref HtmlNodeContext nodeContext) {
-            bool Result1 = CommonUtils.RemoveXmlNodeAttr(nodeContext.xnode, "onclick");
-            bool Result2 = CommonUtils.RemoveXmlNodeAttr(nodeContext.xnode, "target");
-            return Result1 || Result2;
+            bool removedOnclick = CommonUtils.RemoveXmlNodeAttr(nodeContext.xnode, "onclick");
+            bool removedTarget = CommonUtils.RemoveXmlNodeAttr(nodeContext.xnode, "target");
+            return removedOnclick || removedTarget;
         }
 
         string ExtractFileToTempFolder(string entryName, HVExtractFileParams prm = null) {
@@ -1551,8 +1548,7 @@ namespace EvteRio.HelpViewer {
             }
             string title = GetMshcTitleFromMsha(filename);
             if (title == null) title = Path.GetFileNameWithoutExtension(filename).Replace('_', ' ');
-            KeyValuePair<string, string> newKvp = new KeyValuePair<string, string>(filename, title);
-            HelpFileTitles.Add(newKvp);
+            HelpFileTitles.Add(new KeyValuePair<string, string>(filename, title));
             return title;
         }
 
@@ -1986,11 +1982,11 @@ namespace EvteRio.HelpViewer {
         /// click on another row makes it current first, so the context menu applies to it.
         /// </summary>
         void SearchGrid_CellMouseDown(object sender, iGCellMouseDownEventArgs e) {
-            iGRow TreeRow = SearchGrid.Rows[e.RowIndex];
+            iGRow clickedRow = SearchGrid.Rows[e.RowIndex];
             if (e.Button == MouseButtons.Left) {
-                if (TreeRow.Selected) NavigateToTopicGridRow(SearchGrid, e.RowIndex, true);
+                if (clickedRow.Selected) NavigateToTopicGridRow(SearchGrid, e.RowIndex, true);
             } else if (e.Button == MouseButtons.Right) {
-                if (TreeRow.Selected) NavigateToTopicGridRow(SearchGrid, e.RowIndex, true);
+                if (clickedRow.Selected) NavigateToTopicGridRow(SearchGrid, e.RowIndex, true);
                 else SearchGrid.SetCurRow(e.RowIndex);
             }
         }
@@ -2655,7 +2651,7 @@ namespace EvteRio.HelpViewer {
 
         /// <summary>
         /// Column order must match ColIndexFavoritesTitle, ColIndexFavoritesItem and
-        /// ColIndexFavoritesHelpFile. Several methods also use the literal 1 for the item column.
+        /// ColIndexFavoritesHelpFile.
         /// </summary>
         void InitFavoritesGridCols() {
             iGCol title = FavoritesGrid.Cols.Add("Title");
@@ -3203,10 +3199,10 @@ namespace EvteRio.HelpViewer {
         void WebBrowserHighlightSearchPhrases() {
             if (SearchPhrases == null || SearchPhrases.Count == 0) return;
             if (WebBrowser.Document == null) return;
-            if (!(WebBrowser.Document.DomDocument is IHTMLDocument2 RTDoc)) return;
+            if (!(WebBrowser.Document.DomDocument is IHTMLDocument2 htmlDoc)) return;
 
-            IHTMLSelectionObject seletion = RTDoc.selection;
-            if (seletion == null) return;
+            IHTMLSelectionObject selection = htmlDoc.selection;
+            if (selection == null) return;
 
             string style = string.IsNullOrWhiteSpace(CfgSearchHighlightBackColor) ? null :
                 "background-color: " + CfgSearchHighlightBackColor + ";";
@@ -3215,7 +3211,7 @@ namespace EvteRio.HelpViewer {
             string replaceWith = "<span style='" + style + "'>";
             foreach (string phrase in SearchPhrases) {
                 // Each phrase gets its own range from the selection.
-                IHTMLTxtRange range = seletion.createRange() as IHTMLTxtRange;
+                IHTMLTxtRange range = selection.createRange() as IHTMLTxtRange;
                 if (range != null) {
                     while (range.findText(phrase, 0x3fffffff, 0)) {
                         range.pasteHTML(replaceWith + range.text + "</span>");
@@ -3224,7 +3220,7 @@ namespace EvteRio.HelpViewer {
             }
 
             // scroll to the first found phrase only
-            IHTMLTxtRange textRange = seletion.createRange() as IHTMLTxtRange;
+            IHTMLTxtRange textRange = selection.createRange() as IHTMLTxtRange;
             if(textRange != null && textRange.findText(SearchPhrases[0], 0x3fffffff, 0)) {
                 textRange.scrollIntoView(true);
             }
@@ -3260,7 +3256,7 @@ namespace EvteRio.HelpViewer {
 
         // used for navigation using gestures
         Point WebBrowserDocumentMouseDownPos;
-        int WebBrowserMinGestureDistance = 20;
+        int WebBrowserMinGestureDistance = cWebBrowserMinGestureDistance96dpi;
         const int cWebBrowserMinGestureDistance96dpi = 20;
 
         void WebBrowserDocument_MouseDown(object sender, HtmlElementEventArgs e) {
@@ -3301,7 +3297,7 @@ namespace EvteRio.HelpViewer {
         void WebBrowser_PreProcessMessage(object sender, ref Message msg, ref bool result) {
             const int WM_KEYDOWN = 0x100;
 
-            bool KeyDown = msg.Msg == WM_KEYDOWN;
+            bool isKeyDown = msg.Msg == WM_KEYDOWN;
             Keys KeyCode = (Keys)msg.WParam.ToInt32();
             bool IsAltPressed = (ModifierKeys & Keys.Alt) == Keys.Alt;
             bool IsControlPressed = (ModifierKeys & Keys.Control) == Keys.Control;
@@ -3315,7 +3311,7 @@ namespace EvteRio.HelpViewer {
                 return;
             }
 
-            if (!KeyDown) {  // process only keydown events
+            if (!isKeyDown) {  // process only keydown events
                 result = false;
                 return;
             }
@@ -3621,15 +3617,15 @@ namespace EvteRio.HelpViewer {
         /// stops at the first row at the same or a higher level.
         /// </summary>
         void ContentsCurRowExpandCollapseAll(bool expand) {
-            iGRow FCurRow = ContentsGrid.CurRow;
-            if (FCurRow == null) return;     // ContentsGrid is empty
+            iGRow curRow = ContentsGrid.CurRow;
+            if (curRow == null) return;     // ContentsGrid is empty
             ContentsGrid.BeginUpdate();
-            int InitialRowLevel = FCurRow.Level;
-            FCurRow.Expanded = expand;
-            for (int i = FCurRow.Index + 1, i_max = ContentsGrid.RowCount; i < i_max; i++) {
-                iGRow FRow = ContentsGrid.Rows[i];
-                if (FRow.Level <= InitialRowLevel) break;
-                FRow.Expanded = expand;
+            int InitialRowLevel = curRow.Level;
+            curRow.Expanded = expand;
+            for (int i = curRow.Index + 1, i_max = ContentsGrid.RowCount; i < i_max; i++) {
+                iGRow row = ContentsGrid.Rows[i];
+                if (row.Level <= InitialRowLevel) break;
+                row.Expanded = expand;
             }
             ContentsGrid.EndUpdate();
         }
@@ -3642,25 +3638,25 @@ namespace EvteRio.HelpViewer {
         void UpdateFavoritesGrouping() {
             AddFavoritesGroups();
             FavoritesGrid.SortObject.Clear();
-            FavoritesGrid.SortObject.Add(0, iGSortOrder.Ascending, iGSortType.Custom);
+            FavoritesGrid.SortObject.Add(ColIndexFavoritesTitle, iGSortOrder.Ascending, iGSortType.Custom);
             FavoritesGrid.Sort();
             // Groups are left out only when all favorites come from one help file and the library
             // holds at most one file. With several files in the library, a single file's favorites
             // still get a group row.
             bool singleHelpFileInFavorites = GetSingleHelpFileInFavorites() && GetHelpFilesCount() <= 1;
             for (int i = 0; i < FavoritesGrid.RowCount; i++) {
-                HVFavoritesItem CurrentItem = (HVFavoritesItem)FavoritesGrid[i, 1];
+                HVFavoritesItem CurrentItem = (HVFavoritesItem)FavoritesGrid[i, ColIndexFavoritesItem];
                 if (CurrentItem == null) {      // group item; hide group items that hiding makes sense for
                     // A group row stays visible only if the row after it is a favorite. A group
                     // whose items have all been removed is therefore hidden rather than deleted.
                     bool itemShouldBeVisible = !singleHelpFileInFavorites && i < FavoritesGrid.RowCount - 1;
-                    if (itemShouldBeVisible) itemShouldBeVisible = FavoritesGrid[i + 1, 1] != null;
+                    if (itemShouldBeVisible) itemShouldBeVisible = FavoritesGrid[i + 1, ColIndexFavoritesItem] != null;
                     FavoritesGrid.SetRowVisible(i, itemShouldBeVisible);
                 }
                 else {
-                    int Value = 0;
-                    if (!singleHelpFileInFavorites) Value += 1;
-                    FavoritesGrid.SetRowLevel(i, Value);
+                    int rowLevel = 0;
+                    if (!singleHelpFileInFavorites) rowLevel += 1;
+                    FavoritesGrid.SetRowLevel(i, rowLevel);
                 }
             }
         }
@@ -3690,7 +3686,7 @@ namespace EvteRio.HelpViewer {
         List<string> GetHelpFileNamesInFavorites() {
             HVList<string> hfs = new HVList<string>();
             for(int i = 0; i < FavoritesGrid.RowCount; i++) {
-                HVFavoritesItem item = (HVFavoritesItem)FavoritesGrid[i, 1];
+                HVFavoritesItem item = (HVFavoritesItem)FavoritesGrid[i, ColIndexFavoritesItem];
                 if (item != null) hfs.Add(item.HelpFileName);
             }
             return hfs.Distinct(StringComparer.InvariantCultureIgnoreCase).ToList();
@@ -3714,10 +3710,10 @@ namespace EvteRio.HelpViewer {
                 if (!IsFavoritesGroupAdded(FileName)) {
                     string HelpPath = Path.Combine(HelpLibraryPath, FileName);
                     string HelpTitle = GetHelpFileTitle(HelpPath);
-                    int FNewRowIndex = FavoritesGrid.AddRow();
-                    FavoritesGrid[FNewRowIndex, ColIndexFavoritesTitle] = HelpTitle;
-                    FavoritesGrid[FNewRowIndex, ColIndexFavoritesHelpFile] = FileName;
-                    FavoritesGrid.Cells[FNewRowIndex, ColIndexFavoritesTitle].Style = FavoritesGroupItemStyle;
+                    int newRowIndex = FavoritesGrid.AddRow();
+                    FavoritesGrid[newRowIndex, ColIndexFavoritesTitle] = HelpTitle;
+                    FavoritesGrid[newRowIndex, ColIndexFavoritesHelpFile] = FileName;
+                    FavoritesGrid.Cells[newRowIndex, ColIndexFavoritesTitle].Style = FavoritesGroupItemStyle;
                 }
             }
         }
@@ -3775,7 +3771,7 @@ namespace EvteRio.HelpViewer {
         void SaveFavorites() {
             List<HVFavoritesItem> lst = new List<HVFavoritesItem>();
             for (int i = 0; i < FavoritesGrid.Rows.Count; i++) {
-                HVFavoritesItem fav = (HVFavoritesItem)FavoritesGrid.CellValues[i, 1];
+                HVFavoritesItem fav = (HVFavoritesItem)FavoritesGrid.CellValues[i, ColIndexFavoritesItem];
                 if (fav != null) lst.Add(fav);
             }
             try {
