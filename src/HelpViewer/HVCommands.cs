@@ -57,19 +57,19 @@ namespace EvteRio.HelpViewer
             if (names == null)
                 return;
 
-            var registryObjs = CommonUtils.DecodeFromCommaText(names, false);
+            var commandNames = CommonUtils.DecodeFromCommaText(names, false);
 
-            if (registryObjs == null)
+            if (commandNames == null)
                 return;
 
             CommonUtils.LogString("Execute commands");
 
-            foreach (var curObj in registryObjs)
+            foreach (var commandName in commandNames)
             {
                 // Pumps the message queue between commands so the UI can repaint while a batch
                 // runs.
                 Application.DoEvents();
-                ExecCommand(curObj);
+                ExecCommand(commandName);
             }
         }
 
@@ -112,7 +112,7 @@ namespace EvteRio.HelpViewer
         public string GetCommandName(int index)
         {
             // Strips the prefix; index must be below Count or the list indexer throws.
-            return GetCommandMethodInfos()[index].Name.Remove(0, cCommandMethodPrefix.Length); ;
+            return GetCommandMethodInfos()[index].Name.Remove(0, cCommandMethodPrefix.Length);
         }
 
         private static OpenFileDialog FileDialog;
@@ -249,8 +249,8 @@ namespace EvteRio.HelpViewer
         /// </summary>
         public void Cmd__ThrowExceptionInTask()
         {
-            var e = new Task(ExceptionAction);
-            e.Start();
+            var task = new Task(ExceptionAction);
+            task.Start();
         }
 
         /// <summary>
@@ -258,8 +258,8 @@ namespace EvteRio.HelpViewer
         /// </summary>
         public void Cmd__ThrowExceptionInThread()
         {
-            var e = new Thread(ExceptionAction.Invoke);
-            e.Start();
+            var thread = new Thread(ExceptionAction.Invoke);
+            thread.Start();
         }
 
     }
