@@ -66,10 +66,10 @@ namespace EvteRio.HelpViewer
             // Titles and links are HTML-encoded because they are spliced into markup that the page
             // inserts; the href uses attribute encoding since it sits inside double quotes.
             s.Append("<h1>" + HttpUtility.HtmlEncode(topic.Title) + "</h1>");
-            foreach (IHVTopic i in items)
+            foreach (IHVTopic subTopic in items)
             {
-                string tName = CommonUtils.AddHVArchiveProtocolPrefix(i.FullName);
-                s.Append("<p><a href=\"" + HttpUtility.HtmlAttributeEncode(tName) + "\">" + HttpUtility.HtmlEncode(i.Title) + "</a></p>");
+                string tName = CommonUtils.AddHVArchiveProtocolPrefix(subTopic.FullName);
+                s.Append("<p><a href=\"" + HttpUtility.HtmlAttributeEncode(tName) + "\">" + HttpUtility.HtmlEncode(subTopic.Title) + "</a></p>");
             }
             s.Append("</div>");
             return s.ToString();

@@ -122,9 +122,9 @@ namespace EvteRio.HelpViewer
         {
             void regHvidxProc(string name, HVSetHvidxAttrProc proc)
             {
-                var item = GetHvidxItemAttrIndex(name);
-                if (item < 0) return;
-                HvidxItemAttrProcs[item] = proc;
+                var index = GetHvidxItemAttrIndex(name);
+                if (index < 0) return;
+                HvidxItemAttrProcs[index] = proc;
             }
 
             regHvidxProc(HvidxItemAttrNameTitle, SetHvidxItemAttrNameTitle);
@@ -557,10 +557,10 @@ namespace EvteRio.HelpViewer
         /// </summary>
         private static void SetTopicPropertyByXmlName(IHVTopic topic, string name, string value)
         {
-            var item = GetHvidxItemAttrIndex(name);
-            if (item < 0) return;
+            var index = GetHvidxItemAttrIndex(name);
+            if (index < 0) return;
 
-            HvidxItemAttrProcs[item](topic, value);
+            HvidxItemAttrProcs[index](topic, value);
         }
     }
 }
