@@ -616,16 +616,16 @@ namespace EvteRio.HelpViewer
         {
             // Keys are lower-cased by a round trip through XML, so the literal "keyword" below
             // matches any casing of the key.
-            Dictionary<string, List<string>> attributes2 = LowerKeysInHCA(attributes);
+            Dictionary<string, List<string>> lowerKeyAttributes = LowerKeysInHCA(attributes);
 
             bool findKeywords(string keyValue, string prefix)
             {
-                if (!attributes2.ContainsKey(keyValue))
+                if (!lowerKeyAttributes.ContainsKey(keyValue))
                 {
                     return false;
                 }
 
-                foreach (string v in attributes2[keyValue])
+                foreach (string v in lowerKeyAttributes[keyValue])
                 {
                     if (v.StartsWith(prefix))
                     {
@@ -865,14 +865,14 @@ namespace EvteRio.HelpViewer
             // The key must be given in lower case, because the copy holds only lower-cased keys.
             // Returns null, never an empty list, when the key is absent or no value matches the
             // prefix.
-            Dictionary<string, List<string>> attributes2 = LowerKeysInHCA(attributes);
+            Dictionary<string, List<string>> lowerKeyAttributes = LowerKeysInHCA(attributes);
 
-            if (!attributes2.ContainsKey(key))
+            if (!lowerKeyAttributes.ContainsKey(key))
             {
                 return null;
             }
             List<string> list = null;
-            foreach (string v in attributes2[key])
+            foreach (string v in lowerKeyAttributes[key])
             {
                 if (prefix == null || v.StartsWith(prefix))
                 {
@@ -959,7 +959,7 @@ namespace EvteRio.HelpViewer
                 List<string> list = new List<string>();
                 // Lower-casing here matches HCAToXmlDocument, so keys from files and from
                 // in-memory data compare the same way.
-                string s = atrNode.Value.ToString().ToLower().Trim();
+                string s = atrNode.Value.ToLower().Trim();
                 // Assignment rather than Add means that a repeated Key name replaces the earlier
                 // values.
                 attributes[s] = list;
@@ -993,11 +993,11 @@ namespace EvteRio.HelpViewer
         public static string SerializeHCA(Dictionary<string, List<string>> attributes)
         {
             XmlDocument xDoc = HCAToXmlDocument(attributes);
-            MemoryStream fs = new MemoryStream();
+            MemoryStream ms = new MemoryStream();
             // XmlDocument.Save to a stream writes the declared UTF-8 encoding. DeSerializeHCA
             // loads from the same bytes, so the pair round-trips.
-            xDoc.Save(fs);
-            string s = Convert.ToBase64String(fs.ToArray());
+            xDoc.Save(ms);
+            string s = Convert.ToBase64String(ms.ToArray());
             return s;
         }
 
@@ -1005,8 +1005,8 @@ namespace EvteRio.HelpViewer
         {
             Dictionary<string, List<string>> attributes = new Dictionary<string, List<string>>();
             XmlDocument xDoc = new XmlDocument();
-            MemoryStream fs = new MemoryStream(Convert.FromBase64String(s));
-            xDoc.Load(fs);
+            MemoryStream ms = new MemoryStream(Convert.FromBase64String(s));
+            xDoc.Load(ms);
             HCAFromXmlDocument(xDoc, attributes);
             return attributes;
         }
@@ -1487,7 +1487,7 @@ namespace EvteRio.HelpViewer
 
         public static void NewOpenUrl(string s)
         {
-            void doOtherWay()
+            void openWithRegisteredBrowser()
             {
                 string path = string.Empty;
                 RegistryKey key = null;
@@ -1529,7 +1529,7 @@ namespace EvteRio.HelpViewer
             {
                 try
                 {
-                    doOtherWay();
+                    openWithRegisteredBrowser();
                 }
                 catch (Exception)
                 { }
