@@ -229,9 +229,9 @@ namespace EvteRio.Windows.iGridLib
         if (i == fFrozenColCount)
           x = GetScrolledX(x, rightToLeft);
 
-        int order = fColIdxFromOrd[i];
-        iGColData colData = fColDatas[order];
-        if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, order))
+        int colIndex = fColIdxFromOrd[i];
+        iGColData colData = fColDatas[colIndex];
+        if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, colIndex))
         {
           if (rightToLeft)
           {
@@ -336,14 +336,14 @@ namespace EvteRio.Windows.iGridLib
         if (i == fFrozenColCount)
           colXPlusLevel = GetScrolledX(colXPlusLevel, false);
 
-        int order = fColIdxFromOrd[i];
-        colData = fColDatas[order];
-        if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, order))
+        int colIndex = fColIdxFromOrd[i];
+        colData = fColDatas[colIndex];
+        if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, colIndex))
         {
           Boolean isTreeCol;
           if (IsTreeColSpecified())
           {
-            isTreeCol = IsTreeCol(order);
+            isTreeCol = IsTreeCol(colIndex);
           }
           else
           {
@@ -534,9 +534,9 @@ namespace EvteRio.Windows.iGridLib
       int endColOrder = GetRowTextEndColOrder();
       for (int colOrder = fRowTextStartColNear; colOrder <= endColOrder; colOrder++)
       {
-        int order = fColIdxFromOrd[colOrder];
-        iGColData rowText0ColData = GetColData(order);
-        if (IsColVisible(rowText0ColData.Visible, rowText0ColData.ShowWhenGrouped, order))
+        int colIndex = fColIdxFromOrd[colOrder];
+        iGColData rowText0ColData = GetColData(colIndex);
+        if (IsColVisible(rowText0ColData.Visible, rowText0ColData.ShowWhenGrouped, colIndex))
         {
           colWidth += rowText0ColData.Width;
           if (detect)
@@ -857,16 +857,16 @@ namespace EvteRio.Windows.iGridLib
             int cc;
             for (cc = colOrder - 1; cc >= 0 && cc >= fRowTextStartColNear; --cc)
             {
-              int order = fColIdxFromOrd[cc];
-              iGColData colData = fColDatas[order];
-              if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, order))
+              int curColIndex = fColIdxFromOrd[cc];
+              iGColData colData = fColDatas[curColIndex];
+              if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, curColIndex))
               {
                 leftDeltaWidth += colData.Width;
 
                 Boolean isTreeCol;
                 if (IsTreeColSpecified())
                 {
-                  isTreeCol = IsTreeCol(order);
+                  isTreeCol = IsTreeCol(curColIndex);
                 }
                 else
                 {
@@ -894,15 +894,15 @@ namespace EvteRio.Windows.iGridLib
             int endColOrderForRowText = GetRowTextEndColOrder();
             for (cc = colOrder + 1; cc <= endColOrderForRowText; ++cc)
             {
-              int order = fColIdxFromOrd[cc];
-              iGColData colData = fColDatas[order];
+              int curColIndex = fColIdxFromOrd[cc];
+              iGColData colData = fColDatas[curColIndex];
               if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, colIndex))
               {
                 rightDeltaWidth += colData.Width;
                 Boolean isTreeCol;
                 if (IsTreeColSpecified())
                 {
-                  isTreeCol = IsTreeCol(order);
+                  isTreeCol = IsTreeCol(curColIndex);
                 }
                 else
                 {
@@ -989,11 +989,11 @@ namespace EvteRio.Windows.iGridLib
 
       Boolean rightToLeft = RightToLeft == RightToLeft.Yes;
 
-      bool dummyisFirstVisibleCol;
+      bool isFirstVisibleCol;
 
       // Indents belong to the first column only when frozen rows exist, matching the frozen-row
       // rule in GetCellBounds.
-      int x = ColToX(colOrder, rightToLeft, (fFrozenRowCount > 0), out dummyisFirstVisibleCol);
+      int x = ColToX(colOrder, rightToLeft, (fFrozenRowCount > 0), out isFirstVisibleCol);
 
       // Cache border width
       int borderWidth = GetEffectiveBorderWidth();
@@ -1003,7 +1003,7 @@ namespace EvteRio.Windows.iGridLib
       if (colDisposition == iGColDisposition.RowText)
       {
         extraWidth = GetSumOfColWidthsAboveRowText();
-        if (fFrozenRowCount > 0 && dummyisFirstVisibleCol)
+        if (fFrozenRowCount > 0 && isFirstVisibleCol)
           extraWidth += GetGroupLevelsExtraWidth();
       }
       else
@@ -1011,17 +1011,16 @@ namespace EvteRio.Windows.iGridLib
         if (colDisposition == iGColDisposition.Auxiliary)
           return;
 
-        int colOrderOfColIndex = GetColOrder(colIndex);
         for (int i = 0; i < colCount; ++i)
         {
-          int order = fColIdxFromOrd[colOrderOfColIndex + i];
-          iGColData colData = GetColData(order);
-          if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, order))
+          int curColIndex = fColIdxFromOrd[colOrder + i];
+          iGColData colData = GetColData(curColIndex);
+          if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, curColIndex))
           {
             extraWidth += colData.Width;
           }
         }
-        if (fFrozenRowCount > 0 && dummyisFirstVisibleCol)
+        if (fFrozenRowCount > 0 && isFirstVisibleCol)
           extraWidth += GetGroupLevelsExtraWidth();
       }
 
@@ -1095,12 +1094,12 @@ namespace EvteRio.Windows.iGridLib
       int headerSize = GetHeaderAreaHeight();
 
       int y, delta;
-      int yminusborderminusheader = RowToY(rowIndex, headerSize, borderWidth);
-      int visiblerowsheight = headerSize + borderWidth + fFrozenRowsHeight;
+      int rowY = RowToY(rowIndex, headerSize, borderWidth);
+      int frozenRowsBottomY = headerSize + borderWidth + fFrozenRowsHeight;
       // Positive y means the row starts above the bottom of the frozen rows; scroll up by that
       // much and stop.
-      y = visiblerowsheight - yminusborderminusheader;
-      int deltanegY = y;
+      y = frozenRowsBottomY - rowY;
+      int topDelta = y;
       if (y > 0)
       {
         SetVScrollBarValue(fVScrollBar.Value - y, true);
@@ -1108,8 +1107,8 @@ namespace EvteRio.Windows.iGridLib
       }
 
       // Bottom overflow counts every visible row of the span plus the footer and horizontal scroll
-      // bar. It is capped by -deltanegY so the span's top never goes above the frozen area.
-      y = yminusborderminusheader - Height + borderWidth + GetFooterAreaHeight();
+      // bar. It is capped by -topDelta so the span's top never goes above the frozen area.
+      y = rowY - Height + borderWidth + GetFooterAreaHeight();
 
       for (int i = rowIndex; i < rowIndex + rowCount; ++i)
       {
@@ -1121,8 +1120,8 @@ namespace EvteRio.Windows.iGridLib
       y += GetHScrollBarHeight();
 
       delta = y;
-      if (-deltanegY < delta)
-        delta = -deltanegY;
+      if (-topDelta < delta)
+        delta = -topDelta;
       if (delta > 0)
       {
         SetVScrollBarValue(fVScrollBar.Value + delta, true);
@@ -1186,16 +1185,16 @@ namespace EvteRio.Windows.iGridLib
       bool detected = false;
       iGColData colData = new iGColData();
       int lastVisibleCol = -1;
-      int order;
+      int colIndex;
       if (rightToLeft)
       {
         int rightGrenze = GetEffectiveBorderWidth() + GetVScrollBarWidth();
 
         for (; i < fColCount; ++i)
         {
-          order = fColIdxFromOrd[i];
-          colData = fColDatas[order];
-          if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, order))
+          colIndex = fColIdxFromOrd[i];
+          colData = fColDatas[colIndex];
+          if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, colIndex))
           {
             colX -= colData.Width;
 
@@ -1227,9 +1226,9 @@ namespace EvteRio.Windows.iGridLib
 
         for (; i < fColCount; ++i)
         {
-          order = fColIdxFromOrd[i];
-          colData = fColDatas[order];
-          if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, order))
+          colIndex = fColIdxFromOrd[i];
+          colData = fColDatas[colIndex];
+          if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, colIndex))
           {
             colX += colData.Width;
             lastVisibleCol = i;
