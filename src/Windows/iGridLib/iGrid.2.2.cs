@@ -81,7 +81,7 @@ namespace EvteRio.Windows.iGridLib
 			{
 				for(int r = 0; r < fFooterRowCount; r++)
 				{
-					if((iGAggregateFunction)GetFooterCellDataInternal(r, i).AggregateFunction != iGAggregateFunction.None)
+					if(GetFooterCellDataInternal(r, i).AggregateFunction != iGAggregateFunction.None)
 					{
 						fAggregateFunctionCount++;
 					}
@@ -313,17 +313,17 @@ namespace EvteRio.Windows.iGridLib
 					throw new ArgumentOutOfRangeException("value", "Value cannot be less than or equal to zero");
 				}
 
-				int c = FooterVisibleRowsTotalHeight;
-				if (value == c) return;
+				int currentTotal = FooterVisibleRowsTotalHeight;
+				if (value == currentTotal) return;
 
-				int vc = 0;
+				int visibleCount = 0;
 
 				for (int i = 0; i < fFooterRowCount; i++)
-				if(fFooterRows[i].Visible) vc++;
+				if(fFooterRows[i].Visible) visibleCount++;
 
-				if (vc == 0) return;
+				if (visibleCount == 0) return;
 
-				int i1 = (value - c) / vc;
+				int perRowDelta = (value - currentTotal) / visibleCount;
 				Boolean first = true;
 
 				for (int i = 0; i < fFooterRowCount; i++)
@@ -331,10 +331,10 @@ namespace EvteRio.Windows.iGridLib
 				{
 					if (first)
 					{
-						fFooterRows[i].Height += (value - c) % vc;
+						fFooterRows[i].Height += (value - currentTotal) % visibleCount;
 						first = false;
 					}
-					fFooterRows[i].Height += i1;
+					fFooterRows[i].Height += perRowDelta;
 				}
 				InvalidateGridAndAdjustScrollBarsIfRedraw();
 			}
@@ -596,32 +596,32 @@ namespace EvteRio.Windows.iGridLib
 
 						if(c < fColCount )
 						{
-							Int32 i = fFooterSpanMap[spanIndex];
-							// i1 is the column of the span origin. An origin inside the removed
+							Int32 spanOrigin = fFooterSpanMap[spanIndex];
+							// originCol is the column of the span origin. An origin inside the removed
 							// range is moved to colIndex, and that column takes over the origin's
 							// cell data. The final step subtracts the removed cells of earlier
 							// rows. For 4 columns with column 1 removed, origin 6 becomes 5 and
 							// then 4, which is row 1, column 1 of 3.
-							Int32 i1 = (i % oldColCount);
-							if(i1 >= colIndex && i1 < colLastIndex )
+							Int32 originCol = (spanOrigin % oldColCount);
+							if(originCol >= colIndex && originCol < colLastIndex )
 							{
 								if(c == colIndex)
 								{
-									newCells[index] = fFooterCells[i];
+									newCells[index] = fFooterCells[spanOrigin];
 								}
-								i = i - (i1 - colIndex);
+								spanOrigin = spanOrigin - (originCol - colIndex);
 							}
 							else
 							{
 								newCells[index] = fFooterCells[spanIndex];
-								if(i1 >= colLastIndex)
+								if(originCol >= colLastIndex)
 								{
-									i = i - count;
+									spanOrigin = spanOrigin - count;
 								}
 							}
 
-							i = i - (i / oldColCount) * count;
-							newSpanMap[index] = i;
+							spanOrigin = spanOrigin - (spanOrigin / oldColCount) * count;
+							newSpanMap[index] = spanOrigin;
 							index++;
 							spanIndex++;
 						}
