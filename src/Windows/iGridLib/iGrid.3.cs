@@ -156,13 +156,13 @@ namespace EvteRio.Windows.iGridLib
 			iGColHdrData colHdr = GetColHdrDataInternal(rowIndex, colIndex);
 
 			iGColHdrStyle colHdrStyle = colHdr.Style;
-			iGColHdrStyle currentColHdrStyle = GetColData(colIndex).ColHdrStyle;
+			iGColHdrStyle colColHdrStyle = GetColData(colIndex).ColHdrStyle;
 
-			iGCellDrawType drawType = GetPropFromStyles_DrawType(colHdrStyle, null, currentColHdrStyle);
-			iGCellDrawTypeFlags drawTypeFlags = GetPropFromStyles_DrawTypeFlags(colHdrStyle, null, currentColHdrStyle);
-			iGCellDrawFlags drawFlags = GetPropFromStyles_DrawFlags(colHdrStyle, null, currentColHdrStyle);
-			var dropDownControl = GetPropFromStyles_DropDownControl(colHdrStyle, null, currentColHdrStyle);
-			iGIndent contentIndent = GetPropFromStyles_ContentIndent(colHdrStyle, null, currentColHdrStyle);
+			iGCellDrawType drawType = GetPropFromStyles_DrawType(colHdrStyle, null, colColHdrStyle);
+			iGCellDrawTypeFlags drawTypeFlags = GetPropFromStyles_DrawTypeFlags(colHdrStyle, null, colColHdrStyle);
+			iGCellDrawFlags drawFlags = GetPropFromStyles_DrawFlags(colHdrStyle, null, colColHdrStyle);
+			var dropDownControl = GetPropFromStyles_DropDownControl(colHdrStyle, null, colColHdrStyle);
+			iGIndent contentIndent = GetPropFromStyles_ContentIndent(colHdrStyle, null, colColHdrStyle);
 
 			if (rightToLeft)
 			{
@@ -173,10 +173,10 @@ namespace EvteRio.Windows.iGridLib
 			int x = colHdrBounds.X, y = colHdrBounds.Y, width = colHdrBounds.Width, height = colHdrBounds.Height;
 
 			IiGControlPaint colHdrControlPaint;
-			IiGControlPaint rowHdrControlPaint;
+			IiGControlPaint comboControlPaint;
 			iGIndent colHdrCellIndent;
-			bool headerHasBorder, drawRowHdrs;
-			GetHeaderDrawParams(true, out colHdrControlPaint, out rowHdrControlPaint, out colHdrCellIndent, out headerHasBorder, out drawRowHdrs);
+			bool headerHasBorder, comboRenderWithXPStyles;
+			GetHeaderDrawParams(true, out colHdrControlPaint, out comboControlPaint, out colHdrCellIndent, out headerHasBorder, out comboRenderWithXPStyles);
 			// Grid lines are removed first, then the header indent, then the content indent, then
 			// the buttons and sort marker, each from the remaining area.
 			ExcludeGridLinesFromColHdrBounds(rowIndex, colOrder, headerHasBorder, rightToLeft, ref x, ref width, ref height);
@@ -206,8 +206,8 @@ namespace EvteRio.Windows.iGridLib
 			using (Graphics g = CreateGraphics())
 			{
 				int sortIndex = GetColHdrSortIndexForDrawing(rowIndex, colIndex, false);
-				Font cellFont = GetUniCellFont(iGGridSection.Header, rowIndex, colIndex, colHdrStyle, null, currentColHdrStyle, iGControlState.Normal, false, false, false, false);
-				SortInfoParams si = GetSortInfoParams(g, sortIndex, colHdrControlPaint, cellFont, colHdrStyle, currentColHdrStyle, false, false);
+				Font cellFont = GetUniCellFont(iGGridSection.Header, rowIndex, colIndex, colHdrStyle, null, colColHdrStyle, iGControlState.Normal, false, false, false, false);
+				SortInfoParams si = GetSortInfoParams(g, sortIndex, colHdrControlPaint, cellFont, colHdrStyle, colColHdrStyle, false, false);
 				// The sort marker lies at the near edge in right-to-left mode, so the text area
 				// starts after it.
 				if (rightToLeft)
@@ -225,19 +225,19 @@ namespace EvteRio.Windows.iGridLib
 				// Check cells draw a box instead of an image, so no image area is reserved.
 				if (drawType != iGCellDrawType.Check)
 				{
-					bool hasValue;
+					bool hasImage;
 					ImageList imageList;
 					int imageIndex;
-					GetUniCellImageParamsInternal(iGGridSection.Header, rowIndex, colIndex, colHdr.Value, null, colHdr.ImageIndex, colHdrStyle, null, currentColHdrStyle, drawType, drawTypeFlags,
-						drawFlags, dropDownControl, out hasValue, out imageIndex, out imageList);
+					GetUniCellImageParamsInternal(iGGridSection.Header, rowIndex, colIndex, colHdr.Value, null, colHdr.ImageIndex, colHdrStyle, null, colColHdrStyle, drawType, drawTypeFlags,
+						drawFlags, dropDownControl, out hasImage, out imageIndex, out imageList);
 					// An image index that is not inside the list reserves no image space.
-					if (hasValue && imageList != null && imageIndex >= 0 && imageIndex < imageList.Images.Count)
+					if (hasImage && imageList != null && imageIndex >= 0 && imageIndex < imageList.Images.Count)
 					{
 						imageSize = imageList.ImageSize;
 					}
 				}
-				ContentAlignment imageAlign = GetPropFromStyles_ImageAlign(colHdrStyle, null, currentColHdrStyle);
-				textRect = GetCellTextRect(textRect, imageSize, imageAlign, colHdrStyle, null, currentColHdrStyle, rightToLeft);
+				ContentAlignment imageAlign = GetPropFromStyles_ImageAlign(colHdrStyle, null, colColHdrStyle);
+				textRect = GetCellTextRect(textRect, imageSize, imageAlign, colHdrStyle, null, colColHdrStyle, rightToLeft);
 			}
 
 			return textRect;
@@ -352,8 +352,8 @@ namespace EvteRio.Windows.iGridLib
 			CheckColHdrIndices(rowIndex, colOrder);
 
 			bool rightToLeft = (this.RightToLeft == RightToLeft.Yes);
-			bool isColLastVisibleCol;
-			int x = ColToX(colOrder, rightToLeft, true, out isColLastVisibleCol);
+			bool isFirstVisibleCol;
+			int x = ColToX(colOrder, rightToLeft, true, out isFirstVisibleCol);
 
 			int colIndex = fColIdxFromOrd[colOrder];
 
@@ -371,12 +371,13 @@ namespace EvteRio.Windows.iGridLib
 			}
 
 			// The first visible column also holds the indentation for group levels, so it widens;
-			// in right-to-left mode it widens leftward unless it is the last visible column.
+			// in right-to-left mode x also moves left by that width unless ColToX reported the
+			// column as the first visible one.
 			if (Span__IsCellInFirstVisibleCol(iGGridSection.Header, rowIndex, colOrder))
 			{
 				int extraWidth = GetGroupLevelsExtraWidth();
 				width += extraWidth;
-				if (rightToLeft && !isColLastVisibleCol)
+				if (rightToLeft && !isFirstVisibleCol)
 				{
 					x -= extraWidth;
 				}
@@ -431,12 +432,12 @@ namespace EvteRio.Windows.iGridLib
 			bool rightToLeft = (this.RightToLeft == RightToLeft.Yes);
 			int colOrder = GetColOrder(colIndex);
 			iGFooterCellData cell = GetFooterCellDataInternal(rowIndex, colIndex);
-			iGCellStyle currentCellStyle = GetColData(colIndex).CellStyle;
-			iGCellDrawType drawType = GetPropFromStyles_DrawType(cell.Style, null, currentCellStyle);
-			iGCellDrawTypeFlags drawTypeFlags = GetPropFromStyles_DrawTypeFlags(cell.Style, null, currentCellStyle);
-			iGCellDrawFlags drawFlags = GetPropFromStyles_DrawFlags(cell.Style, null, currentCellStyle);
-			var dropDownControl = GetPropFromStyles_DropDownControl(cell.Style, null, currentCellStyle);
-			iGIndent contentIndent = GetPropFromStyles_ContentIndent(cell.Style, null, currentCellStyle);
+			iGCellStyle colCellStyle = GetColData(colIndex).CellStyle;
+			iGCellDrawType drawType = GetPropFromStyles_DrawType(cell.Style, null, colCellStyle);
+			iGCellDrawTypeFlags drawTypeFlags = GetPropFromStyles_DrawTypeFlags(cell.Style, null, colCellStyle);
+			iGCellDrawFlags drawFlags = GetPropFromStyles_DrawFlags(cell.Style, null, colCellStyle);
+			var dropDownControl = GetPropFromStyles_DropDownControl(cell.Style, null, colCellStyle);
+			iGIndent contentIndent = GetPropFromStyles_ContentIndent(cell.Style, null, colCellStyle);
 
 			if (rightToLeft)
 			{
@@ -459,18 +460,18 @@ namespace EvteRio.Windows.iGridLib
 				Size imageSize = Size.Empty;
 				if (drawType != iGCellDrawType.Check)
 				{
-					bool hasValue;
+					bool hasImage;
 					int imageIndex;
 					ImageList imageList;
-					GetUniCellImageParamsInternal(iGGridSection.Footer, rowIndex, colIndex, cell.Value, cell.AuxValue, cell.ImageIndex, cell.Style, null, currentCellStyle, drawType, drawTypeFlags,
-						drawFlags, dropDownControl, out hasValue, out imageIndex, out imageList);
-					if (hasValue && imageList != null && imageIndex >= 0 && imageIndex < imageList.Images.Count)
+					GetUniCellImageParamsInternal(iGGridSection.Footer, rowIndex, colIndex, cell.Value, cell.AuxValue, cell.ImageIndex, cell.Style, null, colCellStyle, drawType, drawTypeFlags,
+						drawFlags, dropDownControl, out hasImage, out imageIndex, out imageList);
+					if (hasImage && imageList != null && imageIndex >= 0 && imageIndex < imageList.Images.Count)
 					{
 						imageSize = imageList.ImageSize;
 					}
 				}
-				ContentAlignment imageAlign = GetPropFromStyles_ImageAlign(cell.Style, null, currentCellStyle);
-				textRect = GetCellTextRect(textRect, imageSize, imageAlign, cell.Style, null, currentCellStyle, rightToLeft);
+				ContentAlignment imageAlign = GetPropFromStyles_ImageAlign(cell.Style, null, colCellStyle);
+				textRect = GetCellTextRect(textRect, imageSize, imageAlign, cell.Style, null, colCellStyle, rightToLeft);
 			}
 
 			return textRect;
@@ -523,8 +524,8 @@ namespace EvteRio.Windows.iGridLib
 			CheckFooterCellIndices(rowIndex, colOrder);
 
 			bool rightToLeft = (this.RightToLeft == RightToLeft.Yes);
-			bool isColLastVisibleCol;
-			int x = ColToX(colOrder, rightToLeft, true, out isColLastVisibleCol);
+			bool isFirstVisibleCol;
+			int x = ColToX(colOrder, rightToLeft, true, out isFirstVisibleCol);
 
 			int colIndex = fColIdxFromOrd[colOrder];
 			iGColData colData = fColDatas[colIndex];
@@ -542,7 +543,7 @@ namespace EvteRio.Windows.iGridLib
 			{
 				int extraWidth = GetGroupLevelsExtraWidth();
 				width += extraWidth;
-				if (rightToLeft && !isColLastVisibleCol)
+				if (rightToLeft && !isFirstVisibleCol)
 				{
 					x -= extraWidth;
 				}
@@ -759,10 +760,10 @@ namespace EvteRio.Windows.iGridLib
 		{
 			if (!headerHasBorder.HasValue)
 			{
-				IiGControlPaint colHdrControlPaint, rowHdrControlPaint;
+				IiGControlPaint colHdrControlPaint, comboControlPaint;
 				iGIndent colHdrCellIndent;
-				bool hasBorder, drawRowHdrs;
-				GetHeaderDrawParams(true, out colHdrControlPaint, out rowHdrControlPaint, out colHdrCellIndent, out hasBorder, out drawRowHdrs);
+				bool hasBorder, comboRenderWithXPStyles;
+				GetHeaderDrawParams(true, out colHdrControlPaint, out comboControlPaint, out colHdrCellIndent, out hasBorder, out comboRenderWithXPStyles);
 				headerHasBorder = hasBorder;
 			}
 			// Headers drawn with their own border have no grid lines to subtract.
@@ -785,18 +786,18 @@ namespace EvteRio.Windows.iGridLib
 		private int GetHeaderVGridLineWidth(int colOrder, bool? headerHasBorder)
 		{
 			bool drawFrozenCol = IsGridLineVisible(fFrozenColsSeparatingLineStyle, iGOrientation.Vertical);
-			int lastVisibleFrozenCol = GetLastVisibleFrozenColOrder();
-			return GetHeaderVGridLineWidth(colOrder, drawFrozenCol, lastVisibleFrozenCol, headerHasBorder);
+			int lastVisibleFrozenColOrder = GetLastVisibleFrozenColOrder();
+			return GetHeaderVGridLineWidth(colOrder, drawFrozenCol, lastVisibleFrozenColOrder, headerHasBorder);
 		}
 
 		private int GetHeaderVGridLineWidth(int colOrder, bool drawFrozenColsSeparatingLine, int lastVisibleFrozenColOrder, bool? headerHasBorder)
 		{
 			if (!headerHasBorder.HasValue)
 			{
-				IiGControlPaint colHdrControlPaint, rowHdrControlPaint;
+				IiGControlPaint colHdrControlPaint, comboControlPaint;
 				iGIndent colHdrCellIndent;
-				bool hasBorder, drawRowHdrs;
-				GetHeaderDrawParams(true, out colHdrControlPaint, out rowHdrControlPaint, out colHdrCellIndent, out hasBorder, out drawRowHdrs);
+				bool hasBorder, comboRenderWithXPStyles;
+				GetHeaderDrawParams(true, out colHdrControlPaint, out comboControlPaint, out colHdrCellIndent, out hasBorder, out comboRenderWithXPStyles);
 				headerHasBorder = hasBorder;
 			}
 			if (headerHasBorder.Value)
