@@ -46,26 +46,26 @@ namespace EvteRio.Windows.iGridLib
 			}
 			// The custom-draw event gets the height left between the top and bottom content
 			// indents, e.g. 20 - 2 - 2 = 16.
-			int sortIndicatorAreaHeight = availableHeight - contentIndent.fTop - contentIndent.fBottom;
+			int availableContentHeight = availableHeight - contentIndent.fTop - contentIndent.fBottom;
 			if (customDrawWidth) {
 				// Custom-draw events get the column index one lower than the internal index used
 				// here.
 				int customDrawColIndex = colIndex - 1;
 				switch (gridSection) {
 					case iGGridSection.Header:
-						iGCustomDrawColHdrGetWidthEventArgs eGetColHdrWidth = new iGCustomDrawColHdrGetWidthEventArgs(rowIndex, customDrawColIndex, sortIndicatorAreaHeight);
+						iGCustomDrawColHdrGetWidthEventArgs eGetColHdrWidth = new iGCustomDrawColHdrGetWidthEventArgs(rowIndex, customDrawColIndex, availableContentHeight);
 						OnCustomDrawColHdrGetWidth(eGetColHdrWidth);
 						res = eGetColHdrWidth.Width;
 						break;
 					case iGGridSection.Cells:
-						iGCustomDrawCellGetWidthEventArgs eGetCellWidth = new iGCustomDrawCellGetWidthEventArgs(rowIndex, customDrawColIndex, sortIndicatorAreaHeight);
+						iGCustomDrawCellGetWidthEventArgs eGetCellWidth = new iGCustomDrawCellGetWidthEventArgs(rowIndex, customDrawColIndex, availableContentHeight);
 						OnCustomDrawCellGetWidth(eGetCellWidth);
 						res = eGetCellWidth.Width;
 						break;
 					case iGGridSection.Footer:
-						iGCustomDrawFooterCellGetWidthEventArgs eGetHdrCellWidth = new iGCustomDrawFooterCellGetWidthEventArgs(rowIndex, customDrawColIndex, sortIndicatorAreaHeight);
-						OnCustomDrawFooterCellGetWidth(eGetHdrCellWidth);
-						res = eGetHdrCellWidth.Width;
+						iGCustomDrawFooterCellGetWidthEventArgs eGetFooterCellWidth = new iGCustomDrawFooterCellGetWidthEventArgs(rowIndex, customDrawColIndex, availableContentHeight);
+						OnCustomDrawFooterCellGetWidth(eGetFooterCellWidth);
+						res = eGetFooterCellWidth.Width;
 						break;
 				}
 			} else {
@@ -73,7 +73,7 @@ namespace EvteRio.Windows.iGridLib
 					res = GetCheckBoxFullSize(controlPaint).Width;
 				} else {
 					iGCellContents uniCellContents = GetUniCellContentsInternal(gridSection, rowIndex, colIndex, cellDataValue, cellDataAuxValue, cellDataImageIndex, cellStyle, rowStyle, colStyle, drawType, drawTypeFlags, drawFlags, dropDownControl);
-					res = GetImageAndTextWidth(gridSection, g, uniCellContents, rowIndex, colIndex, font, cellStyle, rowStyle, colStyle, sortIndicatorAreaHeight);
+					res = GetImageAndTextWidth(gridSection, g, uniCellContents, rowIndex, colIndex, font, cellStyle, rowStyle, colStyle, availableContentHeight);
 				}
 			}
 			// Cell buttons, the sort mark and the left and right indents sit beside the content,
@@ -132,26 +132,26 @@ namespace EvteRio.Windows.iGridLib
 			int sortIndicatorAreaWidth = sortInfoParams.WholeSize.Width;
 			// Width left for the content once the sort mark, cell buttons and side indents are
 			// taken out, e.g. 100 - 12 - 16 - 2 - 2 = 68. Text is wrapped against this value.
-			int availableHeight = availableWidth - sortIndicatorAreaWidth - cellButtonsWidth - contentIndent.fLeft - contentIndent.fRight;
+			int availableContentWidth = availableWidth - sortIndicatorAreaWidth - cellButtonsWidth - contentIndent.fLeft - contentIndent.fRight;
 			if (customDrawHeight) {
 				// Custom-draw events get the column index one lower than the internal index used
 				// here.
 				int customDrawColIndex = colIndex - 1;
 				switch (gridSection) {
 					case iGGridSection.Header:
-						iGCustomDrawColHdrGetHeightEventArgs eGetColHdrHeight = new iGCustomDrawColHdrGetHeightEventArgs(rowIndex, customDrawColIndex, availableHeight);
+						iGCustomDrawColHdrGetHeightEventArgs eGetColHdrHeight = new iGCustomDrawColHdrGetHeightEventArgs(rowIndex, customDrawColIndex, availableContentWidth);
 						OnCustomDrawColHdrGetHeight(eGetColHdrHeight);
 						// The custom-drawn height cannot go below the cell buttons, X button or
 						// sort mark already measured.
 						res = Math.Max(eGetColHdrHeight.Height, res);
 						break;
 					case iGGridSection.Cells:
-						iGCustomDrawCellGetHeightEventArgs eGetCellHeight = new iGCustomDrawCellGetHeightEventArgs(rowIndex, customDrawColIndex, availableHeight);
+						iGCustomDrawCellGetHeightEventArgs eGetCellHeight = new iGCustomDrawCellGetHeightEventArgs(rowIndex, customDrawColIndex, availableContentWidth);
 						OnCustomDrawCellGetHeight(eGetCellHeight);
 						res = Math.Max(eGetCellHeight.Height, res);
 						break;
 					case iGGridSection.Footer:
-						iGCustomDrawFooterCellGetHeightEventArgs eGetFooterCellHeight = new iGCustomDrawFooterCellGetHeightEventArgs(rowIndex, customDrawColIndex, availableHeight);
+						iGCustomDrawFooterCellGetHeightEventArgs eGetFooterCellHeight = new iGCustomDrawFooterCellGetHeightEventArgs(rowIndex, customDrawColIndex, availableContentWidth);
 						OnCustomDrawFooterCellGetHeight(eGetFooterCellHeight);
 						res = Math.Max(eGetFooterCellHeight.Height, res);
 						break;
@@ -187,7 +187,7 @@ namespace EvteRio.Windows.iGridLib
 							uniCellContents.Text = "A";
 						}
 					}
-					int contentsHeight = GetImageAndTextHeight(gridSection, g, uniCellContents, rowIndex, colIndex, font, cellStyle, rowStyle, colStyle, availableHeight);
+					int contentsHeight = GetImageAndTextHeight(gridSection, g, uniCellContents, rowIndex, colIndex, font, cellStyle, rowStyle, colStyle, availableContentWidth);
 					if (contentsHeight > res) {
 						res = contentsHeight;
 					}
@@ -259,10 +259,10 @@ namespace EvteRio.Windows.iGridLib
 					iGCellStyle colCellStyle = fDefaultCol.CellStyle;
 					preferredHeight = GetPreferredContentsWithIndentsHeight(g, colCellStyle, cellText, cellImageIndex);
 				} else {
-					for (int colIndex = 1; colIndex < fColCount; colIndex++) {
-						int colOrder = fColIdxFromOrd[colIndex];
-						iGColData colData = fColDatas[colOrder];
-						if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, colOrder)) {
+					for (int colOrder = 1; colOrder < fColCount; colOrder++) {
+						int colIndex = fColIdxFromOrd[colOrder];
+						iGColData colData = fColDatas[colIndex];
+						if (IsColVisible(colData.Visible, colData.ShowWhenGrouped, colIndex)) {
 							int colPreferredHeight = GetPreferredContentsWithIndentsHeight(g, colData.CellStyle,
 								cellText, cellImageIndex);
 							if (colPreferredHeight > preferredHeight) {
@@ -291,15 +291,15 @@ namespace EvteRio.Windows.iGridLib
 			CheckHeaderRowIndex(rowIndex);
 			using (Graphics dummyGraphics = CreateGraphics()) {
 				int autoHeight = 0;
-				IiGControlPaint headerControlPaint, cellControlPaint;
-				iGIndent contentIndent;
-				bool toTheLeftMost;
-				bool toTheRightMost;
-				GetHeaderDrawParams(true, out headerControlPaint, out cellControlPaint, out contentIndent, out toTheLeftMost, out toTheRightMost);
+				IiGControlPaint headerControlPaint, comboControlPaint;
+				iGIndent headerControlPaintIndent;
+				bool headerHasBorder;
+				bool comboRenderWithXPStyles;
+				GetHeaderDrawParams(true, out headerControlPaint, out comboControlPaint, out headerControlPaintIndent, out headerHasBorder, out comboRenderWithXPStyles);
 
-				int groupedColCount = GetSortedNotGroupedColCount();  // Internal.
+				int sortedNotGroupedColCount = GetSortedNotGroupedColCount();  // Internal.
 
-				int hGridLineWidthToBeSubtractedWhenTryingToBreakText = GetHeaderHGridLineWidth(rowIndex, toTheLeftMost);
+				int hGridLineWidth = GetHeaderHGridLineWidth(rowIndex, headerHasBorder);
 
 				int lastFrozenColOrder = GetLastVisibleFrozenColOrder();  // Internal.
 				bool drawFrozenColsSeparatingLine = IsGridLineVisible(fFrozenColsSeparatingLineStyle, iGOrientation.Vertical);
@@ -353,10 +353,10 @@ namespace EvteRio.Windows.iGridLib
 					}
 
 					iGColHdrData hdrData = fColHdrs[hdrIndex];
-					availableWidth = spanWidth - GetHeaderVGridLineWidth(colSpanEnd, drawFrozenColsSeparatingLine, lastFrozenColOrder, toTheLeftMost);
-					availableWidth -= (contentIndent.fLeft + contentIndent.fRight);
+					availableWidth = spanWidth - GetHeaderVGridLineWidth(colSpanEnd, drawFrozenColsSeparatingLine, lastFrozenColOrder, headerHasBorder);
+					availableWidth -= (headerControlPaintIndent.fLeft + headerControlPaintIndent.fRight);
 					Font font = GetUniCellFont(iGGridSection.Header, rowIndex, colIndex, hdrData.Style, null, colData.ColHdrStyle, iGControlState.Normal, false, false, false, false);
-					int contentSortIndex = GetColHdrSortIndexForDrawing(rowIndex, colIndex, false, groupedColCount);
+					int contentSortIndex = GetColHdrSortIndexForDrawing(rowIndex, colIndex, false, sortedNotGroupedColCount);
 
 					#region MEASURING HEADER
 
@@ -370,7 +370,7 @@ namespace EvteRio.Windows.iGridLib
 					#endregion
 
 					// The horizontal grid line width is added to the content height.
-					contentsHeight += hGridLineWidthToBeSubtractedWhenTryingToBreakText;
+					contentsHeight += hGridLineWidth;
 					if (contentsHeight > autoHeight) {
 						autoHeight = contentsHeight;
 					}
@@ -379,9 +379,9 @@ namespace EvteRio.Windows.iGridLib
 				// When nothing gives a height, one line of the header font plus the super indent
 				// and grid line is used.
 				if (autoHeight <= 0) {
-					autoHeight = GetHeaderFont().Height + iGStyleBase.cSuperIndent.fTop + iGStyleBase.cSuperIndent.fBottom + hGridLineWidthToBeSubtractedWhenTryingToBreakText;
+					autoHeight = GetHeaderFont().Height + iGStyleBase.cSuperIndent.fTop + iGStyleBase.cSuperIndent.fBottom + hGridLineWidth;
 				}
-				autoHeight += contentIndent.fTop + contentIndent.fBottom;
+				autoHeight += headerControlPaintIndent.fTop + headerControlPaintIndent.fBottom;
 				// The group box header widths are adjusted again only when the top header row
 				// height has actually changed.
 				if (SetHeaderRowHeight(rowIndex, autoHeight, adjustScrollBarsIfRedraw) && rowIndex == 0) {
@@ -407,7 +407,7 @@ namespace EvteRio.Windows.iGridLib
 			CheckFooterRowIndex(rowIndex);
 			using (Graphics dummyGraphics = CreateGraphics()) {
 				int autoHeight = 0;
-				int hGridLineWidthToBeSubtractedWhenTryingToBreakText = GetFooterHGridLinesWidth(rowIndex);
+				int hGridLineWidth = GetFooterHGridLinesWidth(rowIndex);
 				int lastFrozenColOrder = GetLastVisibleFrozenColOrder();  // Internal.
 				int rowTextEndVisibleColOrder = GetRowTextEndVisibleColOrder();
 				for (int i = 1; i < fColCount; i++) {
@@ -456,7 +456,7 @@ namespace EvteRio.Windows.iGridLib
 						int contentsHeight = GetUniCellContentsWithIndentsHeight(iGGridSection.Footer, dummyGraphics, rowIndex, colSpanBegin, font,
 							availableWidth,
 							footerData.Value, null, footerData.ImageIndex, footerData.Style, null, colData.CellStyle, null, -1, false, true);
-						contentsHeight += hGridLineWidthToBeSubtractedWhenTryingToBreakText;
+						contentsHeight += hGridLineWidth;
 						if (contentsHeight > autoHeight) {
 							autoHeight = contentsHeight;
 						}
@@ -465,7 +465,7 @@ namespace EvteRio.Windows.iGridLib
 				// When nothing gives a height, one line of the footer font plus the super indent
 				// and grid line is used.
 				if (autoHeight <= 0) {
-					autoHeight = GetFooterFont().Height + iGStyleBase.cSuperIndent.fTop + iGStyleBase.cSuperIndent.fBottom + hGridLineWidthToBeSubtractedWhenTryingToBreakText;
+					autoHeight = GetFooterFont().Height + iGStyleBase.cSuperIndent.fTop + iGStyleBase.cSuperIndent.fBottom + hGridLineWidth;
 				}
 				SetFooterRowHeight(rowIndex, autoHeight, adjustScrollBarsIfRedraw);
 			}
@@ -507,7 +507,7 @@ namespace EvteRio.Windows.iGridLib
 				if ((fAutoHeightRowMode & iGAutoHeightRowMode.Cells) == iGAutoHeightRowMode.Cells) {
 					int aboveRowTextAreaHeight = 0;
 					bool isRowTextColPresent = IsRowTextDisplayed();
-					int rowTextB4AreaWidth = 0;
+					int rowTextAreaWidth = 0;
 					int lastFrozenRowIndex = GetLastVisibleFrozenRowIndex();  // Internal.
 					int lastFrozenColOrder = GetLastVisibleFrozenColOrder();  // Internal.
 					iGRowData rowData = GetRowDataInternal(rowIndex);
@@ -522,11 +522,11 @@ namespace EvteRio.Windows.iGridLib
 						iGCellData firstVisColCellData = GetCellDataInternal(rowIndex, firstVisColIndex);
 						iGColData firstVisColData = fColDatas[firstVisColIndex];
 						int colOrderForLeftMostColMerging = 0; // The left-most col's order is 0, irrespective the tree col is specified or not.
-						int sepatatorLinesWidth = GetCellBounds(rowIndex, firstVisColIndex, false).Width -
+						int availableWidth = GetCellBounds(rowIndex, firstVisColIndex, false).Width -
 							GetColVGridLineWidth(colOrderForLeftMostColMerging, GetColDisposition(colOrderForLeftMostColMerging), true);
 						autoHeight = GetCellContentsWithIndentsHeight(g, rowIndex,
 							colOrderForLeftMostColMerging,
-							sepatatorLinesWidth,
+							availableWidth,
 							firstVisColCellData.Value, firstVisColCellData.AuxValue,
 							firstVisColCellData.ImageIndex, firstVisColCellData.Style,
 							rowData.CellStyle, firstVisColData.CellStyle,
@@ -565,8 +565,8 @@ namespace EvteRio.Windows.iGridLib
 								bool treeButtonSpaceRemovalRequired = false;
 								if (colDisposition == iGColDisposition.RowText) {
 									// The row text area spans the combined width of the columns
-									// above it, collected in rowTextB4AreaWidth.
-									availableWidth = rowTextB4AreaWidth; // don't subtract the treeButtonXSpace from rowTextB4AreaWidth as it is already subtracted during calculation
+									// above it, collected in rowTextAreaWidth.
+									availableWidth = rowTextAreaWidth; // don't subtract the treeButtonXSpace from rowTextAreaWidth as it is already subtracted during calculation
 								} else {
 									availableWidth = GetCellWidthFromColWidth(isFirstVisColIndexToBeUsedForFirstCol, colIndex, colData.Width, rowIndex, rowData.Level, groupObjectColCount);
 									// Let's merge cellwidth if cspanned
@@ -578,7 +578,7 @@ namespace EvteRio.Windows.iGridLib
 									if (colDisposition == iGColDisposition.AboveRowText) {
 										// Each column above the row text adds its width to the row
 										// text area's width.
-										rowTextB4AreaWidth += availableWidth;
+										rowTextAreaWidth += availableWidth;
 									}
 									treeButtonSpaceRemovalRequired = (considerTreeColumn && rowData.TreeButton != iGTreeButtonState.Invisible);
 									if (treeButtonSpaceRemovalRequired) {
