@@ -14,7 +14,7 @@ namespace EvteRio.Windows.iGridLib
     public partial class iGrid : Control, ISupportInitialize
     {
         /// <summary>
-        /// Adjusts column width via the AutoCheckBox parms.
+        /// Adjusts the column width to fit its cells, footer cells and header, as set by fAutoWidthColMode.
         /// Requires the fRowsMap to be created beforehand.
         /// </summary>
         /// <param name="colIndex">Index of the col to auto width.</param>
@@ -35,9 +35,9 @@ namespace EvteRio.Windows.iGridLib
                 CheckRowIndexAndCount(rowIndex, rowCount, "rowCount");
 
             bool isRTL = this.RightToLeft == RightToLeft.Yes;
-            int treeCol2 = GetGroupObjectColCount();
+            int groupObjectColCount = GetGroupObjectColCount();
             int rowTextEndCol = GetRowTextEndColOrder();
-            int lastFrFldCol2 = GetLastVisibleFrozenColOrder();
+            int lastVisibleFrozenColOrder = GetLastVisibleFrozenColOrder();
 
             iGColData colData = fColDatas[colIndex];
             int colOrder = GetColOrder(colIndex);
@@ -63,10 +63,10 @@ namespace EvteRio.Windows.iGridLib
             int normW = 0;
             int rowW = 0;
 
-            int endRow;
-            int endCol;
-            int autocbSum;
-            bool restricted;
+            int rowTextEndVisibleColOrder;
+            int firstRunStartColOrder;
+            int oldWidthsSum;
+            bool widthsChanged;
 
             using (Graphics graph = CreateGraphics())
             {
@@ -74,7 +74,7 @@ namespace EvteRio.Windows.iGridLib
 
                 if ((fAutoWidthColMode & iGAutoWidthColMode.Cells) != 0)
                 {
-                    int lastFrFldRow2 = GetLastVisibleFrozenRowIndex();
+                    int lastVisibleFrozenRowIndex = GetLastVisibleFrozenRowIndex();
                     int btnWidth = GetTreeButtonAreaWidth();
 
                     iGCellStyle colCellStyle = fColDatas[colIndex].CellStyle;
@@ -104,22 +104,22 @@ namespace EvteRio.Windows.iGridLib
                             // measured.
                             if (cellData.SpanCols >= 1 && cellData.SpanRows >= 1)
                             {
-                                int w;
-                                // w is the height available to the contents. For example, with
+                                int availableHeight;
+                                // availableHeight is the height available to the contents. For example, with
                                 // Height 40 and NormalCellHeight 18, a row-text cell gets 22 and
                                 // an above-row-text cell gets 18.
                                 if (dispo == iGColDisposition.RowText)
-                                    w = rowData.Height - rowData.NormalCellHeight;
+                                    availableHeight = rowData.Height - rowData.NormalCellHeight;
                                 else if (dispo == iGColDisposition.AboveRowText)
-                                    w = rowData.NormalCellHeight;
+                                    availableHeight = rowData.NormalCellHeight;
                                 else
-                                    w = rowData.Height;
+                                    availableHeight = rowData.Height;
                                 if (cellData.SpanRows > 1)
-                                    w += MergedCellExpandHeightDelta(r, cellData.SpanRows);
+                                    availableHeight += MergedCellExpandHeightDelta(r, cellData.SpanRows);
 
-                                w -= GetCellHGridLineWidth(r, isGroup,
+                                availableHeight -= GetCellHGridLineWidth(r, isGroup,
                                     dispo == iGColDisposition.AboveRowText,
-                                    lastFrFldRow2, null);
+                                    lastVisibleFrozenRowIndex, null);
 
 
                                 Font cellFont = GetUniCellFont(iGGridSection.Cells, r, colIndex,
@@ -127,7 +127,7 @@ namespace EvteRio.Windows.iGridLib
                                     iGControlState.Normal, false, false, false, false);
 
                                 int cellW = GetUniCellContentsWithIndentsWidth(iGGridSection.Cells, graph, cellFont,
-                                    w, cellData.Value, cellData.AuxValue, cellData.ImageIndex,
+                                    availableHeight, cellData.Value, cellData.AuxValue, cellData.ImageIndex,
                                     r, colIndex, cellData.Style, rowData.CellStyle, colCellStyle,
                                     null, -1, false, true);
 
@@ -141,7 +141,7 @@ namespace EvteRio.Windows.iGridLib
                                         cellW += btnWidth;
 
                                 cellW -= GetCellWidthFromColWidth(isTree || isGroup, colIndex, 0, r,
-                                    rowData.Level, treeCol2);
+                                    rowData.Level, groupObjectColCount);
 
                                 // Group-row widths go to rowW, which later sizes the whole
                                 // row-text span. Other cells go to normW, which sizes this column
@@ -169,27 +169,27 @@ namespace EvteRio.Windows.iGridLib
                                 // 10.
                                 int frl = fr * fColCount; // frl = footer matrix line
                                 int cellRow = fFooterSpanMap[frl + colIndex];
-                                // If footSpacMat[cellRow, colOrder] = footSpacMat[cellRow, colOrder - 1] continue loop:
+                                // Skip the footer cell if it also covers the previous column (by order):
                                 if (colOrder != 0 && cellRow == fFooterSpanMap[frl + fColIdxFromOrd[colOrder - 1]])
                                     continue;
-                                // If footSpacMat[cellRow, colOrder] = footSpacMat[cellRow, colOrder + 1] continue loop:
+                                // Skip the footer cell if it also covers the next column (by order):
                                 if (colOrder != fColCount - 1 && cellRow == fFooterSpanMap[frl + fColIdxFromOrd[colOrder + 1]])
                                     continue;
 
-                                int w = footRow.Height;
+                                int availableHeight = footRow.Height;
                                 // The first footer row is bounded by the footer separating line,
                                 // and the later rows by the horizontal grid line.
                                 if (fr == 0)
-                                    w -= fFooterSeparatingLine.Width;
+                                    availableHeight -= fFooterSeparatingLine.Width;
                                 else
-                                    w -= fHGridLinesStyle.Width;
+                                    availableHeight -= fHGridLinesStyle.Width;
 
                                 Font cellFont = GetUniCellFont(iGGridSection.Footer, fr, colIndex,
                                     cellData.Style, null, colCellStyle,
                                     iGControlState.Normal, false, false, false, false);
 
                                 int cellW = GetUniCellContentsWithIndentsWidth(iGGridSection.Footer, graph, cellFont,
-                                    w, cellData.Value, cellData.AuxValue, cellData.ImageIndex,
+                                    availableHeight, cellData.Value, cellData.AuxValue, cellData.ImageIndex,
                                     fr, colIndex, cellData.Style, null, colCellStyle,
                                     null, -1, false, true);
 
@@ -198,12 +198,10 @@ namespace EvteRio.Windows.iGridLib
                             } // Skip invisible rows
                         } // For each footer row
 
-                    // Despite its name, endRow holds a column order, which is passed to the
-                    // grid-line width calculations.
-                    endRow = GetRowTextEndVisibleColOrder();
+                    rowTextEndVisibleColOrder = GetRowTextEndVisibleColOrder();
 
-                    rowW += GetColVGridLineWidth(colOrder, lastFrFldCol2, dispo, true, endRow);
-                    normW += GetColVGridLineWidth(colOrder, lastFrFldCol2, dispo, false, endRow);
+                    rowW += GetColVGridLineWidth(colOrder, lastVisibleFrozenColOrder, dispo, true, rowTextEndVisibleColOrder);
+                    normW += GetColVGridLineWidth(colOrder, lastVisibleFrozenColOrder, dispo, false, rowTextEndVisibleColOrder);
                 }
 
                 #endregion Fit cells
@@ -221,12 +219,12 @@ namespace EvteRio.Windows.iGridLib
                             int lastHdr = -1;
                             int hdrIndex;
                             IiGControlPaint paint;
-                            IiGControlPaint sortArrowPaint;
+                            IiGControlPaint comboControlPaint;
                             iGIndent lblIndent;
-                            bool ascending;
-                            bool checkTwoRows;
-                            GetHeaderDrawParams(true, out paint, out sortArrowPaint,
-                                out lblIndent, out checkTwoRows, out ascending);
+                            bool comboRenderWithXPStyles;
+                            bool headerHasBorder;
+                            GetHeaderDrawParams(true, out paint, out comboControlPaint,
+                                out lblIndent, out headerHasBorder, out comboRenderWithXPStyles);
 
                             // Used in GetColHdrSortIndexForDrawing
                             int sortedNotGroupedColCount = GetSortedNotGroupedColCount();
@@ -255,11 +253,9 @@ namespace EvteRio.Windows.iGridLib
 
                                 iGColHdrData colHdr = fColHdrs[hdrIndex];
 
-                                // cellW first holds the height available for the header contents,
-                                // and only after the measurement below does it become a width.
-                                int cellW = GetColHdrContentsHeight(hdrRow, checkTwoRows);
+                                int availableHeight = GetColHdrContentsHeight(hdrRow, headerHasBorder);
 
-                                cellW -= lblIndent.fTop + lblIndent.fBottom;
+                                availableHeight -= lblIndent.fTop + lblIndent.fBottom;
 
 
 
@@ -269,7 +265,7 @@ namespace EvteRio.Windows.iGridLib
 
                                 int sortIndex = GetColHdrSortIndexForDrawing(hdrRow, colIndex, false, sortedNotGroupedColCount);
                                 int colHdrWidth = GetUniCellContentsWithIndentsWidth(iGGridSection.Header, graph, cellFont,
-                                    cellW, colHdr.Value, null, colHdr.ImageIndex, hdrRow, colIndex,
+                                    availableHeight, colHdr.Value, null, colHdr.ImageIndex, hdrRow, colIndex,
                                     colHdr.Style, null, fColDatas[colIndex].ColHdrStyle,
                                     paint, sortIndex, false, true);
 
@@ -277,7 +273,7 @@ namespace EvteRio.Windows.iGridLib
                                 // indent per group-object column. For example, an indent of 16
                                 // with 2 columns removes 32.
                                 if (isTree)
-                                    colHdrWidth -= fLevelIndent * treeCol2;
+                                    colHdrWidth -= fLevelIndent * groupObjectColCount;
 
                                 if (colHdrWidth > w)
                                     w = colHdrWidth;
@@ -288,7 +284,7 @@ namespace EvteRio.Windows.iGridLib
                             {
                                 w += GetHeaderVGridLineWidth(colOrder,
                                     IsGridLineVisible(fFrozenColsSeparatingLineStyle, iGOrientation.Vertical),
-                                    lastFrFldCol2, checkTwoRows);
+                                    lastVisibleFrozenColOrder, headerHasBorder);
 
                                 w += lblIndent.fLeft + lblIndent.fRight;
 
@@ -306,10 +302,10 @@ namespace EvteRio.Windows.iGridLib
 
             #region Determine col width parms
 
-            // This finds the first run of non-extra columns by order. endCol is its first order
-            // and colCount its length. If every column is extra, endCol stays -1 and rowW is not
+            // This finds the first run of non-extra columns by order. firstRunStartColOrder is its first order
+            // and colCount its length. If every column is extra, firstRunStartColOrder stays -1 and rowW is not
             // clamped.
-            endCol = -1;
+            firstRunStartColOrder = -1;
             int colCount = 0;
             bool foundFirst = false;
             for (int c = 0; c < fColCount; c++)
@@ -323,7 +319,7 @@ namespace EvteRio.Windows.iGridLib
                 }
                 if (!foundFirst)
                 {
-                    endCol = c;
+                    firstRunStartColOrder = c;
                     foundFirst = true;
                 }
                 colCount++;
@@ -360,10 +356,10 @@ namespace EvteRio.Windows.iGridLib
                 if (isRTL)
                     left2 = Width - left2 - w;
 
-                if (endCol != -1)
+                if (firstRunStartColOrder != -1)
                 {
                     int maxW2, minW2;
-                    GetColsMinMaxWidth(endCol, colCount, left2, left2 + w, false, false, out maxW2, out minW2);
+                    GetColsMinMaxWidth(firstRunStartColOrder, colCount, left2, left2 + w, false, false, out maxW2, out minW2);
 
                     if (rowW > maxW2)
                         rowW = maxW2;
@@ -375,27 +371,27 @@ namespace EvteRio.Windows.iGridLib
 
             #region Fit columns
 
-            restricted = false;
+            widthsChanged = false;
             if (dispo == iGColDisposition.RowText || dispo == iGColDisposition.Auxiliary)
             {
-                int[] autocbWidths;
-                int autocbCount;
+                int[] oldWidths;
+                int visibleAllowResizeCount;
                 if (dispo == iGColDisposition.RowText)
                 {
-                    autocbSum = GetDataForSetColsWidths(fRowTextStartColNear,
+                    oldWidthsSum = GetDataForSetColsWidths(fRowTextStartColNear,
                         rowTextEndCol - fRowTextStartColNear + 1,
-                        out autocbCount, out autocbWidths);
+                        out visibleAllowResizeCount, out oldWidths);
 
                     // Without allowDecrease the row-text columns only grow. The difference normW -
-                    // autocbSum is spread over the sizable columns, and a non-zero result means
+                    // oldWidthsSum is spread over the sizable columns, and a non-zero result means
                     // widths changed.
-                    if (allowDecrease || normW >= autocbSum)
-                        if (autocbCount >= 1)
-                            if (SetColsWidths(fRowTextStartColNear, autocbWidths, autocbCount, normW - autocbSum) != 0)
+                    if (allowDecrease || normW >= oldWidthsSum)
+                        if (visibleAllowResizeCount >= 1)
+                            if (SetColsWidths(fRowTextStartColNear, oldWidths, visibleAllowResizeCount, normW - oldWidthsSum) != 0)
                             {
-                                restricted = true;
+                                widthsChanged = true;
                                 if (fAutoResizeCols)
-                                    DoAutoResizeCols(endCol, rowTextEndCol - endCol + 1, false, false, false);
+                                    DoAutoResizeCols(firstRunStartColOrder, rowTextEndCol - firstRunStartColOrder + 1, false, false, false);
                             } // if changed
                 }
 
@@ -403,19 +399,19 @@ namespace EvteRio.Windows.iGridLib
                 // auto-resize is off.
                 if (!fAutoResizeCols)
                 {
-                    int[] autocbWidths2;
-                    int autocbCount2;
+                    int[] firstRunOldWidths;
+                    int visibleAllowDecreaseCount;
 
-                    autocbSum = GetDataForSetColsWidths(endCol, colCount, fRowTextStartColNear,
-                        rowTextEndCol - fRowTextStartColNear + 1, out autocbCount,
-                        out autocbCount2, out autocbWidths2);
+                    oldWidthsSum = GetDataForSetColsWidths(firstRunStartColOrder, colCount, fRowTextStartColNear,
+                        rowTextEndCol - fRowTextStartColNear + 1, out visibleAllowResizeCount,
+                        out visibleAllowDecreaseCount, out firstRunOldWidths);
 
-                    if ((allowDecrease || rowW >= autocbSum))
-                        if (autocbCount >= 1)
-                            if (SetColsWidths(endCol, autocbWidths2, fRowTextStartColNear,
-                                rowTextEndCol - fRowTextStartColNear + 1, autocbCount, autocbCount2,
-                                rowW - autocbSum) != 0)
-                                restricted = true;
+                    if ((allowDecrease || rowW >= oldWidthsSum))
+                        if (visibleAllowResizeCount >= 1)
+                            if (SetColsWidths(firstRunStartColOrder, firstRunOldWidths, fRowTextStartColNear,
+                                rowTextEndCol - fRowTextStartColNear + 1, visibleAllowResizeCount, visibleAllowDecreaseCount,
+                                rowW - oldWidthsSum) != 0)
+                                widthsChanged = true;
                 } // if changed
             }
             else
@@ -428,7 +424,7 @@ namespace EvteRio.Windows.iGridLib
 
                 if (SetColWidthInternal(colIndex, normW)) // true = col width changed
                 {
-                    restricted = true;
+                    widthsChanged = true;
 
                     // A change in normW affects all the columns with lower orders than colOrder
                     if (fAutoResizeCols)
@@ -442,7 +438,7 @@ namespace EvteRio.Windows.iGridLib
 
             // Changed widths invalidate the cached baseline, so the next auto-resize reads the
             // widths fresh.
-            if (restricted)
+            if (widthsChanged)
             {
                 NullOldColWidths();
 
@@ -466,13 +462,13 @@ namespace EvteRio.Windows.iGridLib
         {
             BeginUpdate();
 
-            for (int colOrder = 0; colOrder < fColCount; colOrder++)
+            for (int drawOrder = 0; drawOrder < fColCount; drawOrder++)
             {
                 // Columns are visited in drawn order. Row-text columns are fitted without
                 // shrinking, and auxiliary columns are skipped.
-                int c = DrawColOrderToColOrder(colOrder);
-                int colIndex = fColIdxFromOrd[c];
-                iGColDisposition dispo = GetColDisposition(c);
+                int colOrder = DrawColOrderToColOrder(drawOrder);
+                int colIndex = fColIdxFromOrd[colOrder];
+                iGColDisposition dispo = GetColDisposition(colOrder);
 
                 if (dispo != iGColDisposition.Auxiliary)
                     AutoWidthCol(colIndex, checkRowParms, rowIndex, rowCount, dispo != iGColDisposition.RowText);
@@ -659,7 +655,7 @@ namespace EvteRio.Windows.iGridLib
                     || rowType == iGRowType.ManualGroupRow);
         }
 
-        // returns true if the row is odd (starting from the first row 
+        // returns true if the row is even (starting from the first row 
         // which is odd)
         internal bool IsEvenRowInternal(int rowIndex)
         {
@@ -1245,7 +1241,7 @@ namespace EvteRio.Windows.iGridLib
             RecalcTotals();
 
 
-            // THIRD : SCROLL THE VIEWPORT IF THE NEW ROWS ARE SCROLLABLE AND THEY ARE (even partially)
+            // SCROLL THE VIEWPORT IF THE NEW ROWS ARE SCROLLABLE AND THEY ARE (even partially)
             // ABOVE THE VIEWPORT.
             if (fRedraw && fViewportFirstRowIndex >= rowBefore && IsScrollableVert())
             {
