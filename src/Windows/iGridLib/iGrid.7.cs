@@ -112,7 +112,7 @@ namespace EvteRio.Windows.iGridLib
             // still address the removed rows.
             fRowKeys.BeforeRemoveItems(rowIndex, count);
 
-            // Viewport Performance Fix #3
+            // Viewport Performance Fix
             // Adjust also viewport first row vars: 
             //      fViewportFirstRowHiddenHeight, and/or
             //      fViewportFirstRowVisibleCountBefore, and/or
@@ -120,11 +120,11 @@ namespace EvteRio.Windows.iGridLib
 
             int viewportFirstRowHiddenHeightDelta
                 = fVScrollBar.Value - fViewportFirstRowHiddenHeight;
-            // visibleRowCountRemoved sums the heights of removed visible rows, not their number,
-            // while rowCountRemoved counts them. The offset declared above starts as scroll value
+            // visibleHeightRemoved sums the heights of removed visible rows, and
+            // visibleRowCountRemoved counts them. The offset declared above starts as scroll value
             // minus hidden height and is later passed to AdjustViewportFirstRowVars_Plus.
+            int visibleHeightRemoved = 0;
             int visibleRowCountRemoved = 0;
-            int rowCountRemoved = 0;
             int viewportFirstRowVisibleCountBeforeDelta = 0;
             int viewportFirstRowIndexDelta = 0;
             int dstRowIndex = rowIndex + count;
@@ -159,9 +159,9 @@ namespace EvteRio.Windows.iGridLib
                                    rowData.VisibleParentExpanded,
                                    rowData.VisibleFiltered))
                 {
-                    visibleRowCountRemoved += rowData.Height;
+                    visibleHeightRemoved += rowData.Height;
 
-                    rowCountRemoved++;
+                    visibleRowCountRemoved++;
 
                     // A visible removed row above the viewport first row lowers both that index
                     // and the count of visible rows before it. Only a scrolling row, at or past
@@ -206,8 +206,8 @@ namespace EvteRio.Windows.iGridLib
                 }
             }
 
-            fVisibleRowsHeight -= visibleRowCountRemoved;
-            fVisibleRowCount   -= rowCountRemoved;
+            fVisibleRowsHeight -= visibleHeightRemoved;
+            fVisibleRowCount   -= visibleRowCountRemoved;
 
             // remove the rows
             int rowsCountAfter = fRowCount - count - rowIndex; //number of rows located after the deleted ones
@@ -259,7 +259,7 @@ namespace EvteRio.Windows.iGridLib
             // recalc totals
             RecalcTotals();
 
-            // Viewport Performance Fix #4
+            // Viewport Performance Fix
             if ((fRedraw)
                 && (rowIndex <= fViewportFirstRowIndex)
                 && (IsScrollableVert()))
@@ -362,7 +362,7 @@ namespace EvteRio.Windows.iGridLib
             return GetRowDataInternal(rowIndex);
         }
 
-        // GetRowDataInternal — copy of iGRowsCollectionInternal.GetRowData
+        // GetRowDataInternal
         internal iGRowData GetRowDataInternal(int rowIndex)
         {
             // No bounds check is made here. rowIndex must be below fRowCount, since map entries
@@ -392,7 +392,7 @@ namespace EvteRio.Windows.iGridLib
             }
             return null;
         }
-        // SetRowHeight — checked copy of iGRowsCollectionInternal.SetRowHeight
+        // SetRowHeight
         internal void SetRowHeight(int rowIndex, int value)
         {
             CheckRowIndex(rowIndex);
@@ -432,7 +432,7 @@ namespace EvteRio.Windows.iGridLib
                                    rowData.VisibleParentExpanded,
                                    rowData.VisibleFiltered))
             {
-                bool redrawIfFalse
+                bool adjustScrollBars
                     = RowHeightChanged(rowIndex, value - oldHeight);
 
                 // padding widths
@@ -443,11 +443,11 @@ namespace EvteRio.Windows.iGridLib
                     DoAutoResizeCols(0, 0, false, true, true);
                 }
 
-                InvalidateGridAndAdjustScrollBarsIfRedraw(redrawIfFalse);
+                InvalidateGridAndAdjustScrollBarsIfRedraw(adjustScrollBars);
             }
         }
 
-        // SetRowType — copy of iGRowsCollectionInternal.SetRowType
+        // SetRowType
         internal void SetRowType(int rowIndex, iGRowType value)
         {
             CheckRowIndex(rowIndex);
@@ -501,7 +501,7 @@ namespace EvteRio.Windows.iGridLib
         }
 
 
-        // SetRowDataNoVisibleHeightTypeSortableChange — copy of iGRowsCollectionInternal.SetRowData when (height new == height old) and (type new == type old) and (sortable new == sortable old)
+        // SetRowDataNoVisibleHeightTypeSortableChange — for use when (height new == height old) and (type new == type old) and (sortable new == sortable old)
         internal void SetRowDataNoVisibleHeightTypeSortableChange(int rowIndex, iGRowData value)
         {
             CheckRowIndex(rowIndex);
@@ -532,7 +532,7 @@ namespace EvteRio.Windows.iGridLib
 
             if (fRedraw) // redraw all
             {
-                // Viewport Performance Fix #1
+                // Viewport Performance Fix
                 if ((rowIndex <= fViewportFirstRowIndex) // row is above or equal to viewport first row
                     && (rowIndex >= fFrozenRowCount))    // row not in the frozen area
                 {
@@ -679,7 +679,7 @@ namespace EvteRio.Windows.iGridLib
             return false;
         }
 
-        // SetRowData — copy of iGRowsCollectionInternal.SetRowData
+        // SetRowData
         internal void SetRowData(int rowIndex, iGRowData value)
         {
             // ensure values are right and prepare to set value
@@ -770,7 +770,7 @@ namespace EvteRio.Windows.iGridLib
                 page.SetRowData(rowNavigator.RowIndex, value);
             }
 
-            bool redrawIfFalse
+            bool adjustScrollBars
                 = RowHeightOrVisibleChanged(
                     rowIndex,
                     oldVisible, newVisible,
@@ -789,7 +789,7 @@ namespace EvteRio.Windows.iGridLib
                 DoAutoResizeCols(0, 0, false, true, true);
             }
             
-            InvalidateGridAndAdjustScrollBarsIfRedraw(redrawIfFalse);
+            InvalidateGridAndAdjustScrollBarsIfRedraw(adjustScrollBars);
         }
 
         // SetRowVisible
@@ -871,7 +871,7 @@ namespace EvteRio.Windows.iGridLib
             }
 
             // update visible vars
-            bool rowVisiblebefore = false;
+            bool rowVisibleBefore = false;
             bool rowVisibleAfter  = false;
             switch (rowVisibleProp)
             {
@@ -880,13 +880,13 @@ namespace EvteRio.Windows.iGridLib
                     // while keeping the other two flags. Example: setting Visible to false on a
                     // row whose VisibleFiltered is already false yields hidden both before and
                     // after, so no event fires and the visible counters stay as they are.
-                    rowVisiblebefore = IsRowVisibleInternal(
+                    rowVisibleBefore = IsRowVisibleInternal(
                         !value, rowData.VisibleParentExpanded, rowData.VisibleFiltered);
                     rowVisibleAfter = IsRowVisibleInternal(
                         value, rowData.VisibleParentExpanded, rowData.VisibleFiltered);
                     break;
                 case iGRowVisibleProp.VisibleFiltered:
-                    rowVisiblebefore = IsRowVisibleInternal(
+                    rowVisibleBefore = IsRowVisibleInternal(
                         rowData.Visible, rowData.VisibleParentExpanded, !value);
                     rowVisibleAfter = IsRowVisibleInternal(
                         rowData.Visible, rowData.VisibleParentExpanded, value);
@@ -896,8 +896,8 @@ namespace EvteRio.Windows.iGridLib
                     break;
             }
 
-            bool redrawIfFalse = RowHeightOrVisibleChanged(
-                rowIndex, rowVisiblebefore, rowVisibleAfter,
+            bool adjustScrollBars = RowHeightOrVisibleChanged(
+                rowIndex, rowVisibleBefore, rowVisibleAfter,
                 rowData.Height, rowData.Height,
                 true);
 
@@ -927,7 +927,7 @@ namespace EvteRio.Windows.iGridLib
             }
 
             // notify about row visible/invisible changing
-            if (rowVisiblebefore != rowVisibleAfter)
+            if (rowVisibleBefore != rowVisibleAfter)
             {
                 // OnRowVisibleChanged: rowIndex
                 iGRowVisibleChangedEventArgs args
@@ -939,7 +939,7 @@ namespace EvteRio.Windows.iGridLib
             // recalc totals
             RecalcTotals();
 
-            InvalidateGridAndAdjustScrollBarsIfRedraw(redrawIfFalse);
+            InvalidateGridAndAdjustScrollBarsIfRedraw(adjustScrollBars);
         }
 
         // **************************
@@ -1142,7 +1142,7 @@ namespace EvteRio.Windows.iGridLib
             return retVal;
         }
 
-        // SetCellDataInternalAndInvalidateGrid — copy of iGRowsCollectionInternal.SetCellData
+        // SetCellDataInternalAndInvalidateGrid
         internal void SetCellDataInternalAndInvalidateGrid(int rowIndex, int colIndex, iGCellData value)
         {
             iGRowNavigator rowNavigator = fRowsMap[rowIndex];
