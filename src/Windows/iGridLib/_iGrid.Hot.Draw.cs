@@ -103,19 +103,19 @@ namespace EvteRio.Windows.iGridLib
             IiGControlPaint headerControlPaint;
             IiGControlPaint cellCtrlsControlPaint;
             iGIndent headerIndent;
-            bool renderWithXPStyles;
-            bool renderWithVisualStyles;
+            bool headerHasBorder;
+            bool comboRenderWithXPStyles;
             GetHeaderDrawParams(true, out headerControlPaint, out cellCtrlsControlPaint,
-                out headerIndent, out renderWithXPStyles, out renderWithVisualStyles);
+                out headerIndent, out headerHasBorder, out comboRenderWithXPStyles);
 
             GridLineParams vGridLineParams = GetGridLineStyleParams(fHeaderVGridLinesStyle, null);
             GridLineParams hGridLineParams = GetGridLineStyleParams(fHeaderHGridLinesStyle, null);
             GridLineParams separatingLineParams = GetGridLineStyleParams(fHeaderSeparatingLine, null);
             GridLineParams frozenSeparatingLineParams = GetGridLineStyleParams(fFrozenColsSeparatingLineStyle, null);
 
-            // XP-style rendering draws its own header borders, so all explicit header lines are
+            // When the header paint draws its own borders, all explicit header lines are
             // turned off to avoid doubling them.
-            if (renderWithXPStyles)
+            if (headerHasBorder)
             {
                 vGridLineParams.Visible = hGridLineParams.Visible = separatingLineParams.Visible
                      = frozenSeparatingLineParams.Visible = false;
@@ -150,7 +150,7 @@ namespace EvteRio.Windows.iGridLib
             int curColWidth;
             int headerMapValue;
 
-            bool afterGrLevelsExtraWidth = false;
+            bool frozenSeparatorDrawn = false;
             int sortedNotGroupedColCount = GetSortedNotGroupedColCount();
             int firstVisibleRowIndex = GetHeaderFirstVisibleRowIndex();
             // lastCellEndCols[row] is the column order up to which that row is already covered by
@@ -208,7 +208,7 @@ namespace EvteRio.Windows.iGridLib
                         headerMapValue = fHeaderSpanMap[headerMapOrd];
                         // The remainder is used as the column index of the span's origin cell, for
                         // its hot state and its drawing.
-                        int headerHdrRowIndex = headerMapValue % fColCount;
+                        int spanOriginColIndex = headerMapValue % fColCount;
                         curColWidth = 0;
 
                         iGSortOrder sortOrder; int sortIndex;
@@ -285,7 +285,7 @@ namespace EvteRio.Windows.iGridLib
 
                                 // The frozen separator is drawn only once, over the full header
                                 // height, instead of once per stacked cell.
-                                if (!afterGrLevelsExtraWidth)
+                                if (!frozenSeparatorDrawn)
                                 {
                                     // The line is placed inside the cell at its trailing edge. In
                                     // right-to-left layout that is the left side, offset by the
@@ -297,7 +297,7 @@ namespace EvteRio.Windows.iGridLib
                                         lineX += curColWidth;
 
                                     g.DrawLine(frozenSeparatingLineParams.Pen, lineX, y, lineX, y + height + frozenSeparatingLineParams.PenExtra);
-                                    afterGrLevelsExtraWidth = true;
+                                    frozenSeparatorDrawn = true;
                                 }
                             }
                             else if (vGridLineParams.Visible)
@@ -342,8 +342,8 @@ namespace EvteRio.Windows.iGridLib
                                 drawHeaderX += columnVLinesWidth;
                             // The cell's state is looked up by the span origin column, so every
                             // part of a span shares one hot or pressed state.
-                            DoDrawColHdr(g, headerControlPaint, cellCtrlsControlPaint, GetColHdrState(cellRowOrder, headerHdrRowIndex),
-                                headerMapValue, cellRowOrder, headerHdrRowIndex, drawHeaderX, curRowTopY,
+                            DoDrawColHdr(g, headerControlPaint, cellCtrlsControlPaint, GetColHdrState(cellRowOrder, spanOriginColIndex),
+                                headerMapValue, cellRowOrder, spanOriginColIndex, drawHeaderX, curRowTopY,
                                 curColWidth - columnVLinesWidth, curColBottomY - curRowTopY - columnHLinesWidth,
                                 sortOrder, sortIndex,
                                 false, false, true, true, true, false, false);
@@ -502,10 +502,10 @@ namespace EvteRio.Windows.iGridLib
             IiGControlPaint headerControlPaint;
             IiGControlPaint cellCtrlsControlPaint;
             iGIndent headerIndent;
-            bool renderWithXPStyles;
-            bool renderWithVisualStyles;
+            bool headerHasBorder;
+            bool comboRenderWithXPStyles;
             GetHeaderDrawParams(true, out headerControlPaint, out cellCtrlsControlPaint, out headerIndent,
-                out renderWithXPStyles, out renderWithVisualStyles);
+                out headerHasBorder, out comboRenderWithXPStyles);
 
             headerControlPaint.DrawHeader(g, contentsAndFillX, contentsAndFillY, contentsAndFillWidth, contentsAndFillHeight,
                 iGHeaderPart.Item, state, Color.Empty, fHeaderHotTrackBackColor, fHeaderPressedItemBackColor,
@@ -615,13 +615,13 @@ namespace EvteRio.Windows.iGridLib
             IiGControlPaint headerControlPaint;
             IiGControlPaint cellCtrlsControlPaint;
             iGIndent headerIndent;
-            bool renderWithXPStyles;
-            bool renderWithVisualStyles;
+            bool headerHasBorder;
+            bool comboRenderWithXPStyles;
             GetHeaderDrawParams(drawSystemBackground, out headerControlPaint, out cellCtrlsControlPaint, out headerIndent,
-                out renderWithXPStyles, out renderWithVisualStyles);
+                out headerHasBorder, out comboRenderWithXPStyles);
 
             // For printing, visual-style cell controls are replaced with plain painting.
-            if (adjustForPrinter && renderWithVisualStyles)
+            if (adjustForPrinter && comboRenderWithXPStyles)
                 cellCtrlsControlPaint = cControlPaintPlain;
 
             iGSortOrder sortOrder; int sortIndex;
@@ -725,7 +725,6 @@ namespace EvteRio.Windows.iGridLib
 
             int rowHdrWidth = fRowHeader.EffectiveWidth();
 
-            Brush backBrush = new SolidBrush(fFooterForeColor);
             IiGControlPaint cellControlPaint = fCellControlPaintStyle.ControlPaint;
             GridLineParams vGridLineParams = GetGridLineStyleParams(fVGridLinesStyle, iGOrientation.Vertical);
             GridLineParams hGridLineParams = GetGridLineStyleParams(fHGridLinesStyle, iGOrientation.Horizontal);
@@ -752,8 +751,8 @@ namespace EvteRio.Windows.iGridLib
             int curColWidth;
             int curColHeight;
             int colIndex;
-            int headerMapOrd;
-            int headerMapValue;
+            int footerMapOrd;
+            int footerMapValue;
             iGColData data;
             iGFooterRowData footerData;
             int[] lastCellEndCols = new int[fFooterRowCount];
@@ -810,15 +809,15 @@ namespace EvteRio.Windows.iGridLib
                         }
 
                         int rowMapOrd = rowOrder * fColCount;
-                        headerMapOrd = rowMapOrd + colIndex;
-                        headerMapValue = fFooterSpanMap[headerMapOrd];
+                        footerMapOrd = rowMapOrd + colIndex;
+                        footerMapValue = fFooterSpanMap[footerMapOrd];
                         curColWidth = 0;
                         // Ends up as the last visible column order inside the span. It decides
                         // whether the span takes the last-column or frozen grid line.
                         int colOrderToSkip = 0;
                         // Calculating the combined width (if the footer cell spans on multiple columns)
                         int iColOrder = colOrder2;
-                        while (fFooterSpanMap[headerMapOrd] == headerMapValue)
+                        while (fFooterSpanMap[footerMapOrd] == footerMapValue)
                         {
                             int colOrderColIndex = fColIdxFromOrd[iColOrder];
                             iGColData c = fColDatas[colOrderColIndex];
@@ -832,7 +831,7 @@ namespace EvteRio.Windows.iGridLib
                             if (++iColOrder == fColCount)
                                 break;
 
-                            headerMapOrd = rowMapOrd + fColIdxFromOrd[iColOrder];
+                            footerMapOrd = rowMapOrd + fColIdxFromOrd[iColOrder];
                         }
 
                         bool isLastVisibleCol = fColIdxFromOrd[colOrderToSkip] == fLastVisibleColIndex;
@@ -844,12 +843,12 @@ namespace EvteRio.Windows.iGridLib
                             cellX = curColX;
 
                         // Calculating the combined height (if the footer cell spans on multiple rows)
-                        headerMapOrd = rowMapOrd + colIndex;
+                        footerMapOrd = rowMapOrd + colIndex;
                         int curRowOrder = rowOrder;
 
-                        while (fFooterSpanMap[headerMapOrd] == headerMapValue)
+                        while (fFooterSpanMap[footerMapOrd] == footerMapValue)
                         {
-                            headerMapOrd += fColCount;
+                            footerMapOrd += fColCount;
 
                             footerData = fFooterRows[rowOrder];
                             // Marks each covered row so later columns skip it.
@@ -868,17 +867,17 @@ namespace EvteRio.Windows.iGridLib
                             // Drawing the cell
                         {
                             var footer = GetFooterCellData(curRowOrder, colIndex);
-                            var footerData2 = footer.Style;
-                            iGFooterCellStyle footerCellStyle2 = null; // Not needed - no footer hot tracking
+                            var footerCellStyle = footer.Style;
+                            iGFooterCellStyle footerRowStyle = null; // Not needed - footer rows have no row style
                             var controlState = Enabled ? iGControlState.Normal : iGControlState.Disabled;
 
-                            Color backColor2, foreColor2;
-                            Font font2;
+                            Color backColor, foreColor;
+                            Font font;
                             GetUniCellFormattingNoSelected(iGGridSection.Footer, curRowOrder, colIndex,
-                                footerData2, footerCellStyle2, data.CellStyle,
+                                footerCellStyle, footerRowStyle, data.CellStyle,
                                 controlState, // No footer hot tracking
                                 false, false, false, false,
-                                out backColor2, out foreColor2, out font2);
+                                out backColor, out foreColor, out font);
 
                             bool drawSeparatingLine;
                             int separatingLineWidth;
@@ -943,12 +942,12 @@ namespace EvteRio.Windows.iGridLib
                                 true, // Footer always draws background
                                 fillX, fillY, fillWidth, fillHeight,
                                 footer.Value, footer.AuxValue, footer.ImageIndex,
-                                footerData2, footerCellStyle2, data.CellStyle,
+                                footerCellStyle, footerRowStyle, data.CellStyle,
                                 false, false, false, false, false, controlState, false, false, false,
                                 iGRowType.Normal, iGTreeButtonState.Absent, true, Size.Empty,
                                 0, iGTreeBranchState.None, null,
                                 false, false, false,
-                                backColor2, foreColor2, font2,
+                                backColor, foreColor, font,
 
                                 // Those parameters are applicable only to column headers
                                 null, iGSortOrder.None, -1, false, false, false
@@ -1042,21 +1041,21 @@ namespace EvteRio.Windows.iGridLib
             // Draw row header
             if (fRowHeader.Visible)
             {
-                int curColX2 = rightToLeft ? x + width - rowHdrWidth : x;
-                int curColWidth2 = rowHdrWidth;
-                int curColBottomY2 = y;
+                int rowHdrX = rightToLeft ? x + width - rowHdrWidth : x;
+                int rowHdrContentWidth = rowHdrWidth;
+                int rowHdrY = y;
                 int colHeight = height;
                 // The row-header cell starts below the separating line so it does not cover it.
                 if (separatingLineParams.Visible)
                 {
-                    curColBottomY2 += fFooterSeparatingLine.Width;
+                    rowHdrY += fFooterSeparatingLine.Width;
                     colHeight -= fFooterSeparatingLine.Width;
                 }
 
                 GridLineParams gridLineParams = GetGridLineStyleParams(fVGridLinesStyle, null);
-                int lineX2 = curColX2 + (rightToLeft ? gridLineParams.Width : rowHdrWidth) - gridLineParams.PenOffset;
+                int lineX = rowHdrX + (rightToLeft ? gridLineParams.Width : rowHdrWidth) - gridLineParams.PenOffset;
                 if (gridLineParams.Visible)
-                    g.DrawLine(gridLineParams.Pen, lineX2, curColBottomY2, lineX2, curColBottomY2 + colHeight + gridLineParams.PenExtra);
+                    g.DrawLine(gridLineParams.Pen, lineX, rowHdrY, lineX, rowHdrY + colHeight + gridLineParams.PenExtra);
                 if (gridLineParams.Pen != null)
                     gridLineParams.Pen.Dispose();
                 // The contents are narrowed by the vertical line only when grid lines are visible.
@@ -1064,10 +1063,10 @@ namespace EvteRio.Windows.iGridLib
                 if (vGridLineParams.Visible)
                 {
                     if (rightToLeft)
-                        curColX2 += fVGridLinesStyle.Width;
-                    curColWidth2 -= fVGridLinesStyle.Width;
+                        rowHdrX += fVGridLinesStyle.Width;
+                    rowHdrContentWidth -= fVGridLinesStyle.Width;
                 }
-                DrawFooterRowHdrContents(g, curColX2, curColBottomY2, curColWidth2, colHeight, false);
+                DrawFooterRowHdrContents(g, rowHdrX, rowHdrY, rowHdrContentWidth, colHeight, false);
             }
 
             if (separatingLineParams.Pen != null)
@@ -1080,8 +1079,6 @@ namespace EvteRio.Windows.iGridLib
                 vGridLineParams.Pen.Dispose();
             if (hGridLineParams.Pen != null)
                 hGridLineParams.Pen.Dispose();
-            if (backBrush != null)
-                backBrush.Dispose();
 
             if (originalGdiPlusClipRegion != null)
                 originalGdiPlusClipRegion.Dispose();
