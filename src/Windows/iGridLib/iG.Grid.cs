@@ -516,7 +516,7 @@ namespace EvteRio.Windows.iGridLib
 
                 int changedColCount = 0;
                 int curColIndex;
-                bool lastVisbibleColChanged = false;
+                bool lastVisibleColChanged = false;
                 for (curColIndex = 0; curColIndex < fColCount; curColIndex++)
                 {
                     iGSortOrder oldSortOrder = (fLastGroupObject != null ? fLastGroupObject.fParams[curColIndex].SortOrder : iGSortOrder.None);
@@ -552,7 +552,7 @@ namespace EvteRio.Windows.iGridLib
                             // this loop, so it is recomputed after the loop.
                             if (curColIndex == fLastVisibleColIndex)
                             {
-                                lastVisbibleColChanged = true;
+                                lastVisibleColChanged = true;
                             }
                             fVisibleColCount--;
                             fVisibleColsWidthPlusGroupObjectLevelArea -= fColDatas[curColIndex].Width;
@@ -571,7 +571,7 @@ namespace EvteRio.Windows.iGridLib
                 // read it, not fGroupObject.
                 fGroupObject.CopyPropertiesTo(fLastGroupObject);
 
-                if (lastVisbibleColChanged)
+                if (lastVisibleColChanged)
                 {
                     // Runs after the copy above, so it works from the new grouping.
                     fLastVisibleColIndex = GetLastVisibleColIndex();
@@ -631,19 +631,19 @@ namespace EvteRio.Windows.iGridLib
             int oldRowIndex = rowNavMap[rowMapIndex].InitialRowIndex;
 
             // iterate for all non-frozen rows
-            iGRowNavigator curRowNav = default(iGRowNavigator);
-            iGPage curPage = null;
-            iGCellStyle curRowStyle = null;
-            int oldNormalRowsTotalCount = 0;
+            iGRowNavigator prevRowNav = default(iGRowNavigator);
+            iGPage prevPage = null;
+            iGCellStyle prevRowStyle = null;
+            int prevRowIndex = 0;
 
             bool firstIt = true;
             int groupIndex = 0;
-            int curIndexInFrozenRows = fFrozenRowCount;
-            // Frozen rows are never grouped, so the scan starts after them. curIndexInFrozenRows
+            int curRowIndex = fFrozenRowCount;
+            // Frozen rows are never grouped, so the scan starts after them. curRowIndex
             // is a grid row index and grows by the group rows inserted.
-            while (curIndexInFrozenRows < fRowCount)
+            while (curRowIndex < fRowCount)
             {
-                iGRowNavigator rowNav = fRowsMap[curIndexInFrozenRows];
+                iGRowNavigator rowNav = fRowsMap[curRowIndex];
                 iGPage page = fPages[rowNav.PageIndex];
                 iGRowData rowData = page.GetRowData(rowNav.RowIndex);
 
@@ -672,13 +672,13 @@ namespace EvteRio.Windows.iGridLib
                             // get the data of the row navigator specified by the column index
                             iGCellData curRowColData = page.GetCellData(rowNav.RowIndex, curColIndex);
                             // get the data of the previous row navigator specified by the column index
-                            iGCellData oldRowColData = curPage.GetCellData(curRowNav.RowIndex, curColIndex);
+                            iGCellData oldRowColData = prevPage.GetCellData(prevRowNav.RowIndex, curColIndex);
 
                             oldRowIndex = rowNavMap[rowMapIndex].InitialRowIndex;
 
                             if (iGCellsComparer.CompareCells(this, groupData, sortDataIndex,
-                                curRowColData, oldRowColData, rowStyle, curRowStyle, curIndexInFrozenRows,
-                                oldNormalRowsTotalCount, oldRowIndex, rowNavMap[rowMapIndex - 1].InitialRowIndex, true, true) != 0)
+                                curRowColData, oldRowColData, rowStyle, prevRowStyle, curRowIndex,
+                                prevRowIndex, oldRowIndex, rowNavMap[rowMapIndex - 1].InitialRowIndex, true, true) != 0)
                             {
                                 // cell text is different : create more group rows
                                 groupIndex = sortDataIndex;
@@ -694,17 +694,17 @@ namespace EvteRio.Windows.iGridLib
                     if (groupsChanged)
                     {
                         // insert row count depends on groupIndex
-                        InsertAutoGroupRows(curIndexInFrozenRows, oldRowIndex, groupIndex, groupData, autoGroupRowPattern);
+                        InsertAutoGroupRows(curRowIndex, oldRowIndex, groupIndex, groupData, autoGroupRowPattern);
                         // add inserted rows
-                        curIndexInFrozenRows += (groupDataLength - groupIndex);
+                        curRowIndex += (groupDataLength - groupIndex);
                     }
 
                     // Only displayable rows become the row the next one is compared with; hidden
                     // rows neither start a group nor end one.
-                    curRowNav = rowNav;
-                    curPage = page;
-                    curRowStyle = rowStyle;
-                    oldNormalRowsTotalCount = curIndexInFrozenRows;
+                    prevRowNav = rowNav;
+                    prevPage = page;
+                    prevRowStyle = rowStyle;
+                    prevRowIndex = curRowIndex;
                 }
 
                 // Every scanned row, displayable or not, is hidden when groups start collapsed. It
@@ -712,13 +712,13 @@ namespace EvteRio.Windows.iGridLib
                 // data rows get level 3 under group levels 0 to 2.
                 if (!fDefaultAutoGroupRowExpanded)
                 {
-                    SetRowVisibleParentExpandedInternal(curIndexInFrozenRows, false, true);
+                    SetRowVisibleParentExpandedInternal(curRowIndex, false, true);
                 }
-                SetRowLevelAndExpandedInternal(curIndexInFrozenRows, groupDataLength, fDefaultAutoGroupRowExpanded);
+                SetRowLevelAndExpandedInternal(curRowIndex, groupDataLength, fDefaultAutoGroupRowExpanded);
                 // next cycle to be done
-                curIndexInFrozenRows++;
+                curRowIndex++;
                 // rowMapIndex counts only rows that existed before insertion. It stays on the map
-                // entry of the row at curIndexInFrozenRows while inserted group rows push the grid
+                // entry of the row at curRowIndex while inserted group rows push the grid
                 // index ahead.
                 rowMapIndex++;
             }
@@ -731,9 +731,9 @@ namespace EvteRio.Windows.iGridLib
             // that triggered them sits at lastIndex. Example: with 3 grouping columns, groupIndex
             // 1 and rowBefore 10, rows 10 and 11 are inserted and the data row moves to 12.
             int lastIndex = rowBefore + groupData.Length - groupIndex;
-            iGRowNavigator lastGroupRow = fRowsMap[lastIndex];
-            iGPage lastGroupPage = fPages[lastGroupRow.PageIndex];
-            iGCellStyle origStyle = lastGroupPage.GetRowData(lastGroupRow.RowIndex).CellStyle;
+            iGRowNavigator dataRowNav = fRowsMap[lastIndex];
+            iGPage dataRowPage = fPages[dataRowNav.PageIndex];
+            iGCellStyle origStyle = dataRowPage.GetRowData(dataRowNav.RowIndex).CellStyle;
             // Group text always goes into column 0, whatever column the value comes from.
             int colIndexToWrite = 0;
 
@@ -748,7 +748,7 @@ namespace EvteRio.Windows.iGridLib
 
                 iGSortData sortData = groupData[levelInData];
                 int groupColIndex = sortData.ColIndex;
-                iGCellData data0 = lastGroupPage.GetCellData(lastGroupRow.RowIndex, groupColIndex);
+                iGCellData groupedCellData = dataRowPage.GetCellData(dataRowNav.RowIndex, groupColIndex);
                 iGColData colData = fColDatas[groupColIndex];
 
                 autoGroupRowPage.SetRowLevel(autoGroupRowNav.RowIndex, levelInData);
@@ -800,21 +800,21 @@ namespace EvteRio.Windows.iGridLib
                     switch (sortData.Type)
                     {
                         case iGSortType.ByAuxValue:
-                            autoGroupRowPage.SetCellValue(autoGroupRowNav.RowIndex, colIndexToWrite, prefixCap + data0.AuxValue);
+                            autoGroupRowPage.SetCellValue(autoGroupRowNav.RowIndex, colIndexToWrite, prefixCap + groupedCellData.AuxValue);
                             break;
                         case iGSortType.ByValue:
                         case iGSortType.ByText:
                         case iGSortType.Custom:
                             autoGroupRowPage.SetCellValue(autoGroupRowNav.RowIndex, colIndexToWrite, prefixCap + GetUniCellTextInternal(iGGridSection.Cells, lastIndex,
-                                groupColIndex, data0.Value, data0.AuxValue, data0.ImageIndex, data0.Style, origStyle, colData.CellStyle));
+                                groupColIndex, groupedCellData.Value, groupedCellData.AuxValue, groupedCellData.ImageIndex, groupedCellData.Style, origStyle, colData.CellStyle));
                             break;
                         case iGSortType.ByImageIndex:
                             autoGroupRowPage.SetCellImageIndex(autoGroupRowNav.RowIndex, colIndexToWrite, GetUniCellImageIndexInternal(iGGridSection.Cells,
-                                lastIndex, groupColIndex, data0.Value, data0.AuxValue, data0.ImageIndex, data0.Style, origStyle, colData.CellStyle));
+                                lastIndex, groupColIndex, groupedCellData.Value, groupedCellData.AuxValue, groupedCellData.ImageIndex, groupedCellData.Style, origStyle, colData.CellStyle));
                             break;
                         case iGSortType.ByTextNoCase:
                             string strDataValue = GetUniCellTextInternal(iGGridSection.Cells, lastIndex,
-                                groupColIndex, data0.Value, data0.AuxValue, data0.ImageIndex, data0.Style, origStyle, colData.CellStyle);
+                                groupColIndex, groupedCellData.Value, groupedCellData.AuxValue, groupedCellData.ImageIndex, groupedCellData.Style, origStyle, colData.CellStyle);
                             if (strDataValue != null)
                             {
                                 // ToUpper uses the current culture, so texts that differ only in
@@ -824,8 +824,8 @@ namespace EvteRio.Windows.iGridLib
                             autoGroupRowPage.SetCellValue(autoGroupRowNav.RowIndex, colIndexToWrite, prefixCap + strDataValue);
                             break;
                         case iGSortType.ByForeColor:
-                            Color fontForeValue = GetUniCellForeColorNoSelected(iGGridSection.Cells, lastIndex, groupColIndex,
-                                data0.Style, origStyle, colData.CellStyle, iGControlState.Normal, false, false, false, false);
+                            Color foreColorValue = GetUniCellForeColorNoSelected(iGGridSection.Cells, lastIndex, groupColIndex,
+                                groupedCellData.Style, origStyle, colData.CellStyle, iGControlState.Normal, false, false, false, false);
                             if (gstyle == null)
                             {
                                 gstyle = iGInternalInfrastructure.GetDefaultGroupRowStyle();
@@ -833,22 +833,22 @@ namespace EvteRio.Windows.iGridLib
                             // The level style is shared by every group row of that level, so it is
                             // cloned before its color is set for this row only.
                             gstyle = gstyle.Clone();
-                            gstyle.ForeColor = fontForeValue;
-                            autoGroupRowPage.SetCellValue(autoGroupRowNav.RowIndex, colIndexToWrite, fontForeValue.ToString());
+                            gstyle.ForeColor = foreColorValue;
+                            autoGroupRowPage.SetCellValue(autoGroupRowNav.RowIndex, colIndexToWrite, foreColorValue.ToString());
                             break;
                         case iGSortType.ByBackColor:
-                            Color fontBackValue = GetUniCellBackColorNoSelected(iGGridSection.Cells, lastIndex, groupColIndex,
-                                data0.Style, origStyle, colData.CellStyle, iGControlState.Normal, false, false, false, false);
+                            Color backColorValue = GetUniCellBackColorNoSelected(iGGridSection.Cells, lastIndex, groupColIndex,
+                                groupedCellData.Style, origStyle, colData.CellStyle, iGControlState.Normal, false, false, false, false);
                             if (gstyle == null)
                             {
                                 gstyle = iGInternalInfrastructure.GetDefaultGroupRowStyle();
                             }
                             gstyle = gstyle.Clone();
-                            gstyle.BackColor = fontBackValue;
+                            gstyle.BackColor = backColorValue;
                             break;
                         case iGSortType.ByFont:
                             Font fontValue = GetUniCellFont(iGGridSection.Cells, lastIndex, groupColIndex,
-                                 data0.Style, origStyle, colData.CellStyle, iGControlState.Normal, false, false, false, false);
+                                 groupedCellData.Style, origStyle, colData.CellStyle, iGControlState.Normal, false, false, false, false);
                             if (gstyle == null)
                             {
                                 gstyle = iGInternalInfrastructure.GetDefaultGroupRowStyle();
