@@ -57,9 +57,8 @@ namespace EvteRio.Windows.iGridLib
                         bool overGroupBox = false;
                         if (fGroupBoxVisible)
                         {
-                            int ydelta = y;
                             Rectangle groupBoxRect = GetGroupBoxBounds(rightToLeft);
-                            if (ydelta < groupBoxRect.Bottom)
+                            if (y < groupBoxRect.Bottom)
                             {
                                 overGroupBox = true;
                                 int groupIndexToInsert = GetGroupIndexToInsert(graphics, x, rightToLeft, out int draw1x);
@@ -139,7 +138,7 @@ namespace EvteRio.Windows.iGridLib
                             if (fVisibleColCount != 0)
                             {
                                 if (GetColFromXInternal(x, 0, true, out colOrder, out cellBoundsX, out cellWidth, 1073741823,
-                                    rightToLeft, out bool inClientRect))
+                                    rightToLeft, out bool isLastVisibleCol))
                                 {
                                     notEmpty = true;
 
@@ -463,50 +462,50 @@ namespace EvteRio.Windows.iGridLib
             {
                 // These values are taken before DoColHdrEndDrag, so the later steps work on the
                 // columns of this drag.
-                bool tempOrg = fMouseData.HeaderGroupBox;
-                int tempCol = fMouseData.ColOrder;
-                int tempColCount = fMouseData.ColCount;
+                bool fromGroupBox = fMouseData.HeaderGroupBox;
+                int colOrder = fMouseData.ColOrder;
+                int colCount = fMouseData.ColCount;
 
                 if (DoColHdrEndDrag(colMoveData.MoveToOrderOrGroupIndex, colMoveData.MoveToGroupBox))
                 {
                     if (colMoveData.MoveToGroupBox)
                     {
-                        if (CheckUnmergeCellsSortGroup(iGUnmergeCellsRequiredReason.Grouping, fColIdxFromOrd[tempCol] - 1))
+                        if (CheckUnmergeCellsSortGroup(iGUnmergeCellsRequiredReason.Grouping, fColIdxFromOrd[colOrder] - 1))
                         {
-                            if (tempOrg)
+                            if (fromGroupBox)
                             {
                                 SetGroupObjPropsFromLastGroupObj();
-                                GroupObject.MoveGroupCol(fColIdxFromOrd[tempCol], colMoveData.MoveToOrderOrGroupIndex);
+                                GroupObject.MoveGroupCol(fColIdxFromOrd[colOrder], colMoveData.MoveToOrderOrGroupIndex);
                             } else
                             {
                                 int visibleColCount = 0;
-                                int colIdx1 = 0;
-                                for (int i = tempCol; i < tempCol + tempColCount; i++)
+                                int firstVisibleColIndex = 0;
+                                for (int i = colOrder; i < colOrder + colCount; i++)
                                 {
                                     int colIdx = fColIdxFromOrd[i];
                                     if (IsColVisible(colIdx))
                                     {
                                         if (visibleColCount == 0)
-                                            colIdx1 = colIdx;
+                                            firstVisibleColIndex = colIdx;
                                         visibleColCount++;
                                     }
                                 }
                                 SetGroupObjPropsFromLastGroupObj();
                                 // If we insert only one column we need to be smart when dragging header of an already present sorted column
-                                if (visibleColCount == 1 && fLastGroupObject != null && fLastGroupObject.fParams[colIdx1].SortType != iGSortType.None)
+                                if (visibleColCount == 1 && fLastGroupObject != null && fLastGroupObject.fParams[firstVisibleColIndex].SortType != iGSortType.None)
                                 {
-                                    GroupObject.MoveGroupCol(colIdx1, colMoveData.MoveToOrderOrGroupIndex);
+                                    GroupObject.MoveGroupCol(firstVisibleColIndex, colMoveData.MoveToOrderOrGroupIndex);
                                 } else
                                 {
-                                    GroupObject.InsertVisibleCols(colMoveData.MoveToOrderOrGroupIndex, tempCol, tempColCount);
+                                    GroupObject.InsertVisibleCols(colMoveData.MoveToOrderOrGroupIndex, colOrder, colCount);
                                 }
                             }
                             Group();
                         }
                     } else
                     {
-                        if (tempOrg)
-                            RemoveColFromGroupBox(tempCol, colMoveData.RealColOrder, colMoveData.MoveToOrderOrGroupIndex, colMoveData.RealColCount);
+                        if (fromGroupBox)
+                            RemoveColFromGroupBox(colOrder, colMoveData.RealColOrder, colMoveData.MoveToOrderOrGroupIndex, colMoveData.RealColCount);
                         else
                             MoveColsInternal(colMoveData.RealColOrder, colMoveData.MoveToOrderOrGroupIndex, colMoveData.RealColCount);
                     }
@@ -552,22 +551,22 @@ namespace EvteRio.Windows.iGridLib
                 }
 
                 // Column header bitmap
-                GetHeaderDrawParams(true, out IiGControlPaint selectedPaint, out IiGControlPaint normalPaint, out iGIndent indent, 
-                    out bool leftToRight, out bool tabStop);
+                GetHeaderDrawParams(true, out IiGControlPaint headerControlPaint, out IiGControlPaint comboControlPaint, out iGIndent headerIndent, 
+                    out bool headerHasBorder, out bool comboRenderWithXPStyles);
 
                 int width = fMouseData.CellBounds.Width;
                 int height = fMouseData.CellBounds.Height;
                 Rectangle drawCellBounds = new Rectangle(0, 0, fMouseData.CellBounds.Width, fMouseData.CellBounds.Height);
-                if (!leftToRight)
+                if (!headerHasBorder)
                 {
                     if (fMouseData.HeaderGroupBox)
                         drawCellBounds.Inflate(-1, -1);
                     else
                     {
-                        int horzGridLineWidth = GetHeaderHGridLineWidth(fMouseData.RowIndex, leftToRight);
+                        int horzGridLineWidth = GetHeaderHGridLineWidth(fMouseData.RowIndex, headerHasBorder);
                         // Grid line widths are taken off the drawn cell, and the bitmap is made
                         // one pixel wider with the cell drawn one pixel in.
-                        drawCellBounds.Width -= GetHeaderVGridLineWidth(fMouseData.ColOrder + fMouseData.ColCount - 1, leftToRight);
+                        drawCellBounds.Width -= GetHeaderVGridLineWidth(fMouseData.ColOrder + fMouseData.ColCount - 1, headerHasBorder);
                         drawCellBounds.Height -= horzGridLineWidth;
                         width++;
                         drawCellBounds.X += 1;
@@ -589,7 +588,7 @@ namespace EvteRio.Windows.iGridLib
                     // The span map is row-major. With 10 columns, row 1 and colIdx 3, the entry is
                     // at 13.
                     int cellSpan = fHeaderSpanMap[(fMouseData.RowIndex * fColCount) + colIdx];
-                    DoDrawColHdr(gr, selectedPaint, normalPaint, colState, cellSpan,
+                    DoDrawColHdr(gr, headerControlPaint, comboControlPaint, colState, cellSpan,
                         fMouseData.RowIndex, colIdx, drawCellBounds.X, drawCellBounds.Y, drawCellBounds.Width, drawCellBounds.Height,
                         iGSortOrder.None, -1, false, false, true, true, false, false, false);
                     // The 1 px border is drawn last, so it lies over the cell's edges.
@@ -599,14 +598,14 @@ namespace EvteRio.Windows.iGridLib
             }
         }
 
-        private iGColMoveData GetColMoveData(int startIndex, int endIndex, bool[] rows, int realColOrder, int realColCount)
+        private iGColMoveData GetColMoveData(int startOrder, int endOrder, bool[] rows, int realColOrder, int realColCount)
         {
             GetColMoveDataHeaderBitmaps(out Bitmap headerBitmap, out Bitmap colHdrBitmap, out int colHdrBitmapYDelta);
 
             // Grouping is offered only if no column in the range is non-groupable and fStaySorted
             // is off.
             bool canBeGrouped = !ColRangeContainsNonGroupableCols(fMouseData.ColOrder, fMouseData.ColCount) && !fStaySorted;
-            return new iGColMoveData(headerBitmap, colHdrBitmap, colHdrBitmapYDelta, startIndex, endIndex, rows, canBeGrouped, realColOrder, realColCount, 0);
+            return new iGColMoveData(headerBitmap, colHdrBitmap, colHdrBitmapYDelta, startOrder, endOrder, rows, canBeGrouped, realColOrder, realColCount, 0);
         }
 
         private void GetMergedColHdrLeftAndRightOrder(int colOrder, out int boundColOrder, out int boundColCount)
