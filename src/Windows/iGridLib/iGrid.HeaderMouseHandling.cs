@@ -105,13 +105,13 @@ namespace EvteRio.Windows.iGridLib
 				
 				//Get draw params.
 				int colIndex = fColIdxFromOrd[colOrder];
-				iGIndent indentHelp;
-				IiGControlPaint paintHelp; //unused
-				IiGControlPaint paintHelp2; //unused
-				bool drawTreeLines;  //unused
-				bool merge;
-				GetHeaderDrawParams(true, out paintHelp, out paintHelp2, out indentHelp,
-					out merge, out drawTreeLines);
+				iGIndent headerIndent;
+				IiGControlPaint headerControlPaint; //unused
+				IiGControlPaint comboControlPaint; //unused
+				bool comboRenderWithXPStyles;  //unused
+				bool headerHasBorder;
+				GetHeaderDrawParams(true, out headerControlPaint, out comboControlPaint, out headerIndent,
+					out headerHasBorder, out comboRenderWithXPStyles);
 				
 				//Find if mouse is over any of cell controls.
 				int cellControlBoundsX = cx;
@@ -120,19 +120,19 @@ namespace EvteRio.Windows.iGridLib
 				int cellControlBoundsH = ch;
 				if (isOverColHdr)
 				{
-					ExcludeGridLinesFromColHdrBounds(rowIndex, colOrder, merge, rightToLeft, ref cellControlBoundsX, ref cellControlBoundsW, ref cellControlBoundsH);
+					ExcludeGridLinesFromColHdrBounds(rowIndex, colOrder, headerHasBorder, rightToLeft, ref cellControlBoundsX, ref cellControlBoundsW, ref cellControlBoundsH);
 				}
-				else if (isOverGroupBoxColHdr && !merge)
+				else if (isOverGroupBoxColHdr && !headerHasBorder)
 				{
 					cellControlBoundsX++;
 					cellControlBoundsY++;
 					cellControlBoundsW -= 2;
 					cellControlBoundsH -= 2;
 				}
-				cellControlBoundsX += indentHelp.fLeft;
-				cellControlBoundsW -= indentHelp.fRight + indentHelp.fLeft;
-				cellControlBoundsY += indentHelp.fTop;
-				cellControlBoundsH -= indentHelp.fTop + indentHelp.fBottom;
+				cellControlBoundsX += headerIndent.fLeft;
+				cellControlBoundsW -= headerIndent.fRight + headerIndent.fLeft;
+				cellControlBoundsY += headerIndent.fTop;
+				cellControlBoundsH -= headerIndent.fTop + headerIndent.fBottom;
 				
 				Rectangle elemBounds;
 				iGElemControl control = GetElemControlUnderMouse(iGGridSection.Header, rowIndex, colIndex,
