@@ -74,13 +74,13 @@ namespace EvteRio.Windows.iGridLib
             iGSortData[] sds = iGSortObject.GetData(fLastGroupObject);
 
             int cellHeight;
-            IiGControlPaint cp;
-            IiGControlPaint fatherObjectCP;
-            iGIndent cIndent;
-            bool allSides;
-            bool visualStyles;
-            GetGroupBoxDrawParams(drawSystemBackground, out cellHeight, out cp, out fatherObjectCP,
-                out cIndent, out allSides, out visualStyles);
+            IiGControlPaint headerControlPaint;
+            IiGControlPaint comboControlPaint;
+            iGIndent headerIndent;
+            bool headerHasBorder;
+            bool comboRenderWithXPStyles;
+            GetGroupBoxDrawParams(drawSystemBackground, out cellHeight, out headerControlPaint, out comboControlPaint,
+                out headerIndent, out headerHasBorder, out comboRenderWithXPStyles);
 
             for (int i = 0; i < ngoc; i++)
             {
@@ -89,21 +89,21 @@ namespace EvteRio.Windows.iGridLib
                 iGColHdrData chd = fColHdrs[colIndex];
                 Font font = GetUniCellFont(iGGridSection.Header, 0, colIndex, chd.Style,
                                 null, cd.ColHdrStyle, iGControlState.Normal,
-                                /*hasFocus*/ false, /*selected*/ false, /*clickable*/ false, /*hotTrack*/ false);
+                                /*isEven*/ false, /*isOdd*/ false, /*cellSelected*/ false, /*rowSelected*/ false);
 
                 // The contents height excludes the top and bottom indents.
-                int size = cellHeight - cIndent.fTop - cIndent.fBottom;
+                int size = cellHeight - headerIndent.fTop - headerIndent.fBottom;
                 int cWidth = GetUniCellContentsWithIndentsWidth(iGGridSection.Header, g, font, size, chd.Value,
                                 null, chd.ImageIndex, 0, colIndex,
                                 chd.Style, null, cd.ColHdrStyle,
-                                cp, /*padding*/ 0,
-                                /*checkIsMultiline*/ true, /*checkTrimming*/ true);
+                                headerControlPaint, /*sortIndex*/ 0,
+                                /*isColHdrInGroupBox*/ true, /*includeCellButtons*/ true);
 
-                cWidth += cIndent.fLeft + cIndent.fRight;
+                cWidth += headerIndent.fLeft + headerIndent.fRight;
 
-                // When the border is not drawn on all sides, the width gets 2 extra pixels;
+                // When the header paint has no border, the width gets 2 extra pixels;
                 // GetGroupBoxColHdrHeight adds the same 2 pixels to the height.
-                if (!allSides)
+                if (!headerHasBorder)
                     cWidth += 2;
 
                 fGroupBoxColHdrWidths[i] = cWidth;
@@ -113,15 +113,15 @@ namespace EvteRio.Windows.iGridLib
         private int GetGroupBoxColHdrHeight()
         {
             int cellHeight;
-            IiGControlPaint cp;
-            IiGControlPaint fatherObjectCP;
-            iGIndent cIndent;
-            bool allSides;
-            bool visualStyles;
-            GetGroupBoxDrawParams(true, out cellHeight, out cp, out fatherObjectCP,
-                out cIndent, out allSides, out visualStyles);
+            IiGControlPaint headerControlPaint;
+            IiGControlPaint comboControlPaint;
+            iGIndent headerIndent;
+            bool headerHasBorder;
+            bool comboRenderWithXPStyles;
+            GetGroupBoxDrawParams(true, out cellHeight, out headerControlPaint, out comboControlPaint,
+                out headerIndent, out headerHasBorder, out comboRenderWithXPStyles);
 
-            if (!allSides)
+            if (!headerHasBorder)
                 cellHeight += 2;
 
             return cellHeight;
