@@ -89,8 +89,8 @@ namespace EvteRio.Windows.iGridLib {
             g.ReleaseHdc(gdi_hdc);
 
             // int.MinValue means the focus rectangle has no start yet in this paint.
-            int mergedCell_LeftColOrder = int.MinValue;
-            int mergedCell_DeltaWidth = 0;
+            int focusRectX = int.MinValue;
+            int focusRectWidth = 0;
             bool focusRectStartsScrolled = false;
 
             bool isFirstVisibleRow = true;
@@ -143,15 +143,15 @@ namespace EvteRio.Windows.iGridLib {
                 int previousLevelIndex = levelIndex;
                 int previousLevelArea = previousLevelIndex * fLevelIndent;
                 iGRowData rowData;
-                bool rowIsSubTotal;
+                bool rowIsAutoGroup;
                 bool rowIsGroup;
                 if (rowIdx > -1) {
                     rowData = GetRowDataInternal(rowIdx);
-                    rowIsSubTotal = rowData.Type == iGRowType.AutoGroupRow;
-                    rowIsGroup = rowIsSubTotal || rowData.Type == iGRowType.ManualGroupRow;
+                    rowIsAutoGroup = rowData.Type == iGRowType.AutoGroupRow;
+                    rowIsGroup = rowIsAutoGroup || rowData.Type == iGRowType.ManualGroupRow;
                 } else {
                     rowData = default(iGRowData);
-                    rowIsSubTotal = false;
+                    rowIsAutoGroup = false;
                     rowIsGroup = false;
                 }
                 // Look ahead for the next visible row after rowIdx. Hidden, collapsed and
@@ -190,7 +190,7 @@ namespace EvteRio.Windows.iGridLib {
                     // A subtotal (auto group) row starts its own level colouring. Its brushes are
                     // set for levels 0 up to its level, and it becomes the deepest level with a
                     // distinct brush.
-                    if (rowIsSubTotal) {
+                    if (rowIsAutoGroup) {
                         SetLevelBrush(rowIdx, 0, previousLevelIndex, ref levelAreaBrushes);
                         lastLevelColOrderWithDifferentBrush = previousLevelIndex;
                     } else {
@@ -230,7 +230,7 @@ namespace EvteRio.Windows.iGridLib {
                         // The level brushes and tree branch state are built from scratch for the
                         // first scrolled row, because rows above it in the viewport were never
                         // visited.
-                        FillLevelAreaBrushes(rowIdx, rowIsSubTotal, previousLevelIndex,
+                        FillLevelAreaBrushes(rowIdx, rowIsAutoGroup, previousLevelIndex,
                             ref levelAreaBrushes, ref lastLevelColOrderWithDifferentBrush);
                         if (fTreeLinesVisible) {
                             treeBranchState = new List<iGTreeBranchState>();
@@ -308,11 +308,11 @@ namespace EvteRio.Windows.iGridLib {
                         int rowTextStartX = int.MinValue;
                         int rowTextWidth = 0;
                         int rowTextY = 0;
-                        bool treeButtonIsDrawed = false;
-                        bool treeBranchIsDrawed = false;
+                        bool treeButtonIsDrawn = false;
+                        bool treeBranchIsDrawn = false;
                         int widthOfPreviousColsOverForced0TreeButtonWidth = 0;
                         bool isFirstVisibleCol = true;
-                        bool isFirstDrawedCol = true;
+                        bool isFirstDrawnCol = true;
                         // colOrder walks display positions. For group rows every pass maps to
                         // column order 0, and the loop breaks after one cell, because a group row
                         // is one cell spanning the whole row.
@@ -325,18 +325,18 @@ namespace EvteRio.Windows.iGridLib {
                             }
                             int colIndex = fColIdxFromOrd[drawColOrder];
                             iGColData colData = fColDatas[colIndex];
-                            bool colIsDisplayed;
+                            bool colHoldsTree;
                             // With an explicit tree column, only that column carries the tree
                             // button and indent. Otherwise the first visible column drawn in this
-                            // row carries them, and treeBranchIsDrawed turns this off for all
+                            // row carries them, and treeBranchIsDrawn turns this off for all
                             // later columns.
                             if (IsTreeColSpecified()) {
-                                colIsDisplayed = IsTreeCol(colIndex);
+                                colHoldsTree = IsTreeCol(colIndex);
                             } else {
-                                colIsDisplayed = !treeBranchIsDrawed;
+                                colHoldsTree = !treeBranchIsDrawn;
                             }
                             iGTreeButtonState treeButtonState;
-                            if (colIsDisplayed || rowIsGroup) {
+                            if (colHoldsTree || rowIsGroup) {
                                 treeButtonState = rowData.TreeButton;
                             } else {
                                 treeButtonState = iGTreeButtonState.Absent;
@@ -499,7 +499,7 @@ namespace EvteRio.Windows.iGridLib {
                                     // The level area is drawn once per row, just before the cell
                                     // that holds the tree. It is drawn only for scrolled rows
                                     // below level 0, because frozen rows have no indentation.
-                                    if (!treeButtonIsDrawed && colIsDisplayed) {
+                                    if (!treeButtonIsDrawn && colHoldsTree) {
                                         if (rowIdx >= fFrozenRowCount && previousLevelIndex > 0) { // scrolled rows
                                             int previousLevelColWidth = colData.Width + levelArea;
                                             int previousLevelColX = colX;
@@ -524,7 +524,7 @@ namespace EvteRio.Windows.iGridLib {
                                             }
                                             DrawLevelArea(g, rowIdx, previousLevelIndex, levelIndex, false,
                                                 isFirstVisibleCol,
-                                                isFirstDrawedCol && drawColOrder >= selectableColFirst,
+                                                isFirstDrawnCol && drawColOrder >= selectableColFirst,
                                                 colDisposition == iGColDisposition.AboveRowText,
                                                 rowTextStartsHere,
                                                 previousLevelColX, previousLevelColWidth,
@@ -534,7 +534,7 @@ namespace EvteRio.Windows.iGridLib {
                                                 horzWidthGridLines, hSubRowGridLineParams, isR2L,
                                                 treeBranchState, fillScrolledRowAlt, !fillScrolledRowAlt);
                                         }
-                                        treeButtonIsDrawed = true;
+                                        treeButtonIsDrawn = true;
                                     }
                                     // The tree cell always spans the full level area: levelArea is
                                     // the column count times the indent. Its content starts after
@@ -542,7 +542,7 @@ namespace EvteRio.Windows.iGridLib {
                                     // indent of 16 and a row at level 1, colX moves 16 and the
                                     // width grows by 48 - 16 = 32.
                                     cellWidth = colData.Width;
-                                    if (colIsDisplayed) {
+                                    if (colHoldsTree) {
                                         if (rowIdx >= fFrozenRowCount) { // scrolled rows
                                             if (previousLevelIndex > 0) {
                                                 if (isR2L) {
@@ -573,7 +573,7 @@ namespace EvteRio.Windows.iGridLib {
                                             // tree cell, with no indentation offset.
                                             cellWidth += levelArea;
                                         }
-                                        treeBranchIsDrawed = true;
+                                        treeBranchIsDrawn = true;
                                     }
                                 } else {
                                     // A group row below level 0 first paints the level area to its
@@ -647,7 +647,7 @@ namespace EvteRio.Windows.iGridLib {
                                 }
                                 cellWidth += mergedCellDeltaWidth;
                                 // In row mode, the focus rectangle is built up from all selectable
-                                // columns of the current row. mergedCell_LeftColOrder holds its
+                                // columns of the current row. focusRectX holds its
                                 // starting X, not a column order. int.MinValue there means no
                                 // column has contributed yet.
                                 if (fRowMode == true) {
@@ -656,8 +656,8 @@ namespace EvteRio.Windows.iGridLib {
                                         drawColOrder <= selectableColLast) {
                                         int width_of_previous_cols =
                                             (previousLevelIndex - lastLevelColOrderWithDifferentBrush - 1) * fLevelIndent;
-                                        if (mergedCell_LeftColOrder == int.MinValue) {
-                                            mergedCell_LeftColOrder = colX;
+                                        if (focusRectX == int.MinValue) {
+                                            focusRectX = colX;
                                             // Whether the focus rectangle starts in a scrolled
                                             // column decides whether it is drawn before or after
                                             // the frozen-column clip is removed.
@@ -667,24 +667,24 @@ namespace EvteRio.Windows.iGridLib {
                                             // brush. For example, a level 3 row whose deepest
                                             // distinct brush is at 0 adds (3 - 0 - 1) * indent
                                             // pixels.
-                                            if (rowIsSubTotal == false && width_of_previous_cols > 0) {
-                                                if (colIsDisplayed == true && fColorizeRowLevelIndent == true) {
+                                            if (rowIsAutoGroup == false && width_of_previous_cols > 0) {
+                                                if (colHoldsTree == true && fColorizeRowLevelIndent == true) {
                                                     if (isR2L) {
-                                                        mergedCell_LeftColOrder += width_of_previous_cols;
+                                                        focusRectX += width_of_previous_cols;
                                                     } else {
-                                                        mergedCell_LeftColOrder -= width_of_previous_cols;
+                                                        focusRectX -= width_of_previous_cols;
                                                     }
                                                 }
                                             }
                                         }
-                                        if (colIsDisplayed == true) {
-                                            if (fColorizeRowLevelIndent == true || isFirstDrawedCol == false) {
-                                                if (rowIsSubTotal == false && width_of_previous_cols > 0) {
-                                                    mergedCell_DeltaWidth += width_of_previous_cols;
+                                        if (colHoldsTree == true) {
+                                            if (fColorizeRowLevelIndent == true || isFirstDrawnCol == false) {
+                                                if (rowIsAutoGroup == false && width_of_previous_cols > 0) {
+                                                    focusRectWidth += width_of_previous_cols;
                                                 }
                                             }
                                         }
-                                        mergedCell_DeltaWidth += cellWidth;
+                                        focusRectWidth += cellWidth;
                                     }
                                 }
 
@@ -697,7 +697,7 @@ namespace EvteRio.Windows.iGridLib {
                                     } else {
                                         cellHeight = rowData.Height;
                                     }
-                                    if (colIsDisplayed && !rowTextStartsHere) {
+                                    if (colHoldsTree && !rowTextStartsHere) {
                                         rowTextWidth += colData.Width;
                                     } else if (cellWidth > 0) {
                                         rowTextWidth += cellWidth;
@@ -730,7 +730,7 @@ namespace EvteRio.Windows.iGridLib {
                                 cellY = rowY + actualCell_mergedCellDeltaHeight;
                                 isFirstVisibleCol = false;
                                 if (drawColOrder >= selectableColFirst) {
-                                    isFirstDrawedCol = false;
+                                    isFirstDrawnCol = false;
                                 }
                             }
                             // The cell is skipped if it lies outside the invalidated horizontal
@@ -772,15 +772,15 @@ namespace EvteRio.Windows.iGridLib {
                                      (cell.SpanCols > 1 && (firstMergedColOrd + cell.SpanCols - 1) ==
                                       lastVisFrozenColOrder));
                                 bool vGridLine;
-                                int vGridLineWidth; // != realVGridLineWidth
+                                int vGridLineWidth; // != contentWidth
                                 GetColVGridLineWidthAndVisible(cellIsLastVisible,
                                     nextColIsVertLineVisible,
                                     vLastColGridLineParams.Visible, lastFrozenColGridLineParams.Visible,
                                     vGridLineParams.Visible, out vGridLine, out vGridLineWidth);
                                 // These are the cell sizes without the space taken by its right
                                 // and bottom grid lines. They are not line widths.
-                                int realHGridLineWidth = cellHeight - horzWidthGridLines; // !=horzWidthGridLines
-                                int realVGridLineWidth = cellWidth - vGridLineWidth;
+                                int contentHeight = cellHeight - horzWidthGridLines; // !=horzWidthGridLines
+                                int contentWidth = cellWidth - vGridLineWidth;
                                 int actualCellX = cellX;
                                 if (isR2L) {
                                     // In right-to-left layout the vertical grid line sits on the
@@ -929,7 +929,7 @@ namespace EvteRio.Windows.iGridLib {
                                             adjust_cellX = firstColX - adjust_cellWidth;
                                         } else {
                                             adjust_cellX = actualCellX;
-                                            adjust_cellWidth = realVGridLineWidth;
+                                            adjust_cellWidth = contentWidth;
                                         }
                                         if (!groupRowContentScrollable) {
                                             int delta = rowHdrAreaEnd + vScrollBarWidth - adjust_cellX;
@@ -945,7 +945,7 @@ namespace EvteRio.Windows.iGridLib {
                                                 cellWidth, isR2L) - vGridLineWidth;
                                         } else {
                                             adjust_cellX = actualCellX;
-                                            adjust_cellWidth = realVGridLineWidth;
+                                            adjust_cellWidth = contentWidth;
                                         }
                                         if (!groupRowContentScrollable) {
                                             int delta = adjust_cellX + adjust_cellWidth -
@@ -957,7 +957,7 @@ namespace EvteRio.Windows.iGridLib {
                                     }
                                 } else {
                                     adjust_cellX = actualCellX;
-                                    adjust_cellWidth = realVGridLineWidth;
+                                    adjust_cellWidth = contentWidth;
                                 }
                                 int cell_cellX;
                                 int cell_cellWidth;
@@ -971,14 +971,14 @@ namespace EvteRio.Windows.iGridLib {
                                 }
                                 else {
                                     cell_cellX = actualCellX;
-                                    cell_cellWidth = realVGridLineWidth;
+                                    cell_cellWidth = contentWidth;
                                 }
                                 int cell_cellY = cellY;
                                 int cell_cellHeight;
                                 if (horzWidthGridLines > 0 && !horzGridLine) {
                                     cell_cellHeight = cellHeight;
                                 } else {
-                                    cell_cellHeight = realHGridLineWidth;
+                                    cell_cellHeight = contentHeight;
                                 }
                                 Color cellBackColor;
                                 Color cellForeColor;
@@ -1001,7 +1001,7 @@ namespace EvteRio.Windows.iGridLib {
                                 int finalCellX = adjust_cellX;
                                 int finalCellY = cellY;
                                 int finalCellW = adjust_cellWidth;
-                                int finalCellH = realHGridLineWidth;
+                                int finalCellH = contentHeight;
                                 // Fit-to-viewport trims the content rectangle to the visible cells
                                 // area, excluding an opaque scroll bar. The content then stays
                                 // readable when the cell is partly scrolled out. For example, a
@@ -1043,7 +1043,7 @@ namespace EvteRio.Windows.iGridLib {
                                     cellFont, null, iGSortOrder.None, -1,
                                     false, false, false);
                                 // extended level background
-                                if (rowIsSubTotal && levelIndex > previousLevelIndex &&
+                                if (rowIsAutoGroup && levelIndex > previousLevelIndex &&
                                         (GetPropFromStyles_CustomDrawFlags(cell.Style, rowStyle, colStyle) &
                                         (iGCustomDrawFlags.Background)) == 0) {
                                     int extendedArea = fLevelIndent - horzWidthGridLines;
@@ -1069,7 +1069,7 @@ namespace EvteRio.Windows.iGridLib {
                                 // The drag overlay uses the alpha-50 brush made at the start. It
                                 // is painted over the finished cell contents, so the cell colours
                                 // still show through.
-                                if (realHGridLineWidth > 0 && realVGridLineWidth > 0 &&
+                                if (contentHeight > 0 && contentWidth > 0 &&
                                         cellMousePressedHighlighted) {
                                     // draw semitransparent brush over cell
                                     g.FillRectangle(brush, cell_cellX, cell_cellY, cell_cellWidth,
@@ -1128,7 +1128,7 @@ namespace EvteRio.Windows.iGridLib {
                                             if (!isR2L) {
                                                 pointX1 = cellX;
                                                 pointX2 = pointX1 + (drawLastVisibleRowHorzGridLine ?
-                                                                     realVGridLineWidth : cellWidth);
+                                                                     contentWidth : cellWidth);
                                             } else {
                                                 pointX1 = drawLastVisibleRowHorzGridLine ?
                                                                      actualCellX : cellX;
@@ -1138,7 +1138,7 @@ namespace EvteRio.Windows.iGridLib {
                                             // Without level columns, the bottom line of the tree
                                             // cell also covers the indent to its left, or to its
                                             // right in right-to-left layout.
-                                            if (colIsDisplayed && levelColCount == 0) {
+                                            if (colHoldsTree && levelColCount == 0) {
                                                 if (isR2L) {
                                                     pointX2 += previousLevelArea;
                                                 } else {
@@ -1180,27 +1180,27 @@ namespace EvteRio.Windows.iGridLib {
                         }
 
                         // extended level area
-                        int level_i = 0; // no indent
-                        // level_i is how far the row-wide bottom line is pulled in past the indent
+                        int bottomLineIndent = 0; // no indent
+                        // bottomLineIndent is how far the row-wide bottom line is pulled in past the indent
                         // columns that keep their level colour. The line then does not cut through
                         // level areas that continue downward. It never exceeds the next row's
                         // indent.
                         if (rowIdx >= fFrozenRowCount) { // scrolled rows
-                            int number_of_extened_lines;
-                            if (rowIsSubTotal == true) {
-                                number_of_extened_lines = previousLevelIndex + 1;
+                            int extendedLevelCount;
+                            if (rowIsAutoGroup == true) {
+                                extendedLevelCount = previousLevelIndex + 1;
                             } else if (previousLevelIndex <= lastLevelColOrderWithDifferentBrush) {
-                                number_of_extened_lines = previousLevelIndex;
+                                extendedLevelCount = previousLevelIndex;
                             } else {
-                                number_of_extened_lines = lastLevelColOrderWithDifferentBrush + 1;
+                                extendedLevelCount = lastLevelColOrderWithDifferentBrush + 1;
                             }
-                            level_i = number_of_extened_lines * fLevelIndent;
-                            if (rowIsSubTotal == true) {
-                                level_i -= fGroupRowsGridLinesStyle.Width;
+                            bottomLineIndent = extendedLevelCount * fLevelIndent;
+                            if (rowIsAutoGroup == true) {
+                                bottomLineIndent -= fGroupRowsGridLinesStyle.Width;
                             }
-                            level_i += widthOfPreviousColsOverForced0TreeButtonWidth;
-                            if (levelIndex * fLevelIndent <= level_i) {
-                                level_i = levelIndex * fLevelIndent;
+                            bottomLineIndent += widthOfPreviousColsOverForced0TreeButtonWidth;
+                            if (levelIndex * fLevelIndent <= bottomLineIndent) {
+                                bottomLineIndent = levelIndex * fLevelIndent;
                             }
                         }
                         int rowHorzLinesBottomRight = colX;
@@ -1223,7 +1223,7 @@ namespace EvteRio.Windows.iGridLib {
                             if (isR2L) {
                                 pointX2 = cellsAreaRight + 1 - fFrozenColsWidth + fHScrollBar.Value;
                                 if (fFrozenColsWidth == 0) {
-                                    pointX2 -= level_i;
+                                    pointX2 -= bottomLineIndent;
                                 }
                                 pointX1 = rowHorzLinesBottomRight;
                                 if (isPossibleNextDataRow && vLastColGridLineParams.Visible) {
@@ -1232,7 +1232,7 @@ namespace EvteRio.Windows.iGridLib {
                             } else {
                                 pointX1 = rowHdrAreaEnd + fFrozenColsWidth - fHScrollBar.Value;
                                 if (fFrozenColsWidth == 0) {
-                                    pointX1 += level_i;
+                                    pointX1 += bottomLineIndent;
                                 }
                                 pointX2 = rowHorzLinesBottomRight;
                                 if (isPossibleNextDataRow && vLastColGridLineParams.Visible) {
@@ -1247,7 +1247,7 @@ namespace EvteRio.Windows.iGridLib {
                         }
                         // Row-mode focus rectangle for the current row, spanning the widths
                         // gathered from its selectable columns.
-                        bool drawFocusRect = fRowMode && mergedCell_LeftColOrder > int.MinValue &&
+                        bool drawFocusRect = fRowMode && focusRectX > int.MinValue &&
                             fFocusRect && fCurCell.RowIndex == rowIdx && drawAsFocused;
                         int focusRectY = 0;
                         int focusRectH = 0;
@@ -1261,7 +1261,7 @@ namespace EvteRio.Windows.iGridLib {
                             // horizontally, its width is reduced by the scroll offset, which is
                             // hidden under the frozen columns.
                             if (fAreCellsScrollableHorz && focusRectStartsScrolled == false) {
-                                mergedCell_DeltaWidth -= fHScrollBar.Value;
+                                focusRectWidth -= fHScrollBar.Value;
                             }
                             int tmp_lastVisibleColOrder = Math.Min(selectableColLast,
                                 GetLastVisibleColOrder());
@@ -1274,13 +1274,13 @@ namespace EvteRio.Windows.iGridLib {
                                  mergedCellNextColIsVertLineVisible, vLastColGridLineParams.Visible, lastFrozenColGridLineParams.Visible,
                                  vGridLineParams.Visible, out mergedCellVGridLine, out mergedCellDeltaVGridLineWidth);
                             if (mergedCellVGridLine) {
-                                mergedCell_DeltaWidth -= mergedCellDeltaVGridLineWidth;
+                                focusRectWidth -= mergedCellDeltaVGridLineWidth;
                             }
                             if (isR2L) {
-                                mergedCell_LeftColOrder -= mergedCell_DeltaWidth;
+                                focusRectX -= focusRectWidth;
                             }
                             // Nothing is drawn when no width or height is left after grid lines.
-                            if (mergedCell_DeltaWidth <= 0 || focusRectH <= 0) {
+                            if (focusRectWidth <= 0 || focusRectH <= 0) {
                                 drawFocusRect = false;
                             }
                         }
@@ -1288,8 +1288,8 @@ namespace EvteRio.Windows.iGridLib {
                         // clip is still on, so it cannot cover the frozen columns. One starting in
                         // frozen columns is drawn after the clip is restored.
                         if (drawFocusRect && focusRectStartsScrolled) {
-                            DrawFocusRect(g, mergedCell_LeftColOrder,
-                                focusRectY, mergedCell_DeltaWidth, focusRectH);
+                            DrawFocusRect(g, focusRectX,
+                                focusRectY, focusRectWidth, focusRectH);
                         }
                         // The non-frozen column clip is removed after each row. The restore goes
                         // to the scrolled-rows clip if one was set, so scrolled rows stay below
@@ -1305,8 +1305,8 @@ namespace EvteRio.Windows.iGridLib {
                             nonFrozenColsClipSet = false;
                         }
                         if (drawFocusRect && !focusRectStartsScrolled) {
-                            DrawFocusRect(g, mergedCell_LeftColOrder,
-                                focusRectY, mergedCell_DeltaWidth, focusRectH);
+                            DrawFocusRect(g, focusRectX,
+                                focusRectY, focusRectWidth, focusRectH);
                         }
                         bool existRowHorzLinesBottom = (
                             rowIsGroup == false || levelAreaScrollableNoTreeCol == false) &&
@@ -1319,7 +1319,7 @@ namespace EvteRio.Windows.iGridLib {
                             int groupX2;
                             if (isR2L) {
                                 pointX2 = cellsAreaRight + 1;
-                                pointX2 -= level_i;
+                                pointX2 -= bottomLineIndent;
                                 pointX1 = cellsAreaRight + 1 - fFrozenColsWidth;
                                 if (vLastColGridLineParams.Visible && lastVisFrozenColOrder >= 0 &&
                                     fColIdxFromOrd[lastVisFrozenColOrder] == fLastVisibleColIndex) {
@@ -1332,7 +1332,7 @@ namespace EvteRio.Windows.iGridLib {
                                 }
                             } else {
                                 pointX1 = rowHdrAreaEnd;
-                                pointX1 += level_i;
+                                pointX1 += bottomLineIndent;
                                 pointX2 = rowHdrAreaEnd + fFrozenColsWidth;
                                 if (vLastColGridLineParams.Visible && lastVisFrozenColOrder >= 0 &&
                                     fColIdxFromOrd[lastVisFrozenColOrder] == fLastVisibleColIndex) {
@@ -1359,7 +1359,7 @@ namespace EvteRio.Windows.iGridLib {
                                     rowBottom - rowGridLineParams.PenOffset);
                             }
                         }
-                        if (existRowHorzLinesBottom == true || existRowHorzLinesBottom == true) {
+                        if (existRowHorzLinesBottom == true) {
                             // Extends the row's bottom line from the end of the last column to the
                             // far edge of the cells area. It is drawn only while the row bottom is
                             // still inside that area.
