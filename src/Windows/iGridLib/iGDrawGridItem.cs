@@ -166,16 +166,16 @@ namespace EvteRio.Windows.iGridLib
         }
 
         /// <summary>
-        /// The pen stays 1.5 wide until length18 reaches 14, which happens at a side of 21 or more.
-        /// Example: side 26 gives length18 18 and a width of 1.5 * 1.1 = 1.65.
+        /// The pen stays 1.5 wide until scaledLength reaches 14, which happens at a side of 21 or more.
+        /// Example: side 26 gives scaledLength 18 and a width of 1.5 * 1.1 = 1.65.
         /// </summary>
         private static float GetGlyphPenWidth(int sideLength)
         {
             float result = 1.5f;
-            int length18 = sideLength * 9 / 13;
-            if (length18 >= 14)
+            int scaledLength = sideLength * 9 / 13;
+            if (scaledLength >= 14)
             {
-                result *= 1f + (length18 - 9) / 90f;
+                result *= 1f + (scaledLength - 9) / 90f;
             }
             return result;
         }
@@ -500,26 +500,26 @@ namespace EvteRio.Windows.iGridLib
             {
                 // In the themed path, Left alignment picks a different state of the same part
                 // instead of mirroring the drawing.
-                int alignLeft = (align == iGSizeBoxAlign.Left) ? 2 : 1;
+                int sizeBoxState = (align == iGSizeBoxAlign.Left) ? (int)iGOSThemeManager.SCROLLBAR_SIZEBOX_STATE.LEFTALIGN : (int)iGOSThemeManager.SCROLLBAR_SIZEBOX_STATE.RIGHTALIGN;
                 iGOSThemeManager.DrawBackground(g,
-							iGOSThemeManager.ThemeClasses.scrollbar, 10, alignLeft, newX, newY, w, h);
+							iGOSThemeManager.ThemeClasses.scrollbar, (int)iGOSThemeManager.SCROLLBAR_PART.SIZEBOX, sizeBoxState, newX, newY, w, h);
             }
             else
             {
                 // The container saves the current transform and EndContainer restores it, so the
                 // horizontal mirror affects only the grip. ScaleTransform(-1, 1) with the
                 // translate prepended maps a point px to 2 * newX + w - px.
-                GraphicsContainer g_c = null;
+                GraphicsContainer container = null;
                 if (align == iGSizeBoxAlign.Left)
                 {
-                    g_c = g.BeginContainer();
+                    container = g.BeginContainer();
                     g.ScaleTransform(-1, 1);
                     g.TranslateTransform(-(2 * newX + w), 0);
                 }
                 ControlPaint.DrawSizeGrip(g, backColor, newX, newY, w, h);
                 if (align == iGSizeBoxAlign.Left)
                 {
-                    g.EndContainer(g_c);
+                    g.EndContainer(container);
                 }
             }
         }
