@@ -220,7 +220,7 @@ namespace EvteRio.Windows.iGridLib
                     // return inside still releases them.
                     using (System.Drawing.Graphics g = this.CreateGraphics())
                     {
-                        using (System.Drawing.StringFormat string_Format =
+                        using (System.Drawing.StringFormat stringFormat =
                                this.GetUniCellStringFormat(gridSection, rowIndex, colIndex, cellStyle, rowStyle, colStyle))
                         {
                             bool isEven = false, isOdd = false, cellSelected = false, rowSelected = false;
@@ -244,7 +244,7 @@ namespace EvteRio.Windows.iGridLib
                                                    isEven, isOdd, cellSelected, rowSelected);
                             // The measured size is limited by innerBounds, and a result larger
                             // than the area in either direction counts as clipped.
-                            System.Drawing.Size textSize = this.GetTextSize(cellContents.Text, g, uniFont, string_Format,
+                            System.Drawing.Size textSize = this.GetTextSize(cellContents.Text, g, uniFont, stringFormat,
                                                                     innerBounds.Width, innerBounds.Height);
                             if (innerBounds.Width < textSize.Width || innerBounds.Height < textSize.Height)
                             {
@@ -255,7 +255,7 @@ namespace EvteRio.Windows.iGridLib
                                 // Builds the on-screen text box from the StringFormat alignment,
                                 // then tests that it lies fully inside the visible area.
                                 System.Drawing.Rectangle textBounds = new System.Drawing.Rectangle(0, 0, textSize.Width, textSize.Height);
-                                switch (string_Format.Alignment)
+                                switch (stringFormat.Alignment)
                                 {
                                     case System.Drawing.StringAlignment.Near:
                                         textBounds.X = innerBounds.X; break;
@@ -274,7 +274,7 @@ namespace EvteRio.Windows.iGridLib
                                     textBounds.X = innerBounds.X + innerBounds.Width - (textBounds.X - innerBounds.X + textBounds.Width);
                                 }
 
-                                switch (string_Format.LineAlignment)
+                                switch (stringFormat.LineAlignment)
                                 {
                                     case System.Drawing.StringAlignment.Near:
                                         textBounds.Y = innerBounds.Y; break;
