@@ -121,13 +121,13 @@ namespace EvteRio.Windows.iGridLib
         private Rectangle GetFooterAreaBoundsNoRowHdr(bool rightToLeft)
         {
             Rectangle r = GetFooterAreaBounds();
-            int fw = fRowHeader.EffectiveWidth();
+            int rowHdrWidth = fRowHeader.EffectiveWidth();
 
             // In right-to-left mode the row header sits at the right, so only the width shrinks
             // and X stays where it is.
             if (!rightToLeft)
-                r.X += fw;
-            r.Width -= fw;
+                r.X += rowHdrWidth;
+            r.Width -= rowHdrWidth;
             return r;
         }
 

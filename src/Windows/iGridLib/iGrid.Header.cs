@@ -170,7 +170,7 @@ namespace EvteRio.Windows.iGridLib
         
         internal Rectangle GetHeaderAreaBounds()
         {
-            int fw = this.GetHeaderAreaHeight();
+            int headerHeight = this.GetHeaderAreaHeight();
             int bw = this.GetEffectiveBorderWidth();
             int left = bw;
             int width = Width - 2 * bw;
@@ -182,7 +182,7 @@ namespace EvteRio.Windows.iGridLib
                 if (this.RightToLeft == RightToLeft.Yes)
                     left += (this.Width - width);
             }
-            return new Rectangle(left, bw, width, fw);
+            return new Rectangle(left, bw, width, headerHeight);
         }
 
         private Rectangle GetHeaderExtraCellBounds(bool rightToLeft)
