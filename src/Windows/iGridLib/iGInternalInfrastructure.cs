@@ -7,11 +7,12 @@ using System.Drawing;
 using System.Runtime.CompilerServices;
 
 // The name iGInternalInfrastructure is used three ways by the grid's files: as the namespace
-// EvteRio.Windows.iGridLib.iGInternalInfrastructure (iGrid.14.cs, iGrid.19.cs), as a namespace at
-// the global level (the usings outside the namespace block of iGrid.GroupBox.cs and
-// iGrid.Header.cs), and as a class with static members inside iGrid (iGrid.cs, iG.Grid.cs). A
-// class nested in iGrid hides the namespace of the same name inside iGrid code; each place gets
-// an iGSerializeManager, all of them the one below.
+// EvteRio.Windows.iGridLib.iGInternalInfrastructure (iGrid.TreeLinesCustomDrawAndEditRequests.cs,
+// iGrid.MergedCellsAndMouseDispatch.cs), as a namespace at the global level (the usings outside
+// the namespace block of iGrid.GroupBox.cs and iGrid.Header.cs), and as a class with static
+// members inside iGrid (iGrid.cs, iGrid.SortingAndGrouping.cs). A class nested in iGrid hides the
+// namespace of the same name inside iGrid code; each place gets an iGSerializeManager, all of
+// them the one below.
 
 namespace EvteRio.Windows.iGridLib.iGInternalInfrastructure
 {

@@ -155,7 +155,7 @@ namespace EvteRio.Windows.iGridLib
 
 namespace EvteRio.Windows.iGridLib.Globalization
 {
-    // Named by the alias in iGrid.6.cs; nothing uses it.
+    // Named by the alias in iGrid.AutoWidthAndRows.cs; nothing uses it.
     internal static class iGUtils
     {
     }
