@@ -404,6 +404,7 @@ namespace EvteRio.HelpViewer {
             CfgTopicBuiltWithSandcastle = Properties.Settings.Default.TopicBuiltWithSandcastle;
             CfgTopicHiddenClasses = Properties.Settings.Default.TopicHiddenClasses;
             CfgTopicHiddenIds = Properties.Settings.Default.TopicHiddenIds;
+            CfgTopicFoldersToIgnore = Properties.Settings.Default.TopicFoldersToIgnore;
             TopicFoldersToIgnore.Assign(CommonUtils.DecodeFromCommaText(CfgTopicFoldersToIgnore, false));
             TopicHiddenClasses.Assign(CommonUtils.DecodeFromCommaText(CfgTopicHiddenClasses, false));
             TopicHiddenIds.Assign(CommonUtils.DecodeFromCommaText(CfgTopicHiddenIds, false));
@@ -1372,7 +1373,8 @@ namespace EvteRio.HelpViewer {
                 case "img":
                     return ConvertHelpHtml_CheckImgNode(ref context, ref nodeContext);
                 default:
-                    foreach (object child in nodeContext.xnode) {
+                    // A copy of the child list, as replacing a child ends the live enumeration.
+                    foreach (object child in nodeContext.xnode.ChildNodes.Cast<XmlNode>().ToArray()) {
                         if (ConvertHelpHtml_CheckNode((XmlNode)child, ref context)) Result = true;
                     }
                     break;

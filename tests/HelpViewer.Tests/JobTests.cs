@@ -586,7 +586,10 @@ namespace EvteRio.HelpViewer.Tests
         public void ToolbarButtonsAndKeysRunWithoutADocument()
         {
             TestHelp.WriteSampleMshc(fLib, "Sample.mshc");
+            // Topics in the configured folders are not opened in an outside browser.
+            Properties.Settings.Default["TopicFoldersToIgnore"] = @"C:\Kept,C:\Ignored";
             Start("-LibFolder=" + fLib);
+            Assert.True(HVMainForm.IsIgnoredTopicFolder(@"c:\ignored"));
             HVTopicTextSize textSize = HVHelperTools.GetIETextSize();
             try
             {

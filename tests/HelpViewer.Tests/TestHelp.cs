@@ -50,7 +50,7 @@ namespace EvteRio.HelpViewer.Tests
                 add("html/root.htm", Topic("root", titlePrefix + "Root", "-1", 0, "<p>Welcome to the root page</p>", "start"));
                 add("html/beta.htm", Topic("beta", titlePrefix + "Beta", "root", 2, "<p>Beta text about grids and rows</p>", "letters", "beta"));
                 add("html/alpha.htm", Topic("alpha", titlePrefix + "Alpha", "root", 1,
-                    "<p>Alpha text about grids in the Café</p><div class=\"secret\">hidden words</div><div><span class=\"copyCode\">Copy Code</span></div><img src=\"../media/pic.png\" />",
+                    "<p>Alpha text about grids in the Café</p><div><span class=\"copyCode\">Copy Code</span><div class=\"secret\">hidden words</div></div><img src=\"../media/pic.png\" />",
                     "letters", "alpha"));
                 add("html/alphachild.htm", Topic("alphachild", titlePrefix + "Alpha child", "alpha", 1, "<p>Child of alpha</p>", "alpha"));
                 using (Stream s = zip.CreateEntry("media/pic.png").Open())

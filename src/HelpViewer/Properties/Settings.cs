@@ -198,6 +198,16 @@ namespace EvteRio.HelpViewer.Properties
         }
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string TopicFoldersToIgnore
+        {
+            get
+            {
+                return ((string)(this["TopicFoldersToIgnore"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("Standard")]
         public string IndexView
         {

@@ -566,7 +566,7 @@ namespace EvteRio.Windows.iGridLib
 								if (colDisposition == iGColDisposition.RowText) {
 									// The row text area spans the combined width of the columns
 									// above it, collected in rowTextAreaWidth.
-									availableWidth = rowTextAreaWidth; // don't subtract the treeButtonXSpace from rowTextAreaWidth as it is already subtracted during calculation
+									availableWidth = rowTextAreaWidth; // the row text cannot hold the tree, so rowTextAreaWidth is summed before the tree button space is subtracted
 								} else {
 									availableWidth = GetCellWidthFromColWidth(isFirstVisColIndexToBeUsedForFirstCol, colIndex, colData.Width, rowIndex, rowData.Level, groupObjectColCount);
 									// Let's merge cellwidth if cspanned
